@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DoubleLineClearFeedback : BaseLineClearFeedback {
+	
+	/// <summary>
+	/// Line-clear variant that only swaps in its own haptic effect.
+	/// </summary>
+	protected override string HapticEffectName { get { return "line-clear-double"; } }
+}
