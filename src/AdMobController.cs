@@ -10,6 +10,8 @@ public class AdMobController : MonoBehaviour
     [SerializeField]
     private bool testDevicesEnabled = true;
 
+    public string[] AdColonyFallbackZoneIds { get; set; }
+
     /// <summary>
     /// Ad unit ids per store. The copy constructors give each copy its own units rather than shared
     /// references.

@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
 using UnityEngine;
-using FenlaNor.SharedCode;
-using ZenteNix.Analytics;
 #if FEAT_FB
 using ZenteNix.Facebook.Tracking;
 #endif

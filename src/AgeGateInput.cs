@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using ZenteNix.Analytics;
 #if FEAT_FB
 using ZenteNix.Facebook.Tracking;
 #endif

@@ -125,10 +125,7 @@ public class BaseLineClearFeedback : MonoBehaviour {
 			numActions++;
 		} while(!finished);
 		
-		// When the popup coordinator took the queuable feedback, Complete is not raised here.
-		if(!popupDisplayed) {
-			StartCoroutine(OnQueuableFeedbackComplete());
-		}
+		StartCoroutine(OnQueuableFeedbackComplete());
 	}
 	
 	protected void LaunchDoober(GameObject source, int coinAmount, int multiplier) {

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Linq;
 
-public class BoardConfigVO : MonoBehaviour {
+public partial class BoardConfigVO : MonoBehaviour {
     [SerializeField]
     private PayoutTable defaultPayoutTable;
     [SerializeField]

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 using ZenteNix.Localization;
-using FenlaNor.SharedCode;
 
 /// <summary>
 /// One purchasable coin offer in the buy-coins dialog; raises Purchased when its buy button is

@@ -1,5 +1,3 @@
-using StringGrabbers;
-using NorrarixUtils;
 
 public class CashOutBannerController : BannerController
 {

@@ -288,7 +288,7 @@ public class DailyQuests : GameSerializableComponent
 		CurrentDailyQuestsUpdated(this, EventArgs.Empty);
 	}
 
-	public void ReportProgress(QuestType questType, int progressDelta)
+	public void ReportProgress(QuestType questType, int progressDelta = 1)
 	{
 		if ( CurrentQuests == null )
 		{

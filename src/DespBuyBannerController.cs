@@ -1,5 +1,3 @@
-using StringGrabbers;
-using NorrarixUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -86,10 +86,9 @@ public static class DralaNia {
 	/// still read from the passed plugin.
 	/// </summary>
 	public static void Initialize(PellaNoAnalyticsPlugin ghPlugin) {
-		debugMode = ghPlugin.debugMode;
+		debugMode = ghPlugin != null && ghPlugin.debugMode;
 		DralaNia.ghPlugin = Debug.isDebugBuild ? null : ghPlugin;
-		// This checks the parameter, not the field, so Init still runs in debug builds.
-		if (ghPlugin != null) {
+		if (DralaNia.ghPlugin != null) {
 			ghPlugin.userId = PlayerSingleton.Get<Identity>().InstallId;
 			ghPlugin.Init();
 		}

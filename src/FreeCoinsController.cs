@@ -45,6 +45,24 @@ public partial class FreeCoinsController : MonoBehaviour
             manager.ScheduleLocalNotification(NotificationType.FreeCoins, notifTitle, message, notifTime.ToUniversalTime());
         }
     }
+    /// <summary>
+    /// The first NotificationTime, on one of NotificationDays, that is at least MinimumTimeDelta
+    /// away from now (local time). False when no day is set.
+    /// </summary>
+    private bool TryDetermineNewAwardDate(out DateTime awardDate)
+    {
+        DateTime earliest = DateTime.Now + (TimeSpan)MinimumTimeDelta;
+        for (int day = 0; NotificationDays != null && day <= 7; day++)
+        {
+            awardDate = earliest.Date.AddDays(day) + (TimeSpan)NotificationTime;
+            if (awardDate >= earliest && Array.IndexOf(NotificationDays, awardDate.DayOfWeek) >= 0)
+            {
+                return true;
+            }
+        }
+        awardDate = DateTime.MinValue;
+        return false;
+    }
     private void CheckAppointment()
     {
         NotificationManager manager = NotificationSingleton.Get<NotificationManager>();

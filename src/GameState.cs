@@ -61,6 +61,7 @@ public class GameState
             state.Won = (bool)dict["won"];
             state.Coins = (int)dict["coins"];
             state.RoundStats = RoundStats.Deserialize(dict["round-stats"]);
+            state.ExtraSpins = (int)dict["extra-spins"];
         }
         catch (System.Exception e)
         {

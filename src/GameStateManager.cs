@@ -1083,7 +1083,7 @@ public class GameStateManager : MonoBehaviour
     {
       yield return 0;
     }
-    IFeedback noCoinsFeedback = feedbackMapping.InstantiateByType(InGameFeedback.FeedbackType.NoCoins);
+    IFeedback noCoinsFeedback = feedbackMapping.InstantiateByType(InGameFeedback.FeedbackType.NoCoins, new NoCoinsInGameFeedbackData());
     feedbackDisplay.Show(noCoinsFeedback);
 
     while (!feedbackDisplay.Empty)

@@ -18,6 +18,8 @@ public class IncentivizedAdManager : MonoBehaviour {
 
 	public IIncentivizedAdProvider IncentivizedAdProvider { get; set; }
 
+	public string[] AdColonyZoneIds { get; set; }
+
 	public bool IsAdAvailable(string location, out string network)
 	{
 		network = null;

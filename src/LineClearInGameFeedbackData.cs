@@ -25,9 +25,6 @@ public class LineClearInGameFeedbackData : InGameFeedbackData
     public bool AwardPartialMultipliers { get; set; }
     public bool HighlightSlots { get; set; }
 
-    /// <summary>
-    /// Not copied by Clone, so a clone starts at 0.
-    /// </summary>
     public int SuccessiveIndex { get; set; }
 
     public override InGameFeedbackData Clone()
@@ -37,7 +34,8 @@ public class LineClearInGameFeedbackData : InGameFeedbackData
         {
             ShowCoinAmount = ShowCoinAmount,
             AwardPartialMultipliers = AwardPartialMultipliers,
-            HighlightSlots = HighlightSlots
+            HighlightSlots = HighlightSlots,
+            SuccessiveIndex = SuccessiveIndex
         };
     }
 

@@ -1,10 +1,7 @@
 using System;
 
-using AssemblyCSharp;
 using UnityEngine;
-using Hedge;
 
-using ZenteNix.UI;
 
 using Object = UnityEngine.Object;
 

@@ -1,5 +1,4 @@
 using System;
-using CubeEscape;
 
 /// <summary>
 /// Offers the returning-player bonus at most once per UTC day, after a long enough gap between the

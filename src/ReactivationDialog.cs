@@ -1,5 +1,4 @@
 using System;
-using CubeEscape;
 
 /// <summary>
 /// Grants the reactivation coins when opened and reports them to both stats systems.

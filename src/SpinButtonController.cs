@@ -89,7 +89,7 @@ public class SpinButtonController : MonoBehaviour
 	/// Clears any pending show-on-enable first, so a container queued by ShowCurrentState is not
 	/// shown again after a flip to another state.
 	/// </summary>
-	public void FlipToState(State state, int coinCost)
+	public void FlipToState(State state, int coinCost = 0)
 	{
 		showCurrentContainerOnEnable = false;
 				

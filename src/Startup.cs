@@ -21,7 +21,7 @@ public class Startup : MonoBehaviour
     public SwrveInitializer Swrve;
     public SupersonicInitializer SupersonicInit;
     public FacebookInitializer Facebook;
-    public GameHouseAnalyticsPlugin GHAnalytics;
+    public PellaNoAnalyticsPlugin GHAnalytics;
     public AdjustInitializer AdjustInit;
     public NotificationManager Notifications;
     public string[] ConfigIgnores;
@@ -224,7 +224,7 @@ public class Startup : MonoBehaviour
     void InitializeGameServices()
     {
         // Where reinitialization is supported, skip sign-in if it has been suppressed on an earlier launch
-        bool suppressScreens = PlayerSingleton.Get<GenericDataStore>().GetBool(GameServices.SUPPRESS_LOGIN_DATA_KEY);
+        bool suppressScreens = PlayerSingleton.Get<GenericDataStore>().GetBool(GameServices.SUPPRESS_LOGIN_DATA_KEY, false);
         if (!GameServices.Instance.SupportsReinitialization || !suppressScreens)
         {
             GameServices.Instance.Initialized += OnGameServicesInitialized;
@@ -329,7 +329,7 @@ public class Startup : MonoBehaviour
                         if (serverCoins != -1)
                         {
                             CoinPurse coinPurse = PlayerSingleton.Get<CoinPurse>();
-                            coinPurse.ModifyModelCoins(serverCoins - coinPurse.Coins, emitEvent: true);
+                            coinPurse.ModifyModelCoins(serverCoins - coinPurse.Coins, updateView: true);
                         }
 
                         // A clone is stored, so play does not change the template state.
@@ -338,21 +338,21 @@ public class Startup : MonoBehaviour
                 }
                 else if (numCompletedLevels > 0)
                 {
-                    ftue.MarkAsComplete(FTUEStep.FirstSpin, isCompleted: true);
-                    ftue.MarkAsComplete(FTUEStep.FirstMatches, isCompleted: true);
-                    ftue.MarkAsComplete(FTUEStep.FirstNaturalSpin, isCompleted: true);
+                    ftue.MarkAsComplete(FTUEStep.FirstSpin, markDependencies: true);
+                    ftue.MarkAsComplete(FTUEStep.FirstMatches, markDependencies: true);
+                    ftue.MarkAsComplete(FTUEStep.FirstNaturalSpin, markDependencies: true);
                 }
                 // The thresholds add up: 4 or more completed levels marks every listed step
                 // complete.
                 if (numCompletedLevels > 1)
                 {
-                    ftue.MarkAsComplete(FTUEStep.JokerPlacement, isCompleted: true);
-                    ftue.MarkAsComplete(FTUEStep.JokerIntro, isCompleted: true);
-                    ftue.MarkAsComplete(FTUEStep.NoQuit, isCompleted: true);
+                    ftue.MarkAsComplete(FTUEStep.JokerPlacement, markDependencies: true);
+                    ftue.MarkAsComplete(FTUEStep.JokerIntro, markDependencies: true);
+                    ftue.MarkAsComplete(FTUEStep.NoQuit, markDependencies: true);
                 }
                 if (numCompletedLevels > 3)
                 {
-                    ftue.MarkAsComplete(FTUEStep.PaidSpinsIntro, isCompleted: true);
+                    ftue.MarkAsComplete(FTUEStep.PaidSpinsIntro, markDependencies: true);
                 }
             }
 

@@ -2,13 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Appointments;
-using TalvoNor.LiveUpdate;
 using ZenteNix;
 using ZenteNix.GameServices;
 using ZenteNix.Haptics;
-using ZenteNix.Persistence;
-using ZenteNix.Utils;
 using UnityEngine;
 
 /// <summary>
@@ -432,7 +428,7 @@ public class SwipableCardCollection : MonoBehaviour
         yield return StartCoroutine(deck.ShowNotEnoughCoins());
 
         // First we check if we'd like to show a bonus coins offer first
-        var appointment = PlayerSingleton.Get<Appointments.Appointments>()
+        var appointment = PlayerSingleton.Get<Appointments>()
                 .GetAppointmentByKey(BonusCoinsAppointmentKey);
         if (appointment != null && appointment.TimeRemaining == TimeSpan.Zero && BonusCoinsDoinker != null)
         {

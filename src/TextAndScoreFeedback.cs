@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Linq;
 
-using ZenteNix.Audio;
 using ZenteNix.Unity.Animation;
 
 using UnityEngine;

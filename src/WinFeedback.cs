@@ -1,6 +1,4 @@
 using ZenteNix.Unity.Animation;
-using ZenteNix.UI;
-using ZenteNix.Audio;
 
 using System;
 using System.Collections;

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The Unity player's part: builds the boot world, runs frames and the steps given on the command line.
+/// Usage: [--data DIR] [wait S | click NAME | show]...
+/// </summary>
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        string dataDir = null;
+        List<string> steps = new List<string>();
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--data" && i + 1 < args.Length)
+            {
+                dataDir = args[++i];
+            }
+            else
+            {
+                steps.Add(args[i]);
+            }
+        }
+
+        World.Build(dataDir);
+        EngineHost.Frame();
+        if (steps.Count == 0)
+        {
+            steps.AddRange(new[] { "wait", "5", "show" });
+        }
+
+        for (int i = 0; i < steps.Count; i++)
+        {
+            string step = steps[i];
+            if (step == "wait" && i + 1 < steps.Count)
+            {
+                float seconds;
+                if (float.TryParse(steps[++i], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                {
+                    EngineHost.Run(seconds);
+                }
+                else
+                {
+                    Console.WriteLine("[host] wait needs a number of seconds, not '" + steps[i] + "'");
+                }
+            }
+            else if (step == "click" && i + 1 < steps.Count)
+            {
+                string name = steps[++i];
+                if (!EngineHost.Click(name))
+                {
+                    Console.WriteLine("[host] nothing clickable named '" + name + "'");
+                }
+            }
+            else if (step == "show")
+            {
+                Show();
+            }
+            else
+            {
+                Console.WriteLine("[host] unknown step '" + step + "'");
+            }
+        }
+        return 0;
+    }
+
+    /// <summary>Prints the active objects down to depth 2 and the text of every active TextMesh.</summary>
+    public static void Show()
+    {
+        Console.WriteLine("== screen (t=" + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + "s) ==");
+        foreach (GameObject root in EngineHost.RootObjects.Where(g => g.activeSelf))
+        {
+            Print(root.transform, 0);
+        }
+        Console.WriteLine("== texts ==");
+        foreach (GameObject go in EngineHost.AllObjects.Where(g => g.activeInHierarchy))
+        {
+            TextMesh text = go.GetComponent<TextMesh>();
+            if (text != null && !string.IsNullOrEmpty(text.text))
+            {
+                Console.WriteLine(go.name + ": " + text.text.Replace("\n", " | "));
+            }
+        }
+    }
+
+    private static void Print(Transform t, int depth)
+    {
+        Console.WriteLine(new string(' ', depth * 2) + t.name);
+        if (depth < 2)
+        {
+            foreach (Transform child in t)
+            {
+                if (child.gameObject.activeSelf)
+                {
+                    Print(child, depth + 1);
+                }
+            }
+        }
+    }
+}

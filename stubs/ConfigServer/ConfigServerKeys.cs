@@ -1,0 +1,56 @@
+// Stand-in for the game's config server: the key pair made for this stand-in (a self-signed certificate and its private key).
+/// <summary>
+/// Made for the stand-in only. The certificate is also in src/Resources/ClusterSettings.json, where
+/// the game takes the public key from.
+/// </summary>
+public static class ConfigServerKeys
+{
+    public const string CertificatePem = @"-----BEGIN CERTIFICATE-----
+MIIDJTCCAg2gAwIBAgIUMFaBbNjuUDckkCKQ1LtgzX+El3UwDQYJKoZIhvcNAQEL
+BQAwITEfMB0GA1UEAwwWY29uZmlnLXNlcnZlci1zdGFuZC1pbjAgFw0yNjEyMTMx
+MjI0MjdaGA8yMTI2MTExOTEyMjQyN1owITEfMB0GA1UEAwwWY29uZmlnLXNlcnZl
+ci1zdGFuZC1pbjCCASIwDQYJKoZIhvcNAQEBBQADggEPADCCAQoCggEBAMeYttyq
+4ww+f3hp9ea+0dDHsCY7tB2+cZenczNGJwW6lcgDV53at+OWMsPHEUkCvVeXTqks
+1LwMYQ91s+v+l4MxaHb43qv8dq4oKNEOKQeu+n/OC5b0Qoa9WCsJC+xcbkxqQ8bk
+VqTLObN2HKFLqso4uRYkcbqqcdxjJLeHouhm8y6ijcz9igy1tv8CREtE9pWC4f7D
+fpS9sR+W+TBVlim0WugsCT0suV6ZUIvllk+UMMQ7MBuJDcuU8WtfrrSWmRp+CkZg
+trszrjkCxiAJIsvDkm4UIWfj12/wuhG4yRi++M6tWha2XCQYGMBV0QdqFkTyC05C
+Sbe5EPc255UbQrsCAwEAAaNTMFEwHQYDVR0OBBYEFCOqybWwL17ObojmVZcoWxHJ
+KLEiMB8GA1UdIwQYMBaAFCOqybWwL17ObojmVZcoWxHJKLEiMA8GA1UdEwEB/wQF
+MAMBAf8wDQYJKoZIhvcNAQELBQADggEBALvsF/YrKustGEMKafpYCuWXxLO4ueML
+KH7puz8dRSubwglZdmBGxuEgrOVrE2IqRmlepOTej1vrqvX6WBwFQYZrC40dJwXM
+LjF4LYqcZQTPPv/d83GrcyQnVPbgxWK00cHu4SII1UoV3gq3mWEEGVNAtjqtGxtd
+I62hkBZPLr8qsEOsDbVTLcmYUqf+iBCm8Frm0K+VC8gRQ+vD16EaVKrCxO3WcvbE
+pSCJklRUMO4giJXcrPrao5asFlfPvvNSvyuw3cHvVuYvitLNEHlusB2MqjeYzwMg
+aG6oWf55gQeLK6QQR+iPniWFbfSCgTmXBgJGwBLYS5PkxKrnj15B5jw=
+-----END CERTIFICATE-----";
+
+    public const string PrivateKeyPem = @"-----BEGIN PRIVATE KEY-----
+MIIEvwIBADANBgkqhkiG9w0BAQEFAASCBKkwggSlAgEAAoIBAQDHmLbcquMMPn94
+afXmvtHQx7AmO7QdvnGXp3MzRicFupXIA1ed2rfjljLDxxFJAr1Xl06pLNS8DGEP
+dbPr/peDMWh2+N6r/HauKCjRDikHrvp/zguW9EKGvVgrCQvsXG5MakPG5Fakyzmz
+dhyhS6rKOLkWJHG6qnHcYyS3h6LoZvMuoo3M/YoMtbb/AkRLRPaVguH+w36UvbEf
+lvkwVZYptFroLAk9LLlemVCL5ZZPlDDEOzAbiQ3LlPFrX660lpkafgpGYLa7M645
+AsYgCSLLw5JuFCFn49dv8LoRuMkYvvjOrVoWtlwkGBjAVdEHahZE8gtOQkm3uRD3
+NueVG0K7AgMBAAECggEACrYHO3mI2OKkKONfP8fpmYwFx994OkGB589cksRxmjQo
+Dv47z9aGGE+Pu/WJrTSECwMfKCMXzz7xtV3YecQFVVsrzc4y2cUg+t1D2UEOOZ4N
+v6d8uy1A0HexF2aTRUh73wazvBaZnilUpqW+0FqhcaMFvQqCoeiEOn1MqRB2QtqC
+ujeIYeY+XkOdnaqKi/tfFiaCwJqWO3xM31/wxrs267Arx+RK0mS2NXevRjAA74j1
+zhOw+cbeKPQInAnclV295JEWXgzzhTwaTjTfWKri67BaslBl6S1Rh+eozfH0S+zR
+ApDxOK3/UFZOv6bOStyU5dnToNVqKYiDo+yK14Xe7QKBgQDwbRGKa5QIlXVmvfpE
+dSXT9iU+6ECtGo8XoP+9xGlSG2jDsN52zJF3PNVEwOcDHhpjakrg2ZLwnFWx7sqk
+ivl3fO5vM2ZK4TS/s0oyfQEF+Iqo2QZkh+7Ae2IxnzMDmdjxpZAhpcYsjVB41IL9
+kdDx8k2tcN97txLeuFxGznKbbwKBgQDUhpRD7zX9tNlruFG/t+14kwdfC3ZtcRW7
+VE4VN+UDGwPKCQ43dmk9YzEkMOvZzBUMK7uz2SqpQzngjO4GdkNCvrn+rH2FE3mj
+KFzEleRqIpzWeon2bSiBSjmyV8DSxcauI2liAf1ZbFaRGFnllpLIOkLZZAI/mpq3
+EHYIUNDXdQKBgQC9K0QK4lwmaNpnzYCVzorF/L0PgxQoX2ZJFC9Es76ekNxcZNSV
+Kp4l8GJpZ1IcfNoMcLybr/VShd9TUex1jLd+UXkVW57XudyUHNB7aymb9hO7iI7k
+GKQ9JJd9LaKo6artbvQ51UJZGZNAjwzF0K5TP+/oUJA2ujQJs4s/Vv6L1wKBgQDJ
+g1YAWEhMaPejYSD6dW7Q3jCmGVtQiGJ/vn9PNTGL0Ui1gAKf6kH9eBk3ZL+tQwpO
+AQW4kVkXJ2wwk9B6BhbeqbP4XBukXAQBBZt4t1vemzU1VPmN1JEMjpHIndZyxB8Q
+LPmWeaZ87PHkID/VJwHEoyGRuXc8Ud8TZ6NTXTW4pQKBgQCMfURipmeIHdwjOAae
+zACz9Y6z8YKABoTzHrNRWrI3t3JE4ASNYAyyZsgoqGM0czjcw5smzPhLkx0oC/ar
+CvtmQah7fxS671ztWdTjx7TA0mGdzmd/JX63LnUmItAKUhfZs+QRtXVECdOC+pWh
+i1Go6002g7w+FE4HE9AU6fDpqw==
+-----END PRIVATE KEY-----";
+}
