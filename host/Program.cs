@@ -26,6 +26,7 @@ public static class Program
             }
         }
 
+        World.StartServer();
         World.Build(dataDir);
         EngineHost.Frame();
         if (steps.Count == 0)
@@ -68,37 +69,8 @@ public static class Program
         return 0;
     }
 
-    /// <summary>Prints the active objects down to depth 2 and the text of every active TextMesh.</summary>
     public static void Show()
     {
-        Console.WriteLine("== screen (t=" + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + "s) ==");
-        foreach (GameObject root in EngineHost.RootObjects.Where(g => g.activeSelf))
-        {
-            Print(root.transform, 0);
-        }
-        Console.WriteLine("== texts ==");
-        foreach (GameObject go in EngineHost.AllObjects.Where(g => g.activeInHierarchy))
-        {
-            TextMesh text = go.GetComponent<TextMesh>();
-            if (text != null && !string.IsNullOrEmpty(text.text))
-            {
-                Console.WriteLine(go.name + ": " + text.text.Replace("\n", " | "));
-            }
-        }
-    }
-
-    private static void Print(Transform t, int depth)
-    {
-        Console.WriteLine(new string(' ', depth * 2) + t.name);
-        if (depth < 2)
-        {
-            foreach (Transform child in t)
-            {
-                if (child.gameObject.activeSelf)
-                {
-                    Print(child, depth + 1);
-                }
-            }
-        }
+        Console.Write(World.Describe());
     }
 }

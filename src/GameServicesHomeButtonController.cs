@@ -5,6 +5,6 @@ public class GameServicesHomeButtonController : GameServicesNavButton {
     /// Runs only after a successful login.
     /// </summary>
     protected override void OnSuccessfulClick() {
-        GameServices.Instance.ShowAchievements();
+        GameServices.Instance.ShowHome();
     }
 }

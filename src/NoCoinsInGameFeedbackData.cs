@@ -3,6 +3,6 @@ using UnityEngine;
 /// <summary>
 /// Marker type whose class alone tells the feedback what to show.
 /// </summary>
-public class NoCoinsInGameFeedbackData : InGameFeedbackData
+public class NoCoinsInGameFeedbackData : SpinnerInGameFeedbackData
 {
 }

@@ -3,9 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the big pop-up animations of line clears and patterns one at a time. A pop-up waits
-/// inactive for its turn, is activated and its Animation played, and when that ends it is
-/// deactivated and the objects above it get OnQueuableFeedbackComplete, so the feedback that queued
-/// it can finish.
+/// inactive for its turn, is activated and its Animation played, and is deactivated when that ends.
+/// A pop-up destroyed meanwhile (its feedback was hidden) is skipped.
 /// </summary>
 public class PopupFeedbackCoordinator : MonoBehaviour
 {
@@ -89,9 +88,5 @@ public class PopupFeedbackCoordinator : MonoBehaviour
             return;
         }
         entry.Popup.SetActive(false);
-        for (Transform t = entry.Popup.transform.parent; t != null; t = t.parent)
-        {
-            t.gameObject.SendMessage("OnQueuableFeedbackComplete", SendMessageOptions.DontRequireReceiver);
-        }
     }
 }

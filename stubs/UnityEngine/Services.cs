@@ -369,10 +369,16 @@ namespace UnityEngine
         {
             foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
-                Type t = a.GetType(name) ?? a.GetTypes().FirstOrDefault(x => x.Name == name);
-                if (t != null)
+                try
                 {
-                    return t;
+                    Type t = a.GetType(name) ?? a.GetTypes().FirstOrDefault(x => x.Name == name);
+                    if (t != null)
+                    {
+                        return t;
+                    }
+                }
+                catch (System.Reflection.ReflectionTypeLoadException)
+                {
                 }
             }
             return null;

@@ -179,7 +179,6 @@ namespace ZenteNix.GameServices
 			}
 			else
 			{
-				cloudDataStore.DataUpdated -= OnCloudDataUpdated;
 				// Failure is raised at once. Success waits until the first cloud load ends, so
 				// callers see loaded data.
 				Initialized.Invoke (this, new GameServicesInitializedEventArgs () {

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+/// <summary>The host's `show`: what the screen shows, in text.</summary>
+public static partial class World
+{
+    public static string Describe()
+    {
+        var lines = new List<string>();
+        lines.Add("== " + (StateSwitch != null ? StateSwitch.CurrentState : "?") + " (t=" + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + "s) ==");
+        CoinPurse purse = Player != null ? Player.GetComponent<CoinPurse>() : null;
+        if (purse != null)
+        {
+            lines.Add("coins: " + purse.Coins);
+        }
+        foreach (Dialog dialog in EngineHost.AllObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Dialog>()).Where(d => d != null))
+        {
+            lines.Add("dialog: " + dialog.name);
+        }
+        DescribeLobby(lines);
+        DescribeBoard(lines);
+        foreach (TextMesh text in EngineHost.AllObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<TextMesh>()).Where(t => t != null && !string.IsNullOrEmpty(t.text)))
+        {
+            lines.Add("text " + text.name + ": " + text.text.Replace("\\n", " | "));
+        }
+        var sb = new StringBuilder();
+        foreach (string line in lines)
+        {
+            sb.AppendLine(line);
+        }
+        return sb.ToString();
+    }
+
+    static partial void DescribeLobby(List<string> lines);
+    static partial void DescribeBoard(List<string> lines);
+}

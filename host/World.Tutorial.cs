@@ -1,0 +1,47 @@
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The tutorial as the boot scene holds it: the step order, the first spin's reels and the
+/// preset first round (a fixed board whose first spin matches).
+/// </summary>
+public static partial class World
+{
+    private static readonly FTUEStep[] StepOrder =
+    {
+        FTUEStep.FirstSpin, FTUEStep.FirstMatches, FTUEStep.FirstNaturalSpin, FTUEStep.JokerPlacement,
+        FTUEStep.JokerIntro, FTUEStep.NoQuit, FTUEStep.PaidSpinsIntro,
+    };
+
+    private static void BuildTutorial(FTUE ftue)
+    {
+        ftue.StepDependencies = StepOrder.Select((step, i) => new FTUE.StepDefinition
+        {
+            Step = step,
+            Dependencies = i == 0 ? new FTUEStep[0] : new[] { StepOrder[i - 1] },
+        }).ToArray();
+        ftue.FirstSpinReels = new[] { CardRank.Ace, CardRank.Five, CardRank.Nine, CardRank.King, CardRank.Three };
+        ftue.StatMappings = new FTUE.StatMapping[0];
+        ftue.DefaultStatMapping = new FTUE.StatMapping { Constraints = new RuntimeConfiguration.Constraint[0], StatSpecifier = "default", Entries = new FTUE.StatEntry[0] };
+
+        GameState first = new GameState { BoardState = new BoardState(), RoundStats = new RoundStats() };
+        first.DeckIndex = 0;
+        first.RemainingSpins = 8;
+        CardState[][] columns = { first.BoardState.Column1, first.BoardState.Column2, first.BoardState.Column3, first.BoardState.Column4, first.BoardState.Column5 };
+        int[][] ranks =
+        {
+            new[] { 1, 2, 3, 4, 6 }, new[] { 5, 7, 8, 10, 11 }, new[] { 9, 12, 13, 2, 4 },
+            new[] { 13, 1, 6, 7, 8 }, new[] { 3, 10, 11, 12, 5 },
+        };
+        for (int c = 0; c < columns.Length; c++)
+        {
+            first.BoardState.ReelCards[c] = new CardState(CardRank.None);
+            for (int r = 0; r < 5; r++)
+            {
+                columns[c][r] = new CardState((CardRank)ranks[c][r]);
+            }
+        }
+        ftue.FirstPlayState = Child(ftue.gameObject, "FirstPlayState").AddComponent<PresetGameState>();
+        ftue.FirstPlayState.State = first;
+    }
+}
