@@ -23,9 +23,8 @@ public static class Experiments
             // Remove Experiment.'s from the keys
             try
             {
-                // Add throws ArgumentException on a duplicate key, which this catch does not
-                // handle; only non-numeric values are skipped.
-                result.Add(kvp.Key.Substring("Experiments.".Length), int.Parse(kvp.Value));
+                // Only non-numeric values are skipped; a key repeated in another case keeps the last.
+                result[kvp.Key.Substring("Experiments.".Length)] = int.Parse(kvp.Value);
             }
             catch (FormatException) {}
         }

@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using ZenteNix.GameServices;
+
+/// <summary>Start and save/resume, through the host's boot scene and the config server stand-in.</summary>
+public class StartupTests : IDisposable
+{
+    private readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+    public void Dispose()
+    {
+        World.StopServer();
+        EngineHost.Reset();
+        if (Directory.Exists(data))
+        {
+            Directory.Delete(data, true);
+        }
+    }
+
+    private static void Boot(string data, Action beforeStart = null)
+    {
+        World.Build(data);
+        if (beforeStart != null)
+        {
+            beforeStart();
+        }
+        EngineHost.Run(5);
+    }
+
+    private static T Get<T>() where T : MonoBehaviour
+    {
+        return World.Player.GetComponent<T>();
+    }
+
+    [Fact]
+    public void StartRunsToCompletionWithServerConfigAndOpensTheSavedTutorialRound()
+    {
+        World.StartServer();
+        Boot(data);
+        Assert.True(World.Startup.IsStartupComplete);
+        Assert.Equal(5000, Get<CoinPurse>().Coins);
+        Assert.Equal(World.BoardScene, World.StateSwitch.CurrentState);
+        Assert.True(Get<PersistentGameState>().CurrentState != null);
+    }
+
+    [Fact]
+    public void PlayerDataComesBackOnTheNextStart()
+    {
+        World.StartServer();
+        Boot(data);
+        Get<CoinPurse>().ModifyModelCoins(-1234);
+        Get<FTUE>().MarkAsComplete(FTUEStep.FirstSpin);
+        string installId = Get<Identity>().InstallId;
+        int sessions = Get<PlayerStatistics>().TotalSessions;
+        EngineHost.Frame();
+
+        Boot(data);
+        Assert.Equal(5000 - 1234, Get<CoinPurse>().Coins);
+        Assert.Equal(installId, Get<Identity>().InstallId);
+        Assert.Equal(sessions + 1, Get<PlayerStatistics>().TotalSessions);
+        Assert.True(Get<FTUE>().StepIsComplete(FTUEStep.FirstSpin));
+    }
+
+    [Fact]
+    public void WithoutTheServerStartStillCompletesOnTheStartingCoins()
+    {
+        Boot(data);
+        Assert.True(World.Startup.IsStartupComplete);
+        Assert.Contains(EngineHost.Log, l => l.Contains("Couldn't fetch config"));
+        Assert.Equal(1000, Get<CoinPurse>().Coins);
+    }
+
+    [Fact]
+    public void IgnoredConfigKeysAreNotApplied()
+    {
+        World.StartServer();
+        Boot(data, () => World.Startup.ConfigIgnores = new[] { "StartingCoins" });
+        Assert.True(World.Startup.IsStartupComplete);
+        Assert.Equal(1000, Get<CoinPurse>().Coins);
+    }
+
+    [Fact]
+    public void SuppressedSignInIsSkippedAndStartStillCompletes()
+    {
+        Directory.CreateDirectory(data);
+        File.WriteAllText(Path.Combine(data, "generic-data-store.json"),
+            "{\"version\":\"2.0\",\"data\":{\"" + GameServices.SUPPRESS_LOGIN_DATA_KEY + "\":true}}");
+        Boot(data);
+        Assert.True(World.Startup.IsStartupComplete);
+        Assert.DoesNotContain(EngineHost.Log, l => l.Contains("signed in"));
+    }
+
+    [Fact]
+    public void LegacySaveIsMigratedOnce()
+    {
+        Directory.CreateDirectory(data);
+        string legacy = Path.Combine(data, GamePersistence.LEGACY_FILE_NAME);
+        File.WriteAllText(legacy, "{\"coins\":\"777\"}");
+        Boot(data);
+        Assert.Equal(777, Get<CoinPurse>().Coins);
+        Assert.False(File.Exists(legacy) && File.ReadAllText(legacy).Contains("coins"));
+    }
+}
