@@ -1,11 +1,433 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
-/// <summary>The "BoardScene" scene: a round.</summary>
+/// <summary>
+/// The "BoardScene" scene: a round. The screen root carries the components the screen messages
+/// reach (GameStateManager first, then BoardManager, CardsIntro, BoardBackground); the board's 25
+/// cards are "Card_r_c" (row r from the top, column c, both 1-5), the spin button "SpinButton".
+/// </summary>
 public static partial class World
 {
+    public static GameStateManager Round { get; private set; }
+
     private static void BuildBoard()
     {
         GameObject root = ScreenRoot(BoardScene);
+        root.AddComponent<SFXList>();
+        GameStateManager gsm = Round = root.AddComponent<GameStateManager>();
+        root.AddComponent<PokerHandEvaluator>();
+        BoardManager board = root.AddComponent<BoardManager>();
+        CardsIntro intro = root.AddComponent<CardsIntro>();
+        BoardBackground background = root.AddComponent<BoardBackground>();
+        background.Fallback = Child(root, "Background");
+
+        // Payouts: the plainest default table.
+        board.BoardConfig = Child(root, "BoardConfig").AddComponent<BoardConfigVO>();
+        PayoutTable payouts = board.BoardConfig.gameObject.AddComponent<PayoutTable>();
+        Set(payouts, "matchAmount", Value(10));
+        Set(payouts, "patternClearAmount", Value(500));
+        Set(payouts, "boardClearAmount", Value(1000));
+        Set(payouts, "lineClearAmounts", Enumerable.Range(1, 4).Select(n => New<PayoutTable.NumericKeyEntry>("Count", n, "Value", Value(new[] { 100, 300, 600, 1000 }[n - 1]))).ToArray());
+        Set(payouts, "jokerBonuses", Enumerable.Range(3, 3).Select(n => New<PayoutTable.NumericKeyEntry>("Count", n, "Value", Value(new[] { 200, 500, 1000 }[n - 3]))).ToArray());
+        int[] handAmounts = { 50, 100, 200, 300, 500, 1000 };
+        Set(payouts, "pokerHandAmounts", Enum.GetValues(typeof(PokerHandType)).Cast<PokerHandType>().Select(t => New<PayoutTable.PokerHandEntry>("HandType", t, "Value", Value(handAmounts[(int)t]))).ToArray());
+        Set(board.BoardConfig, "defaultPayoutTable", payouts);
+        Set(board.BoardConfig, "payoutTableOverrides", new BoardConfigVO.PayoutTableOverride[0]);
+
+        board.cardSelector = Child(root, "CardSelector").AddComponent<CardSelectionManager>();
+        board.cardSelector.numCards = 13;
+        board.stateManager = gsm;
+        board.useLines = true;
+        board.hintSeconds = 3f;
+        board.BoardMask = Child(root, "BoardMask").AddComponent<BoardMaskController>();
+        board.BoardMask.MaskSprite = board.BoardMask.gameObject.AddComponent<SpriteRenderer>();
+        board.BoardMask.FadeInBehavior = new BoardMaskController.Transition { Curve = AnimationCurve.Linear(0, 0, 1, 1), EndAlpha = 1f };
+        board.BoardMask.FadeOutBehavior = new BoardMaskController.Transition { Curve = AnimationCurve.Linear(0, 0, 1, 1), StartAlpha = 1f };
+
+        // 5 columns of 5 cards, top row first; each card has a pattern and a non-pattern look.
+        GameObject cards = Child(root, "Board");
+        board.columns = new GameObject[5];
+        for (int c = 0; c < 5; c++)
+        {
+            board.columns[c] = Child(cards, "Column_" + (c + 1));
+            board.columns[c].AddComponent<ColumnManager>();
+            for (int r = 0; r < 5; r++)
+            {
+                GameObject card = Child(board.columns[c], "Card_" + (r + 1) + "_" + (c + 1));
+                card.transform.localPosition = new Vector3(c, -r, 0);
+                card.AddComponent<BoxCollider2D>();
+                BoardCardManager manager = card.AddComponent<BoardCardManager>();
+                manager.MaskController = card.AddComponent<CardMaskController>();
+                manager.MaskController.CardMask = manager.MaskController.MultiplierMask = card.AddComponent<SpriteRenderer>();
+                manager.MaskController.Multipliers = new GameObject[0];
+                manager.PatternState = CardLook(card, "Pattern");
+                manager.NoPatternState = CardLook(card, "NoPattern");
+            }
+        }
+
+        // Reels: one per column, results from the pickers (ReelConfigVO weights).
+        GameObject reels = Child(root, "Reels");
+        ReelManager reelManager = board.Reels = reels.AddComponent<ReelManager>();
+        reelManager.SpinDelay = 0.1f;
+        ReelConfigVO reelConfig = reelManager.ReelConfig = reels.AddComponent<ReelConfigVO>();
+        reelConfig.weights = Enumerable.Range(1, 14).Select(r => new RankWeight((CardRank)r, r == (int)CardRank.SuperWild ? 3 : 10)).ToList();
+        reelConfig.maxSpinTime = 1.5f;
+        reelConfig.spinTimeVarianceFactor = 0.8f;
+        reelConfig.timeInBetweenStops = 0.2f;
+        reelManager.Reels = new ReelAnimationController[5];
+        for (int c = 0; c < 5; c++)
+        {
+            GameObject reel = Child(reels, "Reel_" + (c + 1));
+            Anim(reel, Clip("ReelSpinAnimation", 0.1f), Clip("ReelSpinStart", 0.1f), Clip("ReelSpinStop", 0.1f));
+            reel.AddComponent<AudioSource>();
+            ReelAnimationController controller = reelManager.Reels[c] = reel.AddComponent<ReelAnimationController>();
+            controller._reelNumber = c;
+            controller.reelConfig = reelConfig;
+            controller.Shrinker = ReelCard(reel, "Shrinker");
+            controller.Grower = ReelCard(reel, "Grower");
+            controller.Teaser = ReelCard(reel, "Teaser");
+            GameObject unavailable = Child(reel, "Unavailable");
+            controller.UnavailableDisplay = unavailable.AddComponent<ReelUnavailableDisplayController>();
+            controller.UnavailableDisplay.UnavailableAnimation = Clip("ReelUnavailable", 0.1f);
+            controller.UnavailableDisplay.AvailableAnimation = Clip("ReelAvailable", 0.1f);
+            Anim(unavailable, controller.UnavailableDisplay.UnavailableAnimation, controller.UnavailableDisplay.AvailableAnimation);
+        }
+
+        // Remaining spins display.
+        GameObject spins = Child(root, "Spins");
+        gsm.spinManager = spins.AddComponent<SpinManager>();
+        GameObject spinsDisplay = Child(spins, "SpinsLeft");
+        Anim(spinsDisplay);
+        RemainingSpinNumberDisplay display = spinsDisplay.AddComponent<RemainingSpinNumberDisplay>();
+        display.CurrentText = Text(spinsDisplay, "SpinsLeftText", "{0}");
+        display.NextText = Text(spinsDisplay, "SpinsNextText", "{0}");
+        display.DecrementAnimation = Clip("SpinsDecrement", 0.2f);
+        display.IncrementAnimation = Clip("SpinsIncrement", 0.1f);
+        display.ActiveAnimation = Clip("SpinsActive");
+        display.InactiveAnimation = Clip("SpinsInactive");
+        display.ShowAnimation = Clip("SpinsShow");
+        display.HideAnimation = Clip("SpinsHide");
+        display.WarningAnimation = Clip("SpinsWarning");
+        Set(gsm.spinManager, "spinDisplays", new[] { display });
+
+        // Spin button: one "Free" state whose container holds the button.
+        GameObject buttons = Child(root, "SpinButtons");
+        Anim(buttons);
+        SpinButtonController spinButtons = gsm.spinButtons = buttons.AddComponent<SpinButtonController>();
+        GameObject free = Child(buttons, "FreeSpin");
+        SpinButtonContainer container = free.AddComponent<SpinButtonContainer>();
+        container.SpinButton = Clickable(free, "SpinButton");
+        spinButtons.States = new[] { new SpinButtonController.StateEntry { State = SpinButtonController.State.Free, Container = container, Transitions = new SpinButtonController.StateEntry.Transition[0] } };
+        spinButtons.Hints = new ShowHideAnimationController[0];
+
+        // Round coins: the receiver the doobers fly to, and its display.
+        GameObject roundCoins = Child(root, "RoundCoins");
+        CoinReceiver receiver = roundCoins.AddComponent<CoinReceiver>();
+        gsm.SessionCoinsDisplay = roundCoins.AddComponent<CoinAmountDisplay>();
+        gsm.SessionCoinsDisplay.Receiver = receiver;
+        gsm.SessionCoinsDisplay.Text = Text(roundCoins, "RoundCoinsText", "round coins {0}");
+        gsm.SessionCoinsDisplay.Chest = Child(roundCoins, "Chest");
+        Child(root, "Purse").AddComponent<GlobalCoinReceiver>();
+
+        // Feedback: display, mapping to prefabs, pop-up coordinator.
+        GameObject feedback = Child(root, "Feedback");
+        InGameFeedbackDisplay feedbackDisplay = board.feedbackDisplay = gsm.feedbackDisplay = feedback.AddComponent<InGameFeedbackDisplay>();
+        BoardFeedbackMapping mapping = feedback.AddComponent<BoardFeedbackMapping>();
+        board.feedbackMapping = gsm.feedbackMapping = mapping;
+        mapping.StateManager = gsm;
+        mapping.CoinReceiver = mapping.DefaultCoinReceiver = receiver;
+        mapping.PopupCoordinator = feedback.AddComponent<PopupFeedbackCoordinator>();
+        mapping.SpinnerFeedback = new InGameFeedbackMapping.FeedbackTypeEntry[0];
+        mapping.PokerHandFeedback = new BoardFeedbackMapping.PokerHandTypeEntry[0];
+        mapping.StandaloneFeedback = FeedbackPrefabs(receiver);
+
+        GameObject ftueDialogs = Child(root, "FTUEDialogs");
+        board.FTUEDialogs = gsm.FTUEDialogs = ftueDialogs.AddComponent<FTUEDialogs>();
+        gsm.FTUEDialogs.Dialogs = new[] { new FTUEDialogs.Entry { Step = FTUEStep.JokerIntro, Dialog = TutorialDialog(ftueDialogs, "JokerIntroDialog"), Constraints = new RuntimeConfiguration.Constraint[0] } };
+
+        GameObject container2 = Child(root, "BoardContainer");
+        BoardContainerController boardContainer = container2.AddComponent<BoardContainerController>();
+        boardContainer.Board = board;
+        boardContainer.SpinButtons = spinButtons;
+        boardContainer.FirstSpinDisplay = Child(container2, "TapToSpin");
+        boardContainer.FirstMatchesDisplay = Child(container2, "TapMatchingCards");
+        boardContainer.AfterFirstMatchesDisplay = Child(container2, "AfterFirstMatches");
+        boardContainer.AfterFirstMatchesDisplay.SetActive(false);
+
+        GameObject goals = Child(root, "GoalsMet");
+        GoalsMetDisplayToggler toggler = goals.AddComponent<GoalsMetDisplayToggler>();
+        toggler.Board = board;
+        toggler.Target = Child(goals, "PatternComplete");
+
+        intro.Board = board;
+        intro.ScreenTransition = root.GetComponent<ScreenTransition>();
+        intro.CardStartLocation = Child(root, "DealFrom").transform;
+        intro.DealInterval = 0.02f;
+        intro.DealDuration = 0.1f;
+        intro.PositionInterpolation = intro.RotationInterpolation = intro.ScaleInterpolation = AnimationCurve.Linear(0, 0, 1, 1);
+        intro.PatternNameTexts = new TextFormatter[0];
+
+        gsm.board = board;
+        gsm.SpinCostConfig = root.AddComponent<SpinCostConfigVO>();
+        gsm.cardSelectionScreenName = LobbyScene;
+        gsm.postGameSceneName = LobbyScene;
+        gsm.RestartButtons = new Button[0];
+        gsm.MenuButton = Child(root, "MenuButton").AddComponent<BoxCollider2D>();
+        gsm.coinsDialog = Child(root, "BuyCoins").AddComponent<BuyCoinsDialogController>();
+        gsm.coinsDialog.Dialogs = new BuyCoinsDialogController.DialogMapping[0];
+        gsm.settingsDialog = Child(root, "Settings");
+        gsm.settingsDialog.SetActive(false);
         root.SetActive(true);
+    }
+
+    private static PayoutTable.ValueEntry Value(int amount)
+    {
+        return New<PayoutTable.ValueEntry>("amount", amount, "runtimeOverrideKey", "", "cachedAmount", -1);
+    }
+
+    /// <summary>A placeholder clip; events are (function name, time) pairs.</summary>
+    public static AnimationClip Clip(string name, float length = 0f, params object[] events)
+    {
+        AnimationClip clip = new AnimationClip { name = name, length = length };
+        for (int i = 0; i < events.Length; i += 2)
+        {
+            clip.AddEvent(new AnimationEvent((string)events[i], (float)events[i + 1]));
+        }
+        return clip;
+    }
+
+    /// <summary>An Animation holding the clips (the first is its default clip); nothing plays on enable.</summary>
+    private static Animation Anim(GameObject obj, params AnimationClip[] clips)
+    {
+        Animation anim = obj.AddComponent<Animation>();
+        anim.playAutomatically = false;
+        foreach (AnimationClip clip in clips)
+        {
+            anim.AddClip(clip, clip.name);
+        }
+        if (clips.Length > 0)
+        {
+            anim.clip = clips[0];
+        }
+        return anim;
+    }
+
+    private static BoardCardManagerSubState CardLook(GameObject card, string name)
+    {
+        GameObject look = Child(card, name);
+        BoardCardManagerSubState state = look.AddComponent<BoardCardManagerSubState>();
+        state.UseAnimation = Clip("CardUse", 0.2f);
+        Anim(look, state.UseAnimation);
+        state.ViewControllers = new CardViewController[0];
+        return state;
+    }
+
+    private static CardManager ReelCard(GameObject reel, string name)
+    {
+        GameObject obj = Child(reel, name);
+        CardManager card = obj.AddComponent<CardManager>();
+        card.useAnimation = Clip("ReelCardUse", 0.1f);
+        Anim(obj, card.useAnimation);
+        card.ViewControllers = new CardViewController[0];
+        return card;
+    }
+
+    private static TextFormatter Text(GameObject parent, string name, string format)
+    {
+        GameObject obj = Child(parent, name);
+        obj.AddComponent<TextMesh>();
+        TextFormatter formatter = obj.AddComponent<TextFormatter>();
+        formatter.Format = format;
+        return formatter;
+    }
+
+    private static Button Clickable(GameObject parent, string name)
+    {
+        GameObject obj = Child(parent, name);
+        obj.AddComponent<BoxCollider2D>();
+        return obj.AddComponent<Button>();
+    }
+
+    private static GameObject TutorialDialog(GameObject parent, string name)
+    {
+        GameObject obj = Child(parent, name);
+        obj.SetActive(false);
+        Dialog dialog = obj.AddComponent<Dialog>();
+        dialog.showOnEnable = true;
+        dialog.disableOnHide = true;
+        GameObject close = Child(obj, "CloseButton");
+        close.AddComponent<BoxCollider2D>();
+        close.AddComponent<Button>();
+        close.AddComponent<CloseDialogButtonResponder>().Dialog = dialog;
+        return obj;
+    }
+
+    /// <summary>A prefab child (outside the scene) of a feedback prefab.</summary>
+    private static GameObject Part(GameObject prefab, string name, params Type[] components)
+    {
+        return EngineHost.NewPrefab(name, prefab.transform, components);
+    }
+
+    private static TextMesh PartText(GameObject prefab, string name)
+    {
+        return Part(prefab, name, typeof(TextMesh)).GetComponent<TextMesh>();
+    }
+
+    /// <summary>One prefab per feedback type the board queues.</summary>
+    private static InGameFeedbackMapping.FeedbackTypeEntry[] FeedbackPrefabs(CoinReceiver receiver)
+    {
+        var entries = new List<InGameFeedbackMapping.FeedbackTypeEntry>();
+        Action<InGameFeedback.FeedbackType, InGameFeedback> add = (type, prefab) =>
+            entries.Add(new InGameFeedbackMapping.FeedbackTypeEntry { type = type, feedbackPrefab = prefab });
+
+        // Single match: the clip's event launches the coins.
+        GameObject single = EngineHost.NewPrefab("SingleMatchFeedback", null);
+        Anim(single, Clip("SingleMatch", 0.4f, "SpawnDoobersFromAnimation", 0.1f));
+        SingleMatchFeedback singleMatch = single.AddComponent<SingleMatchFeedback>();
+        singleMatch.scoreText = new ScoreText[0];
+        add(InGameFeedback.FeedbackType.SingleMatch, singleMatch);
+
+        // Line clears: one effect per number of lines.
+        GameObject lines = EngineHost.NewPrefab("LineClearFeedback", null, typeof(LineClearFeedback));
+        LineClearFeedback lineClear = lines.GetComponent<LineClearFeedback>();
+        Type[] lineTypes = { typeof(SingleLineClearFeedback), typeof(DoubleLineClearFeedback), typeof(TripleLineClearFeedback), typeof(QuadrupleLineClearFeedback) };
+        lineClear.FeedbackEntries = lineTypes.Select((t, i) =>
+        {
+            BaseLineClearFeedback effect = (BaseLineClearFeedback)EngineHost.NewPrefab(t.Name, null, t).GetComponent(t);
+            effect.ScoreTexts = new TextFormatter[0];
+            return new LineClearFeedback.FeedbackEntry { NumLines = i + 1, Feedback = effect };
+        }).ToArray();
+        add(InGameFeedback.FeedbackType.LineClear, lineClear);
+
+        // Pattern: the pop-up's clip tells the feedback (through AnimationMessages) when to show
+        // the effect, spew the coins and, in hot mode, add the x2 multipliers.
+        GameObject pattern = EngineHost.NewPrefab("PatternFeedback", null);
+        PatternFeedback patternFeedback = pattern.AddComponent<PatternFeedback>();
+        patternFeedback.SpewIntervalSeconds = 0.05f;
+        patternFeedback.DooberAutoCollectTime = 0.3f;
+        patternFeedback.MultiplierRevealDuration = 0.5f;
+        patternFeedback.AmountFormatters = new TextFormatter[0];
+        patternFeedback.EffectPrefab = EngineHost.NewPrefab("PatternCompleteEffect", null, typeof(PatternCompleteEffect));
+        GameObject popup = Part(pattern, "PatternPopup");
+        Anim(popup);
+        AnimationMessages messages = popup.AddComponent<AnimationMessages>();
+        messages.Entries = new[]
+        {
+            new AnimationMessages.Entry { AnimationKey = "effect", Target = pattern, Message = "ShowEffect" },
+            new AnimationMessages.Entry { AnimationKey = "spew", Target = pattern, Message = "SpewCoins" },
+            new AnimationMessages.Entry { AnimationKey = "multipliers", Target = pattern, Message = "AddMultipliers" },
+        };
+        patternFeedback.QueuableFeedback = popup;
+        patternFeedback.NonHotModeAnimation = MessageClip("PatternComplete", 1f, "effect", 0.1f, "spew", 0.3f);
+        patternFeedback.HotModeAnimation = MessageClip("PatternHotMode", 1.5f, "effect", 0.1f, "spew", 0.3f, "multipliers", 0.6f);
+        add(InGameFeedback.FeedbackType.Pattern, patternFeedback);
+
+        // Win: intro, unused spins paid, the round's coins spewed (clip event), outro.
+        GameObject win = EngineHost.NewPrefab("WinFeedback", null);
+        WinFeedback winFeedback = win.AddComponent<WinFeedback>();
+        winFeedback.IntroAnimation = Clip("WinIntro", 0.5f);
+        winFeedback.OutroAnimation = Clip("WinOutro", 0.3f);
+        winFeedback.CoinAwardAnimation = Clip("WinCoinAward", 1f, "SpewCoins", 0.1f);
+        winFeedback.RedeemSpinsIntro = Clip("WinRedeemIntro", 0.2f);
+        winFeedback.RedeemSpinsOutro = Clip("WinRedeemOutro", 0.2f);
+        Anim(win);
+        winFeedback.DooberAutoCollectTime = 0.3f;
+        winFeedback.SpinRedeemInterval = 0.1f;
+        winFeedback.DoobersPerSecond = 20f;
+        winFeedback.SpewDuration = 0.5f;
+        winFeedback.HeaderAnimNode = Part(win, "Header").transform;
+        winFeedback.SpewSource = Part(win, "Chest");
+        winFeedback.ExtraSpinsCountTexts = new[] { Part(win, "ExtraSpins", typeof(TextMesh), typeof(TextFormatter)).GetComponent<TextFormatter>() };
+        winFeedback.SpewBurndownTexts = new TextFormatter[0];
+        winFeedback.CongratulatoryTexts = new WinFeedback.CongratulatoryText[0];
+        winFeedback.TierRingos = new Sprite[0];
+        GameObject scorePopup = EngineHost.NewPrefab("CoinAmountPopup", null, typeof(TextMesh), typeof(TextFormatter), typeof(CoinAmountFeedbackController));
+        winFeedback.ScorePopupPrefab = scorePopup.GetComponent<CoinAmountFeedbackController>();
+        add(InGameFeedback.FeedbackType.Win, winFeedback);
+
+        // Poker hand and joker bonus: text and score, coins per card, over while the clip plays.
+        GameObject poker = EngineHost.NewPrefab("PokerHandFeedback", null);
+        Anim(poker, Clip("PokerHand", 1f));
+        PokerHandFeedback pokerFeedback = poker.AddComponent<PokerHandFeedback>();
+        pokerFeedback.BaseLocalizationKey = "PokerHand.";
+        pokerFeedback.typeTexts = new[] { PartText(poker, "PokerHandName") };
+        pokerFeedback.scoreTexts = new[] { PartText(poker, "PokerHandScore") };
+        add(InGameFeedback.FeedbackType.PokerHand, pokerFeedback);
+        GameObject joker = EngineHost.NewPrefab("JokerBonusFeedback", null);
+        Anim(joker, Clip("JokerBonus", 1f));
+        JokerBonusFeedback jokerFeedback = joker.AddComponent<JokerBonusFeedback>();
+        jokerFeedback.LocalizationKey = "JokerBonus";
+        jokerFeedback.typeTexts = new[] { PartText(joker, "JokerBonusName") };
+        jokerFeedback.scoreTexts = new[] { PartText(joker, "JokerBonusScore") };
+        add(InGameFeedback.FeedbackType.JokerBonus, jokerFeedback);
+
+        GameObject fullCard = EngineHost.NewPrefab("FullCardFeedback", null);
+        Anim(fullCard, Clip("FullCard", 1f));
+        add(InGameFeedback.FeedbackType.FullCard, fullCard.AddComponent<AnimationDrivenFeedback>());
+
+        add(InGameFeedback.FeedbackType.SpinReveal, EngineHost.NewPrefab("SpinRevealFeedback", null, typeof(SpinRevealFeedback)).GetComponent<SpinRevealFeedback>());
+
+        GameObject message = EngineHost.NewPrefab("MessageFeedback", null);
+        MessageFeedback messageFeedback = message.AddComponent<MessageFeedback>();
+        messageFeedback.Texts = new[] { PartText(message, "Message") };
+        add(InGameFeedback.FeedbackType.PositiveMessage, messageFeedback);
+        GameObject noCoins = EngineHost.NewPrefab("NoCoinsFeedback", null);
+        noCoins.AddComponent<NoCoinsFeedback>().HoldTime = 1f;
+        add(InGameFeedback.FeedbackType.NoCoins, noCoins.GetComponent<NoCoinsFeedback>());
+        return entries.ToArray();
+    }
+
+    /// <summary>A clip whose events call AnimationMessages.MessageFromAnimation(key): (key, time) pairs.</summary>
+    private static AnimationClip MessageClip(string name, float length, params object[] keys)
+    {
+        AnimationClip clip = Clip(name, length);
+        for (int i = 0; i < keys.Length; i += 2)
+        {
+            clip.AddEvent(new AnimationEvent("MessageFromAnimation", (float)keys[i + 1]) { stringParameter = (string)keys[i] });
+        }
+        return clip;
+    }
+
+    /// <summary>`show`: the board (rank per cell, * matched, [] pattern cells), reels, spins, round coins.</summary>
+    static partial void DescribeBoard(List<string> lines)
+    {
+        GameStateManager gsm = Round;
+        if (gsm == null || gsm.State == null || !gsm.gameObject.activeInHierarchy || gsm.board.State == null)
+        {
+            return;
+        }
+        BoardManager board = gsm.board;
+        BoardPattern pattern = board.CurrentBoardPattern;
+        lines.Add("board (Card_r_c; * matched, [] pattern)" + (pattern != null ? " pattern " + pattern.name : ""));
+        for (int r = 0; r < 5; r++)
+        {
+            var cells = new List<string>();
+            for (int c = 0; c < 5; c++)
+            {
+                CardState card = board.State.BoardCards[c][r];
+                string cell = RankName(card.Rank) + (card.Used ? "*" : "");
+                cells.Add((pattern != null && pattern.GetValue(r, c) ? "[" + cell + "]" : " " + cell + " ").PadRight(6));
+            }
+            lines.Add("  " + string.Concat(cells));
+        }
+        lines.Add("DEBUG spinStates " + string.Join(",", ((bool[])typeof(BoardManager).GetField("reelSpinStates", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(board))) + " startingUp " + typeof(BoardManager).GetField("startingUp", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(board));
+        lines.Add("reels: " + string.Join(" ", board.State.ReelCards.Select(x => RankName(x.Rank) + (x.Used ? "*" : ""))));
+        lines.Add("spins left: " + gsm.AdjustedSpins + "  round coins: " + gsm.State.Coins + (board.AreGoalsMet() ? "  pattern complete" : "") + (gsm.State.Won ? "  won" : ""));
+    }
+
+    private static string RankName(CardRank rank)
+    {
+        switch (rank)
+        {
+            case CardRank.None: return "-";
+            case CardRank.Ace: return "A";
+            case CardRank.Jack: return "J";
+            case CardRank.Queen: return "Q";
+            case CardRank.King: return "K";
+            case CardRank.SuperWild: return "Joker";
+            default: return ((int)rank).ToString();
+        }
     }
 }

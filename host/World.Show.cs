@@ -15,6 +15,9 @@ public static partial class World
         if (purse != null)
         {
             lines.Add("coins: " + purse.Coins);
+            PlayerStatistics stats = Player.GetComponent<PlayerStatistics>();
+            lines.Add("player: installed " + stats.InstallDate.ToString("u", CultureInfo.InvariantCulture) + ", device " + Player.GetComponent<Identity>().DeviceId
+                + ", install id " + Player.GetComponent<Identity>().InstallId + ", session " + stats.TotalSessions);
         }
         foreach (Dialog dialog in EngineHost.AllObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Dialog>()).Where(d => d != null))
         {

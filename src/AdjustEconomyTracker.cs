@@ -19,7 +19,9 @@ public class AdjustEconomyTracker : MonoBehaviour
 		{
 			var item = purchaseArgs.Purchase.MarketItem;
 
-			AdjustAnalytics.Instance.SendEvent("first_time_sale_count");
+			// Stats.Economy marks the player monetized only after this event, so this is the first sale.
+			if (!PlayerSingleton.Get<PlayerStatistics>().Monetized)
+				AdjustAnalytics.Instance.SendEvent("first_time_sale_count");
 
 			// The price is reported as USD regardless of the store's local currency.
 			AdjustAnalytics.Instance.SendEconomyEvent("sale_count", item.Price, "USD", null, null);

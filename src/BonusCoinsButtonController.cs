@@ -84,7 +84,7 @@ public class BonusCoinsButtonController : MonoBehaviour
 	private void OnButtonClicked()
 	{
 		// The timer must have reached exactly zero. Fulfill and RecordCollected run before the ad,
-		// so the bonus counts as taken even if the ad path never pays out.
+		// whose every ending pays the bonus.
 		if (appointment != null && appointment.TimeRemaining == TimeSpan.Zero)
 		{
 			appointment.Fulfill();
@@ -154,12 +154,14 @@ public class BonusCoinsButtonController : MonoBehaviour
 		this.AdDisplay.AdDisplayed -= this.OnAdDisplayed;
 		this.AdDisplay.AdNotDisplayed -= this.OnAdNotDisplayed;
 
-		// After a shown ad, coins wait until the dialog is confirmed; with no dialog, or no ad,
+		// After a shown ad, coins wait until the dialog is answered; with no dialog, or no ad,
 		// they are paid at once.
 		if (displayed && this.AdDisplayedDialog != null)
 		{
 			var dialog = GameObjectUtils.InstantiateChild<ConfirmationDialog>(this.AdDisplayedDialog);
 			dialog.Confirmed += this.OnAdDisplayedDialogFinished;
+			dialog.Denied += this.OnAdDisplayedDialogFinished;
+			dialog.Canceled += this.OnAdDisplayedDialogFinished;
 		}
 		else
 		{
@@ -169,7 +171,10 @@ public class BonusCoinsButtonController : MonoBehaviour
 
 	private void OnAdDisplayedDialogFinished(object sender, EventArgs e)
 	{
-		(sender as ConfirmationDialog).Confirmed -= this.OnAdDisplayedDialogFinished;
+		var dialog = sender as ConfirmationDialog;
+		dialog.Confirmed -= this.OnAdDisplayedDialogFinished;
+		dialog.Denied -= this.OnAdDisplayedDialogFinished;
+		dialog.Canceled -= this.OnAdDisplayedDialogFinished;
 
 		this.CollectBonus();
 	}

@@ -69,10 +69,9 @@ public class BuyCoinsDialog : Dialog
         BuyCoinsDialogSlot buyCoinsDialogSlot = sender as BuyCoinsDialogSlot;
         if (!((UnityEngine.Object) buyCoinsDialogSlot != (UnityEngine.Object) null) || buyCoinsDialogSlot.Offer == null || buyCoinsDialogSlot.OfferConfig == null)
             return;
-        // Slot instances are added only when built, so a skipped slot shifts this index away from
-        // Slots.
-        int index = this._slotInstances.IndexOf(buyCoinsDialogSlot);
-        Stats.Count("buy", buyCoinsDialogSlot.OfferConfig.ContainsKey("click-stat") ? buyCoinsDialogSlot.OfferConfig["click-stat"] as string : this.Slots[index].DefaultClickStat);
+        // The slot was built under its mapping's parent.
+        BuyCoinsDialog.SlotMapping mapping = this.Slots.First(x => x.Parent == buyCoinsDialogSlot.transform.parent.gameObject);
+        Stats.Count("buy", buyCoinsDialogSlot.OfferConfig.ContainsKey("click-stat") ? buyCoinsDialogSlot.OfferConfig["click-stat"] as string : mapping.DefaultClickStat);
         // The veil is raised until a purchase response arrives.
         this.veil.SetActive(true);
         ClientStore component = ((Component) ClientStoreSingleton.Instance).GetComponent<ClientStore>();

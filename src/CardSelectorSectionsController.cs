@@ -8,6 +8,16 @@ public class CardSelectorSectionsController : MonoBehaviour
     public AnimationCurve SwitchEase;
     public float SwitchTime = 0.3f;
 
+    void Start()
+    {
+        // Each section tab (the tab buttons below this object, in panel order) opens its panel.
+        CardSelectorTabButton[] tabs = GetComponentsInChildren<CardSelectorTabButton>(true);
+        for (int i = 0; i < Panels.Length && i < tabs.Length; ++i)
+        {
+            tabs[i].ButtonClicked += new SectionButtonHandler { Parent = this, Index = i }.OnButtonClicked;
+        }
+    }
+
     void OnScreenTransitionInFinished()
     {
         ShowPanel(0);

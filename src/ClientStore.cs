@@ -189,7 +189,7 @@ public class ClientStore : MonoBehaviour
 		}
 		else
 		{
-			Stats.Economy(item, extras, "buy", "deck_pack");
+			Stats.Economy(item, extras ?? new Dictionary<string, string>(), "buy", "deck_pack");
 
 			if (DeckPackSuccessDialogPrefab != null)
 			{

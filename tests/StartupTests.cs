@@ -74,6 +74,16 @@ public class StartupTests : IDisposable
     }
 
     [Fact]
+    public void DamagedSaveFileStartsThatComponentAfresh()
+    {
+        Directory.CreateDirectory(data);
+        File.WriteAllText(Path.Combine(data, "coins.json"), "{\"version\":\"2.0\",\"data\":{\"amount\":12");
+        Boot(data);
+        Assert.True(World.Startup.IsStartupComplete);
+        Assert.Equal(1000, Get<CoinPurse>().Coins);
+    }
+
+    [Fact]
     public void IgnoredConfigKeysAreNotApplied()
     {
         World.StartServer();
