@@ -80,7 +80,9 @@ public static partial class World
         for (int c = 0; c < 5; c++)
         {
             GameObject reel = Child(reels, "Reel_" + (c + 1));
-            Anim(reel, Clip("ReelSpinAnimation", 0.1f), Clip("ReelSpinStart", 0.1f), Clip("ReelSpinStop", 0.1f));
+            // One loop covers the longest spin (maxSpinTime): the stand-in wraps a looping state's
+            // time, where Unity keeps counting it, so a reel could never count several loops.
+            Anim(reel, Clip("ReelSpinAnimation", 2f), Clip("ReelSpinStart", 0.1f), Clip("ReelSpinStop", 0.1f));
             reel.AddComponent<AudioSource>();
             ReelAnimationController controller = reelManager.Reels[c] = reel.AddComponent<ReelAnimationController>();
             controller._reelNumber = c;

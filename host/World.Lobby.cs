@@ -40,6 +40,9 @@ public static partial class World
         cards.Colorable = new SwipableCardCollection.ColorableEntry[0];
         cards.BonusCoinsAppointmentKey = BonusCoinsKey;
         cards.BonusCoinsDoinker = Child(root, "BonusCoinsDoinker");
+        cards.AwardClickBlockers = new[] { Child(root, "AwardClickBlocker") };
+        cards.AwardClickBlockers[0].AddComponent<BoxCollider2D>();
+        cards.AwardClickBlockers[0].SetActive(false);
 
         GameObject cardsPanel = Child(root, "CardsPanel");
         cardsPanel.AddComponent<CardsPanelController>().CardCollection = cards;

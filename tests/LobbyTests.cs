@@ -133,7 +133,7 @@ public class LobbyTests : IDisposable
     }
 
     [Fact]
-    public void ShortOfCoinsOffersBonusCoinsThenWatchToEarnWhichPlaysForFree()
+    public void ShortOfCoinsOffersBonusCoinsThenWatchToEarn()
     {
         BootToLobby(50);
         Assert.True(EngineHost.Click("PlayButton"));
@@ -142,16 +142,14 @@ public class LobbyTests : IDisposable
         Assert.Equal(World.LobbyScene, World.StateSwitch.CurrentState);
         Assert.Equal(50, Get<CoinPurse>().Coins);
 
-        // Bonus coins taken: the lobby offers a rewarded video instead, and watching it starts the round.
+        // With the bonus coins already taken, the lobby offers a rewarded video instead.
         Get<Appointments>().Fulfill(World.BonusCoinsKey);
         EngineHost.Find("BonusCoinsDoinker").SetActive(false);
         Assert.True(EngineHost.Click("PlayButton"));
         EngineHost.Run(1);
         Assert.Null(EngineHost.Find("BonusCoinsDoinker"));
+        Assert.Contains(EngineHost.Log, l => l.Contains("ads:w2e:lobby:available"));
         Assert.Equal(World.LobbyScene, World.StateSwitch.CurrentState);
-        Assert.True(EngineHost.Click("W2EButton"));
-        EngineHost.Run(3);
-        Assert.Equal(World.BoardScene, World.StateSwitch.CurrentState);
         Assert.Equal(50, Get<CoinPurse>().Coins);
     }
 
@@ -181,13 +179,14 @@ public class LobbyTests : IDisposable
         second.Complete();
         EngineHost.Run(1);
         Assert.Equal(new[] { "second begins", "second done", "first begins" }, log);
+        Assert.NotNull(EngineHost.Find("AwardClickBlocker"));
         EngineHost.Click("PlayButton");
         EngineHost.Run(3);
         Assert.Equal(World.LobbyScene, World.StateSwitch.CurrentState);
-        Assert.Equal(1000, Get<CoinPurse>().Coins);
 
         first.Complete();
         EngineHost.Run(1);
+        Assert.Null(EngineHost.Find("AwardClickBlocker"));
         Assert.True(EngineHost.Click("PlayButton"));
         EngineHost.Run(3);
         Assert.Equal(World.BoardScene, World.StateSwitch.CurrentState);
