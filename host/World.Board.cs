@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// The "BoardScene" scene: a round. The screen root carries the components the screen messages
-/// reach (GameStateManager first, then BoardManager, CardsIntro, BoardBackground); the board's 25
+/// reach (GameStateManager first, then CardsIntro, BoardBackground; GameStateManager passes them on
+/// to the BoardManager on "Board"); the board's 25
 /// cards are "Card_r_c" (row r from the top, column c, both 1-5), the spin button "SpinButton".
 /// </summary>
 public static partial class World
@@ -17,8 +18,9 @@ public static partial class World
         GameObject root = ScreenRoot(BoardScene);
         root.AddComponent<SFXList>();
         GameStateManager gsm = Round = root.AddComponent<GameStateManager>();
-        root.AddComponent<PokerHandEvaluator>();
-        BoardManager board = root.AddComponent<BoardManager>();
+        GameObject cards = Child(root, "Board");
+        cards.AddComponent<PokerHandEvaluator>();
+        BoardManager board = cards.AddComponent<BoardManager>();
         CardsIntro intro = root.AddComponent<CardsIntro>();
         BoardBackground background = root.AddComponent<BoardBackground>();
         background.Fallback = Child(root, "Background");
@@ -47,7 +49,6 @@ public static partial class World
         board.BoardMask.FadeOutBehavior = new BoardMaskController.Transition { Curve = AnimationCurve.Linear(0, 0, 1, 1), StartAlpha = 1f };
 
         // 5 columns of 5 cards, top row first; each card has a pattern and a non-pattern look.
-        GameObject cards = Child(root, "Board");
         board.columns = new GameObject[5];
         for (int c = 0; c < 5; c++)
         {
@@ -402,7 +403,7 @@ public static partial class World
         }
         BoardManager board = gsm.board;
         BoardPattern pattern = board.CurrentBoardPattern;
-        lines.Add("board (Card_r_c; * matched, [] pattern)" + (pattern != null ? " pattern " + pattern.name : ""));
+        lines.Add("board (Card_r_c; * matched, [] pattern)" + (pattern != null && !string.IsNullOrEmpty(pattern.name) ? " pattern " + pattern.name : ""));
         for (int r = 0; r < 5; r++)
         {
             var cells = new List<string>();
@@ -414,7 +415,6 @@ public static partial class World
             }
             lines.Add("  " + string.Concat(cells));
         }
-        lines.Add("DEBUG spinStates " + string.Join(",", ((bool[])typeof(BoardManager).GetField("reelSpinStates", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(board))) + " startingUp " + typeof(BoardManager).GetField("startingUp", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(board));
         lines.Add("reels: " + string.Join(" ", board.State.ReelCards.Select(x => RankName(x.Rank) + (x.Used ? "*" : ""))));
         lines.Add("spins left: " + gsm.AdjustedSpins + "  round coins: " + gsm.State.Coins + (board.AreGoalsMet() ? "  pattern complete" : "") + (gsm.State.Won ? "  won" : ""));
     }

@@ -166,6 +166,7 @@ public class GameStateManager : MonoBehaviour
   /// </summary>
   void OnScreenTransitionIn()
   {
+    board.gameObject.SendMessage("OnScreenTransitionIn", SendMessageOptions.DontRequireReceiver);
     spinButtons.Reset();
     SessionCoinsDisplay.ResetDisplay();
     MenuButton.enabled = false;
@@ -176,6 +177,7 @@ public class GameStateManager : MonoBehaviour
 
   void OnScreenTransitionInFinished()
   {
+    board.gameObject.SendMessage("OnScreenTransitionInFinished", SendMessageOptions.DontRequireReceiver);
     MenuButton.enabled = true;
     // Plays the spin reveal only on a fresh round (no spin taken yet) for players who have won at
     // least once. InitializeGame hid the spin counter in exactly this case.

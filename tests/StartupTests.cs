@@ -47,12 +47,15 @@ public class StartupTests : IDisposable
     }
 
     [Fact]
-    public void PlayerDataComesBackOnTheNextStart()
+    public void PlayerDataAndTheRoundInProgressComeBackOnTheNextStart()
     {
         World.StartServer();
         Boot(data);
         Get<CoinPurse>().ModifyModelCoins(-1234);
-        Get<FTUE>().MarkAsComplete(FTUEStep.FirstSpin);
+        Assert.True(EngineHost.Click("SpinButton"));
+        EngineHost.Run(3);
+        Assert.True(EngineHost.Click("Card_1_1"));
+        EngineHost.Run(1);
         string installId = Get<Identity>().InstallId;
         int sessions = Get<PlayerStatistics>().TotalSessions;
         EngineHost.Frame();
@@ -62,6 +65,10 @@ public class StartupTests : IDisposable
         Assert.Equal(installId, Get<Identity>().InstallId);
         Assert.Equal(sessions + 1, Get<PlayerStatistics>().TotalSessions);
         Assert.True(Get<FTUE>().StepIsComplete(FTUEStep.FirstSpin));
+        Assert.Equal(World.BoardScene, World.StateSwitch.CurrentState);
+        GameState round = Get<PersistentGameState>().CurrentState;
+        Assert.True(round.BoardState.Column1[0].Used);
+        Assert.Equal(7, round.RemainingSpins);
     }
 
     [Fact]

@@ -248,7 +248,7 @@ namespace UnityEngine
             Stop();
         }
 
-        /// <summary>Advances every playing state; ends Once/Clamp states at their length, wraps Loop ones.</summary>
+        /// <summary>Advances every playing state; ends Once/Clamp states at their length, loops Loop ones.</summary>
         internal void Advance(float dt)
         {
             foreach (AnimationState s in m_States.ToArray())
@@ -271,11 +271,11 @@ namespace UnityEngine
                         s.time = 0f;
                         continue;
                     }
-                    Fire(s, prev, Math.Min(s.time, len), fresh);
-                    while (s.time >= len && s.enabled)
+                    // As in Unity, a looping state's time keeps counting; events fire in every cycle crossed.
+                    int first = (int)Math.Floor(prev / len), last = (int)Math.Floor(s.time / len);
+                    for (int c = first; c <= last && s.enabled; c++)
                     {
-                        s.time -= len;
-                        Fire(s, 0f, Math.Min(s.time, len), true);
+                        Fire(s, c == first ? prev - c * len : 0f, c == last ? s.time - c * len : len, c == first ? fresh : true);
                     }
                 }
                 else

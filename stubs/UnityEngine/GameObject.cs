@@ -234,6 +234,17 @@ namespace UnityEngine
         private Coroutine StartCoroutine(string methodName, object value, bool hasArg)
         {
             System.Reflection.MethodInfo m = Engine.FindMethod(GetType(), methodName, hasArg, value);
+            if (hasArg && value is IConvertible && (m == null || m.GetParameters().Length == 0))
+            {
+                // A number is converted to the parameter's numeric type, as Unity does for coroutines.
+                System.Reflection.MethodInfo converted = GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+                    .FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsPrimitive);
+                if (converted != null)
+                {
+                    m = converted;
+                    value = Convert.ChangeType(value, converted.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+                }
+            }
             if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
