@@ -86,7 +86,6 @@ namespace UnityEngine
         [SerializeField]
         private WrapMode m_WrapMode;
         public float speed = 1f;
-        public float weight = 1f;
         [NonSerialized]
         public float time;
         [NonSerialized]
@@ -192,16 +191,6 @@ namespace UnityEngine
             }
         }
 
-        public void Stop(string name)
-        {
-            AnimationState s = this[name];
-            if (s != null)
-            {
-                s.enabled = false;
-                s.time = 0f;
-            }
-        }
-
         public void Sample()
         {
         }
@@ -224,14 +213,6 @@ namespace UnityEngine
 
         public void RemoveClip(string clipName) { m_States.RemoveAll(s => s.name == clipName); }
         public void RemoveClip(AnimationClip clip) { m_States.RemoveAll(s => s.clip == clip); }
-
-        public AnimationClip GetClip(string name)
-        {
-            AnimationState s = this[name];
-            return s == null ? null : s.clip;
-        }
-
-        public int GetClipCount() { return m_States.Count; }
 
         public IEnumerator GetEnumerator() { return m_States.ToList().GetEnumerator(); }
 
@@ -305,20 +286,10 @@ namespace UnityEngine
             }
             foreach (AnimationEvent e in s.clip.events.OrderBy(e => e.time))
             {
-                if ((inclusive ? e.time >= from : e.time > from) && e.time <= to && !destroyed && gameObject.activeInHierarchy)
+                if ((inclusive ? e.time >= from : e.time > from) && e.time <= to && !destroyed && gameObject.activeInHierarchy
+                    && !Engine.Deliver(gameObject, e.functionName, false, null, e))
                 {
-                    bool received = false;
-                    foreach (Component c in gameObject.components.ToArray())
-                    {
-                        if (c is MonoBehaviour && !c.destroyed)
-                        {
-                            received |= Engine.Invoke(c, e.functionName, false, null, e);
-                        }
-                    }
-                    if (!received)
-                    {
-                        Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + s.name + "' has no receiver! (object '" + name + "')");
-                    }
+                    Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + s.name + "' has no receiver! (object '" + name + "')");
                 }
             }
         }

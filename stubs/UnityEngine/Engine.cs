@@ -28,10 +28,12 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal string methodName;
         internal bool done;
-        internal int wait; // 0 running, 1 next frame, 2 seconds, 3 end of frame, 4 nested coroutine
+        internal Wait wait;
         internal double resumeAt;
         internal int yieldFrame;
         internal Coroutine waitingOn;
+
+        internal enum Wait { Running, NextFrame, Seconds, EndOfFrame, Nested }
     }
 
     public static class Time
@@ -41,10 +43,6 @@ namespace UnityEngine
         public static float time { get { return (float)Engine.time; } }
         public static float deltaTime { get; internal set; }
         public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float unscaledTime { get { return (float)Engine.unscaledTime; } }
-        public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup { get { return (float)Engine.unscaledTime; } }
-        public static int frameCount { get { return Engine.frame; } }
 
         public static float timeScale
         {
@@ -58,13 +56,9 @@ namespace UnityEngine
         public static bool isDebugBuild { get { return false; } }
 
         public static void Log(object message) { Engine.Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Engine.Write(LogType.Log, message); }
         public static void LogWarning(object message) { Engine.Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Engine.Write(LogType.Warning, message); }
         public static void LogError(object message) { Engine.Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Engine.Write(LogType.Error, message); }
         public static void LogException(Exception exception) { Engine.Write(LogType.Exception, exception); }
-        public static void LogException(Exception exception, Object context) { Engine.Write(LogType.Exception, exception); }
     }
 
     /// <summary>
@@ -79,25 +73,10 @@ namespace UnityEngine
         /// <summary>Every log line ("Log: ...", "Warning: ...", "Error: ...", "Exception: ..."), oldest first.</summary>
         public static readonly List<string> Log = new List<string>();
 
-        /// <summary>Echo log lines to the console (errors to stderr).</summary>
-        public static bool EchoLog = true;
-
-        /// <summary>Raised for every log line with its type.</summary>
-        public static event Action<LogType, string> LogWritten;
-
-        public static readonly List<string> OpenedUrls = new List<string>();
-        public static bool QuitRequested { get; internal set; }
-
         public static string PersistentDataPath
         {
             get { return Application.persistentDataPath; }
             set { Application.dataPathOverride = value; }
-        }
-
-        public static NetworkReachability InternetReachability
-        {
-            get { return Application.internetReachability; }
-            set { Application.reachability = value; }
         }
 
         public static Vector3 MousePosition
@@ -106,18 +85,15 @@ namespace UnityEngine
             set { Input.mousePositionRaw = value; }
         }
 
-        public static int FrameCount { get { return Engine.frame; } }
         public static GameObject[] AllObjects { get { return Engine.Objects.Where(g => !g.destroyed).ToArray(); } }
-        public static GameObject[] RootObjects { get { return AllObjects.Where(g => g.transform.parent == null).ToArray(); } }
 
-        /// <summary>Destroys every object and clears scenes, coroutines, time, input, log and settings.</summary>
+        /// <summary>Destroys every object and clears scenes, coroutines, time, input and log.</summary>
         public static void Reset() { Engine.Reset(); }
 
         /// <summary>Registers the builder that LoadScene(name) runs (the stand-in for the scene's data).</summary>
         public static void RegisterScene(string name, Action builder) { SceneManagement.SceneManager.builders[name] = builder; }
 
         public static void Frame() { Engine.Frame(FrameTime); }
-        public static void Frame(float dt) { Engine.Frame(dt); }
 
         /// <summary>Runs frames of FrameTime covering the given seconds (unscaled).</summary>
         public static void Run(float seconds)
@@ -176,40 +152,12 @@ namespace UnityEngine
             Input.pendingMouseUp.Add(0);
             return true;
         }
-
-        /// <summary>GetKeyUp(key) answers true during the next frame.</summary>
-        public static void PressKey(KeyCode key) { Input.pendingKeysUp.Add(key); }
-
-        /// <summary>Sends a message (e.g. OnApplicationPause with true/false, OnApplicationQuit) to every active object.</summary>
-        public static void SendToAll(string message) { SendToAll(message, false, null); }
-        public static void SendToAll(string message, object value) { SendToAll(message, true, value); }
-
-        private static void SendToAll(string message, bool hasArg, object value)
-        {
-            foreach (GameObject go in AllObjects)
-            {
-                if (go.activeInHierarchy)
-                {
-                    Engine.Send(go, message, hasArg, value, SendMessageOptions.DontRequireReceiver, false);
-                }
-            }
-        }
-
-        internal static void RaiseLog(LogType type, string text)
-        {
-            Action<LogType, string> handler = LogWritten;
-            if (handler != null)
-            {
-                handler(type, text);
-            }
-        }
     }
 
     internal static class Engine
     {
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static double time;
-        internal static double unscaledTime;
         internal static int frame;
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<Object> destroyQueue = new List<Object>();
@@ -222,42 +170,41 @@ namespace UnityEngine
             {
                 EngineHost.Log.Add(type + ": " + text);
             }
-            if (EngineHost.EchoLog)
+            if (type == LogType.Error || type == LogType.Exception)
             {
-                if (type == LogType.Error || type == LogType.Exception)
-                {
-                    Console.Error.WriteLine(type + ": " + text);
-                }
-                else
-                {
-                    Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
-                }
+                Console.Error.WriteLine(type + ": " + text);
             }
-            EngineHost.RaiseLog(type, text);
+            else
+            {
+                Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
+            }
         }
 
         internal static void Reset()
         {
-            foreach (GameObject go in EngineHost.RootObjects)
-            {
-                DestroyNow(go);
-            }
+            DestroyRoots();
             Objects.Clear();
             coroutines.Clear();
             destroyQueue.Clear();
             SceneManagement.SceneManager.builders.Clear();
             SceneManagement.SceneManager.pending.Clear();
-            time = unscaledTime = 0;
+            time = 0;
             frame = 0;
             Time.timeScale = 1f;
-            Time.deltaTime = Time.unscaledDeltaTime = 0f;
+            Time.deltaTime = 0f;
             Input.Reset();
-            Application.Reset();
             Camera.defaultCamera = null;
             Resources.cache.Clear();
             EngineHost.Log.Clear();
-            EngineHost.OpenedUrls.Clear();
-            EngineHost.QuitRequested = false;
+        }
+
+        /// <summary>Destroys every root object (with its children) now.</summary>
+        internal static void DestroyRoots()
+        {
+            foreach (GameObject go in Objects.Where(g => !g.destroyed && g.transform.parent == null).ToArray())
+            {
+                DestroyNow(go);
+            }
         }
 
         // ---- hierarchy and activation ----
@@ -412,7 +359,7 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        private static List<MethodInfo> Methods(Type type, string name)
+        internal static List<MethodInfo> Methods(Type type, string name)
         {
             Dictionary<string, List<MethodInfo>> byName;
             if (!methodCache.TryGetValue(type, out byName))
@@ -537,6 +484,20 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Calls the message on each live script of the object; false when none has a method of that name.</summary>
+        internal static bool Deliver(GameObject target, string name, bool hasArg, object value, AnimationEvent evt = null)
+        {
+            bool received = false;
+            foreach (Component c in target.components.ToArray())
+            {
+                if (c is MonoBehaviour && !c.destroyed)
+                {
+                    received |= Invoke(c, name, hasArg, value, evt);
+                }
+            }
+            return received;
+        }
+
         internal static void Send(GameObject go, string name, bool hasArg, object value, SendMessageOptions options, bool broadcast)
         {
             if (go.destroyed || !go.activeInHierarchy)
@@ -546,16 +507,9 @@ namespace UnityEngine
             bool received = false;
             foreach (GameObject target in broadcast ? Subtree(go) : new List<GameObject> { go })
             {
-                if (!target.activeInHierarchy)
+                if (target.activeInHierarchy)
                 {
-                    continue;
-                }
-                foreach (Component c in target.components.ToArray())
-                {
-                    if (c is MonoBehaviour && !c.destroyed)
-                    {
-                        received |= Invoke(c, name, hasArg, value);
-                    }
+                    received |= Deliver(target, name, hasArg, value);
                 }
             }
             if (!received && options == SendMessageOptions.RequireReceiver)
@@ -587,7 +541,7 @@ namespace UnityEngine
 
         private static void Step(Coroutine c)
         {
-            c.wait = 0;
+            c.wait = Coroutine.Wait.Running;
             while (!c.done)
             {
                 bool more;
@@ -625,19 +579,19 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    c.wait = 4;
+                    c.wait = Coroutine.Wait.Nested;
                     c.waitingOn = nested;
                     return;
                 }
                 c.yieldFrame = frame;
                 if (y is WaitForSeconds)
                 {
-                    c.wait = 2;
+                    c.wait = Coroutine.Wait.Seconds;
                     c.resumeAt = time + ((WaitForSeconds)y).seconds;
                 }
                 else
                 {
-                    c.wait = y is WaitForEndOfFrame ? 3 : 1;
+                    c.wait = y is WaitForEndOfFrame ? Coroutine.Wait.EndOfFrame : Coroutine.Wait.NextFrame;
                 }
                 return;
             }
@@ -675,8 +629,8 @@ namespace UnityEngine
         private static void RunCoroutines(bool endOfFrame)
         {
             List<Coroutine> ready = coroutines.Where(c => !c.done && (endOfFrame
-                ? c.wait == 3
-                : c.yieldFrame < frame && (c.wait == 1 || (c.wait == 2 && time >= c.resumeAt - 1e-6)))).ToList();
+                ? c.wait == Coroutine.Wait.EndOfFrame
+                : c.yieldFrame < frame && (c.wait == Coroutine.Wait.NextFrame || (c.wait == Coroutine.Wait.Seconds && time >= c.resumeAt - 1e-6)))).ToList();
             foreach (Coroutine c in ready)
             {
                 if (!c.done)
@@ -700,11 +654,7 @@ namespace UnityEngine
                 Object copy = (Object)Serialization.New(original.GetType());
                 Serialization.CopyFields(original, copy, o => o);
                 copy.name = original.name + "(Clone)";
-                if (copy is ScriptableObject)
-                {
-                    Call(copy, "Awake");
-                    Call(copy, "OnEnable");
-                }
+                ScriptableObject.Wake(copy);
                 return copy;
             }
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
@@ -776,13 +726,23 @@ namespace UnityEngine
             return list;
         }
 
+        /// <summary>A per-frame message to every started, enabled behaviour on an active object.</summary>
+        private static void CallStarted(string message)
+        {
+            foreach (MonoBehaviour b in LiveBehaviours())
+            {
+                if (b.started && b.enableCalled && !b.destroyed)
+                {
+                    Call(b, message);
+                }
+            }
+        }
+
         internal static void Frame(float dt)
         {
             frame++;
-            Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             time += Time.deltaTime;
-            unscaledTime += dt;
             Input.BeginFrame();
             SceneManagement.SceneManager.LoadPending();
 
@@ -802,13 +762,7 @@ namespace UnityEngine
                     }
                 }
             }
-            foreach (MonoBehaviour b in LiveBehaviours())
-            {
-                if (b.started && b.enableCalled && !b.destroyed)
-                {
-                    Call(b, "Update");
-                }
-            }
+            CallStarted("Update");
             RunCoroutines(false);
             foreach (GameObject go in Objects.ToArray())
             {
@@ -823,13 +777,7 @@ namespace UnityEngine
                     }
                 }
             }
-            foreach (MonoBehaviour b in LiveBehaviours())
-            {
-                if (b.started && b.enableCalled && !b.destroyed)
-                {
-                    Call(b, "LateUpdate");
-                }
-            }
+            CallStarted("LateUpdate");
             RunCoroutines(true);
             while (destroyQueue.Count > 0)
             {

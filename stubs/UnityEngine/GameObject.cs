@@ -62,8 +62,6 @@ namespace UnityEngine
 
         internal bool activeRaw { set { m_Active = value; } }
 
-        public bool CompareTag(string t) { return tag == t; }
-
         public void SetActive(bool value)
         {
             if (m_Active == value || destroyed)
@@ -212,8 +210,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -233,12 +229,12 @@ namespace UnityEngine
 
         private Coroutine StartCoroutine(string methodName, object value, bool hasArg)
         {
+            List<System.Reflection.MethodInfo> named = Engine.Methods(GetType(), methodName);
             System.Reflection.MethodInfo m = Engine.FindMethod(GetType(), methodName, hasArg, value);
-            if (hasArg && value is IConvertible && (m == null || m.GetParameters().Length == 0))
+            if (hasArg && value is IConvertible && named != null && (m == null || m.GetParameters().Length == 0))
             {
                 // A number is converted to the parameter's numeric type, as Unity does for coroutines.
-                System.Reflection.MethodInfo converted = GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
-                    .FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsPrimitive);
+                System.Reflection.MethodInfo converted = named.FirstOrDefault(x => x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsPrimitive);
                 if (converted != null)
                 {
                     m = converted;
@@ -294,8 +290,6 @@ namespace UnityEngine
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 
-        private static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
-
         private static Vector3 Divide(Vector3 a, Vector3 b)
         {
             return new Vector3(b.x != 0f ? a.x / b.x : 0f, b.y != 0f ? a.y / b.y : 0f, b.z != 0f ? a.z / b.z : 0f);
@@ -310,16 +304,15 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return parentRaw == null ? m_LocalRotation : parentRaw.rotation * m_LocalRotation; }
-            set { m_LocalRotation = parentRaw == null ? value : Inverse(parentRaw.rotation) * value; }
+            set { m_LocalRotation = parentRaw == null ? value : Quaternion.Inverse(parentRaw.rotation) * value; }
         }
 
         public Vector3 lossyScale { get { return parentRaw == null ? m_LocalScale : Vector3.Scale(parentRaw.lossyScale, m_LocalScale); } }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
         public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(position, rotation, lossyScale); } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
-        public Vector3 InverseTransformPoint(Vector3 p) { return Divide(Inverse(rotation) * (p - position), lossyScale); }
+        public Vector3 InverseTransformPoint(Vector3 p) { return Divide(Quaternion.Inverse(rotation) * (p - position), lossyScale); }
 
         public void Translate(Vector3 translation) { Translate(translation.x, translation.y, translation.z); }
         public void Translate(float x, float y, float z) { position += rotation * new Vector3(x, y, z); }
@@ -329,8 +322,6 @@ namespace UnityEngine
             get { return parentRaw; }
             set { SetParent(value, true); }
         }
-
-        public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
@@ -388,18 +379,6 @@ namespace UnityEngine
                 t = t == null ? null : t.children.FirstOrDefault(c => c.name == part);
             }
             return t;
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentRaw)
-            {
-                if (t == p)
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }

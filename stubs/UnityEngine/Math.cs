@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
         public static Vector2 one { get { return new Vector2(1f, 1f); } }
-        public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
         public float sqrMagnitude { get { return x * x + y * y; } }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
@@ -45,10 +44,6 @@ namespace UnityEngine
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
         public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
-        public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-        public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
-        public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
-        public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
@@ -113,6 +108,9 @@ namespace UnityEngine
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
+
+        /// <summary>The conjugate: the inverse of a unit rotation.</summary>
+        internal static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
         public Vector3 eulerAngles
         {
@@ -201,7 +199,7 @@ namespace UnityEngine
 
         public static Vector3 operator *(Quaternion q, Vector3 v)
         {
-            Quaternion p = q * new Quaternion(v.x, v.y, v.z, 0f) * new Quaternion(-q.x, -q.y, -q.z, q.w);
+            Quaternion p = q * new Quaternion(v.x, v.y, v.z, 0f) * Inverse(q);
             return new Vector3(p.x, p.y, p.z);
         }
 
@@ -225,10 +223,6 @@ namespace UnityEngine
 
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
         public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
-        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-        public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-        public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
-        public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
 
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -276,10 +270,6 @@ namespace UnityEngine
         public Vector3 size;
 
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-
-        public Vector3 extents { get { return size * 0.5f; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
     }
 
     [Serializable]
@@ -295,19 +285,13 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-        public const float Infinity = float.PositiveInfinity;
         public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = (float)Math.PI / 180f;
         public const float Rad2Deg = 180f / (float)Math.PI;
-        public const float Epsilon = float.Epsilon;
 
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-        public static float Round(float f) { return (float)Math.Round(f); }
-        public static int RoundToInt(float f) { return (int)Math.Round(f); }
         public static int Min(int a, int b) { return a < b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
         public static float Min(float a, float b) { return a < b ? a : b; }
@@ -316,31 +300,21 @@ namespace UnityEngine
         public static int Abs(int i) { return Math.Abs(i); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-        public static float Sin(float f) { return (float)Math.Sin(f); }
-        public static float Cos(float f) { return (float)Math.Cos(f); }
-        public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
         public static float Clamp01(float v) { return v < 0f ? 0f : (v > 1f ? 1f : v); }
         public static float Clamp(float v, float min, float max) { return v < min ? min : (v > max ? max : v); }
         public static int Clamp(int v, int min, int max) { return v < min ? min : (v > max ? max : v); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static float InverseLerp(float a, float b, float v) { return a != b ? Clamp01((v - a) / (b - a)) : 0f; }
-        public static bool Approximately(float a, float b) { return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), 1.1E-44f); }
-        public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
     }
 
     public static class Random
     {
-        private static System.Random rng = new System.Random();
+        private static readonly System.Random rng = new System.Random();
 
         /// <summary>Integer in [min, max) (max exclusive), as in Unity; min when max <= min.</summary>
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 
         /// <summary>Float in [min, max] (inclusive).</summary>
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
-
-        public static float value { get { return (float)rng.NextDouble(); } }
-
-        public static void InitState(int seed) { rng = new System.Random(seed); }
     }
 
     [Serializable]

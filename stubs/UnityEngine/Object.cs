@@ -21,8 +21,6 @@ namespace UnityEngine
             set { m_Name = value; }
         }
 
-        public int GetInstanceID() { return instanceId; }
-
         internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
         public static bool operator ==(Object a, Object b)
@@ -90,7 +88,7 @@ namespace UnityEngine
                     {
                         found.Add(go);
                     }
-                    found.AddRange(go.components.Where(c => !c.destroyed && type.IsInstanceOfType(c)));
+                    found.AddRange(go.Live(type));
                 }
             }
             return found.ToArray();
@@ -104,9 +102,18 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
-            Engine.Call(so, "Awake");
-            Engine.Call(so, "OnEnable");
+            Wake(so);
             return so;
+        }
+
+        /// <summary>Awake and OnEnable, as a ScriptableObject gets when created or loaded.</summary>
+        internal static void Wake(Object obj)
+        {
+            if (obj is ScriptableObject)
+            {
+                Engine.Call(obj, "Awake");
+                Engine.Call(obj, "OnEnable");
+            }
         }
     }
 
@@ -258,13 +265,5 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute
     {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class CreateAssetMenuAttribute : Attribute
-    {
-        public string menuName { get; set; }
-        public string fileName { get; set; }
-        public int order { get; set; }
     }
 }

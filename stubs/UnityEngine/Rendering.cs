@@ -61,7 +61,6 @@ namespace UnityEngine
     {
         public Texture2D texture { get; set; }
         public Rect textureRect { get; set; }
-        public Rect rect { get { return textureRect; } }
         public Bounds bounds { get; set; }
     }
 
@@ -243,7 +242,6 @@ namespace UnityEngine
         public Color startColor = Color.white;
 
         public bool IsAlive() { return false; }
-        public bool IsAlive(bool withChildren) { return false; }
 
         public void Play()
         {

@@ -54,7 +54,6 @@ namespace UnityEngine
     public static class Application
     {
         internal static string dataPathOverride;
-        internal static NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         /// <summary>The host's data folder (--data DIR), else ~/.cardgame-data; created when read.</summary>
         public static string persistentDataPath
@@ -67,27 +66,12 @@ namespace UnityEngine
             }
         }
 
-        public static NetworkReachability internetReachability { get { return reachability; } }
+        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
 
-        public static void OpenURL(string url)
-        {
-            Debug.Log("OpenURL: " + url);
-            EngineHost.OpenedUrls.Add(url);
-        }
-
-        public static void Quit()
-        {
-            Debug.Log("Application.Quit");
-            EngineHost.QuitRequested = true;
-        }
-
-        internal static void Reset()
-        {
-            reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        }
+        public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
+        public static void Quit() { Debug.Log("Application.Quit"); }
     }
 
     public static class SystemInfo
@@ -106,34 +90,30 @@ namespace UnityEngine
     public static class Input
     {
         internal static Vector3 mousePositionRaw;
-        internal static HashSet<KeyCode> pendingKeysUp = new HashSet<KeyCode>();
         internal static HashSet<int> pendingMouseUp = new HashSet<int>();
-        private static HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
         private static HashSet<int> mouseUp = new HashSet<int>();
 
         public static Vector3 mousePosition { get { return mousePositionRaw; } }
         public static int touchCount { get { return 0; } }
         public static bool GetMouseButtonUp(int button) { return mouseUp.Contains(button); }
-        public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
+
+        /// <summary>No keys are pressed here (the host has no key step).</summary>
+        public static bool GetKeyUp(KeyCode key) { return false; }
 
         internal static void BeginFrame()
         {
-            keysUp = pendingKeysUp;
             mouseUp = pendingMouseUp;
-            pendingKeysUp = new HashSet<KeyCode>();
             pendingMouseUp = new HashSet<int>();
         }
 
         internal static void EndFrame()
         {
-            keysUp.Clear();
             mouseUp.Clear();
         }
 
         internal static void Reset()
         {
             EndFrame();
-            pendingKeysUp.Clear();
             pendingMouseUp.Clear();
             mousePositionRaw = Vector3.zero;
         }
@@ -147,7 +127,6 @@ namespace UnityEngine
         public string text { get; set; } = "";
         public bool done { get { return true; } }
         public bool wasCanceled { get { return true; } }
-        public bool active { get; set; }
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection)
         {
@@ -161,7 +140,6 @@ namespace UnityEngine
         internal static Camera defaultCamera;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
         /// <summary>The first enabled camera tagged MainCamera, else a default camera outside the scene.</summary>
@@ -192,7 +170,6 @@ namespace UnityEngine
         }
 
         public int pixelHeight { get { return Screen.height; } }
-        public int pixelWidth { get { return Screen.width; } }
 
         private float Unit { get { return 2f * orthographicSize / Screen.height; } }
 
@@ -210,7 +187,7 @@ namespace UnityEngine
     }
 
     /// <summary>The Java bridge: never throws; objects answer non-null, strings a fixed id.</summary>
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         public const string FixedId = "00:00:00:00:00:00";
         private readonly string className;
@@ -231,12 +208,8 @@ namespace UnityEngine
         }
 
         public T Call<T>(string methodName, params object[] args) { return Answer<T>(methodName); }
-        public void Call(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(methodName); }
-        public void CallStatic(string methodName, params object[] args) { }
-        public T Get<T>(string fieldName) { return Answer<T>(fieldName); }
         public T GetStatic<T>(string fieldName) { return Answer<T>(fieldName); }
-        public void Dispose() { }
         public override string ToString() { return className; }
     }
 
@@ -249,8 +222,6 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
     }
 
     public class WWWForm
@@ -272,7 +243,6 @@ namespace UnityEngine
 
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             try
             {
                 Uri uri = new Uri(url);
@@ -302,7 +272,6 @@ namespace UnityEngine
             }
         }
 
-        public string url { get; private set; }
         public bool isDone { get { return true; } }
         public string error { get; private set; }
         public string text { get; private set; } = "";
@@ -353,11 +322,7 @@ namespace UnityEngine
                 Object obj = (Object)Serialization.New(type);
                 Fill(obj, doc.RootElement);
                 obj.name = Path.GetFileName(path);
-                if (obj is ScriptableObject)
-                {
-                    Engine.Call(obj, "Awake");
-                    Engine.Call(obj, "OnEnable");
-                }
+                ScriptableObject.Wake(obj);
                 cache[path] = obj;
                 return systemTypeInstance.IsInstanceOfType(obj) ? obj : null;
             }
@@ -516,10 +481,7 @@ namespace UnityEngine.SceneManagement
                 pending.RemoveAt(0);
                 if (load.Value == LoadSceneMode.Single)
                 {
-                    foreach (GameObject go in EngineHost.RootObjects)
-                    {
-                        Engine.DestroyNow(go);
-                    }
+                    Engine.DestroyRoots();
                 }
                 try
                 {
