@@ -73,22 +73,22 @@ public class AGSGameDataMap
 
 	public AGSSyncableString GetLatestString(string name)
 	{
-		AGSSyncableString value;
-		if (!strings.TryGetValue(name, out value))
-		{
-			value = new AGSSyncableString();
-			strings[name] = value;
-		}
-		return value;
+		return GetLatest(strings, name);
 	}
 
 	public AGSSyncableNumber GetLatestNumber(string name)
 	{
-		AGSSyncableNumber value;
-		if (!numbers.TryGetValue(name, out value))
+		return GetLatest(numbers, name);
+	}
+
+	/// <summary>The value of that name, made unset when there is none.</summary>
+	private static T GetLatest<T>(Dictionary<string, T> values, string name) where T : new()
+	{
+		T value;
+		if (!values.TryGetValue(name, out value))
 		{
-			value = new AGSSyncableNumber();
-			numbers[name] = value;
+			value = new T();
+			values[name] = value;
 		}
 		return value;
 	}

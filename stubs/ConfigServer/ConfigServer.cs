@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
@@ -21,7 +20,6 @@ using System.Threading;
 public class ConfigServer
 {
     private HttpListener listener;
-    private Thread thread;
     private string configPath;
     private string grantsPath;
     private readonly HashSet<string> redeemed = new HashSet<string>();
@@ -34,28 +32,16 @@ public class ConfigServer
 
     public int Port { get; private set; }
     public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
-    public string CertificatePem { get { return ConfigServerKeys.CertificatePem; } }
 
-    /// <summary>
-    /// Port 0 picks a free one.
-    /// </summary>
-    public void Start(string configJsonPath, string grantsJsonPath, int port = 0)
+    public void Start(string configJsonPath, string grantsJsonPath, int port)
     {
         configPath = configJsonPath;
         grantsPath = grantsJsonPath;
-        if (port == 0)
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-        }
         Port = port;
         listener = new HttpListener();
         listener.Prefixes.Add(Url);
         listener.Start();
-        thread = new Thread(Serve) { IsBackground = true, Name = "ConfigServer" };
-        thread.Start();
+        new Thread(Serve) { IsBackground = true, Name = "ConfigServer" }.Start();
     }
 
     public void Stop()
@@ -113,6 +99,7 @@ public class ConfigServer
         }
 
         string method = request.Url.Segments.Last().Trim('/');
+        string device = DeviceId(body);
         string data;
         if (method == "GetConfig")
         {
@@ -120,13 +107,13 @@ public class ConfigServer
         }
         else if (method == "GetGrants")
         {
-            data = JsonSerializer.Serialize(Grants(body).Where(x => !redeemed.Contains(GrantKey(body, x))));
+            data = JsonSerializer.Serialize(Grants(device).Where(x => !redeemed.Contains(GrantKey(device, x.GetProperty("ID").GetString()))));
         }
         else if (method == "RedeemGrants")
         {
             foreach (JsonElement id in body.GetProperty("GrantIds").EnumerateArray())
             {
-                redeemed.Add(DeviceId(body) + "/" + id.GetString());
+                redeemed.Add(GrantKey(device, id.GetString()));
             }
             return Status(200, null);
         }
@@ -138,17 +125,16 @@ public class ConfigServer
         return "{\"Status\":200,\"Message\":null,\"Data\":\"" + encrypted + "\"}";
     }
 
-    private IEnumerable<JsonElement> Grants(JsonElement body)
+    private IEnumerable<JsonElement> Grants(string device)
     {
         JsonElement list;
         JsonElement all = JsonDocument.Parse(ReadFile(grantsPath, "{}")).RootElement;
-        string device = DeviceId(body);
         return device != null && all.TryGetProperty(device, out list) ? list.EnumerateArray().ToList() : new List<JsonElement>();
     }
 
-    private static string GrantKey(JsonElement body, JsonElement grant)
+    private static string GrantKey(string device, string grantId)
     {
-        return DeviceId(body) + "/" + grant.GetProperty("ID").GetString();
+        return device + "/" + grantId;
     }
 
     private static string DeviceId(JsonElement body)

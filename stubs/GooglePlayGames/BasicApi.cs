@@ -19,28 +19,23 @@ namespace GooglePlayGames.BasicApi
 		Success
 	}
 
+	/// <summary>Saved games are always on in the stand-in, so the configuration holds nothing.</summary>
 	public class PlayGamesClientConfiguration
 	{
-		private PlayGamesClientConfiguration(bool savedGamesEnabled)
+		private PlayGamesClientConfiguration()
 		{
-			SavedGamesEnabled = savedGamesEnabled;
 		}
-
-		public bool SavedGamesEnabled { get; private set; }
 
 		public class Builder
 		{
-			private bool savedGames;
-
 			public Builder EnableSavedGames()
 			{
-				savedGames = true;
 				return this;
 			}
 
 			public PlayGamesClientConfiguration Build()
 			{
-				return new PlayGamesClientConfiguration(savedGames);
+				return new PlayGamesClientConfiguration();
 			}
 		}
 	}

@@ -32,7 +32,7 @@ namespace GooglePlayGames
 		private readonly ISavedGameClient savedGame = new SavedGameClient();
 		private bool authenticated;
 
-		private PlayGamesPlatform(PlayGamesClientConfiguration configuration)
+		private PlayGamesPlatform()
 		{
 			user = new LocalUser(this);
 		}
@@ -43,15 +43,16 @@ namespace GooglePlayGames
 			{
 				if (instance == null)
 				{
-					instance = new PlayGamesPlatform(new PlayGamesClientConfiguration.Builder().Build());
+					instance = new PlayGamesPlatform();
 				}
 				return instance;
 			}
 		}
 
+		/// <summary>The stand-in has nothing to configure: a fresh platform.</summary>
 		public static void InitializeInstance(PlayGamesClientConfiguration configuration)
 		{
-			instance = new PlayGamesPlatform(configuration);
+			instance = new PlayGamesPlatform();
 		}
 
 		public static PlayGamesPlatform Activate()
@@ -92,34 +93,12 @@ namespace GooglePlayGames
 
 		public void ReportScore(long score, string board, Action<bool> callback)
 		{
-			string id = MapId(board);
-			if (id == null)
-			{
-				Reject(callback);
-				return;
-			}
-			Scores[id] = score;
-			Debug.Log("Play Games stand-in: score " + score + " on " + id);
-			if (callback != null)
-			{
-				callback(true);
-			}
+			Report(Scores, board, score, "score {1} on {0}", callback);
 		}
 
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
-			string id = MapId(achievementID);
-			if (id == null)
-			{
-				Reject(callback);
-				return;
-			}
-			Achievements[id] = progress;
-			Debug.Log("Play Games stand-in: achievement " + id + " at " + progress + "%");
-			if (callback != null)
-			{
-				callback(true);
-			}
+			Report(Achievements, achievementID, progress, "achievement {0} at {1}%", callback);
 		}
 
 		public void ShowAchievementsUI()
@@ -137,12 +116,25 @@ namespace GooglePlayGames
 			Debug.Log("Play Games stand-in: show leaderboard " + MapId(leaderboardId));
 		}
 
-		private static void Reject(Action<bool> callback)
+		/// <summary>
+		/// Keeps the value under the mapped id and logs it (logFormat: {0} id, {1} value); a report
+		/// without an id is rejected. The callback gets whether it was kept.
+		/// </summary>
+		private void Report<T>(Dictionary<string, T> reported, string id, T value, string logFormat, Action<bool> callback)
 		{
-			Debug.LogWarning("Play Games stand-in: report without an id rejected");
+			string mapped = MapId(id);
+			if (mapped == null)
+			{
+				Debug.LogWarning("Play Games stand-in: report without an id rejected");
+			}
+			else
+			{
+				reported[mapped] = value;
+				Debug.Log("Play Games stand-in: " + string.Format(logFormat, mapped, value));
+			}
 			if (callback != null)
 			{
-				callback(false);
+				callback(mapped != null);
 			}
 		}
 

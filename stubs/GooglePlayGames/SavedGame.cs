@@ -106,13 +106,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
 		public void OpenWithManualConflictResolution(string filename, DataSource source, bool prefetchDataOnConflict, ConflictCallback conflictCallback, Action<SavedGameRequestStatus, ISavedGameMetadata> completedCallback)
 		{
-			SavedGameRecord record;
-			if (!Slots.TryGetValue(filename, out record))
-			{
-				record = new SavedGameRecord(filename, null);
-				Slots[filename] = record;
-			}
-			completedCallback(SavedGameRequestStatus.Success, record.Snapshot(true));
+			completedCallback(SavedGameRequestStatus.Success, Slot(filename).Snapshot(true));
 		}
 
 		public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
@@ -124,13 +118,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
 		public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
 		{
-			SavedGameRecord record;
-			if (!Slots.TryGetValue(metadata.Filename, out record))
-			{
-				record = new SavedGameRecord(metadata.Filename, null);
-				Slots[metadata.Filename] = record;
-			}
-
+			SavedGameRecord record = Slot(metadata.Filename);
 			record.Data = updatedBinaryData == null ? new byte[0] : (byte[])updatedBinaryData.Clone();
 			record.LastModifiedTimestamp = DateTime.UtcNow;
 			if (updateForMetadata.UpdatedPlayedTime.HasValue)
@@ -144,6 +132,18 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
 			Debug.Log("Play Games stand-in: saved game " + record.Filename + " committed (" + record.Data.Length + " bytes)");
 			callback(SavedGameRequestStatus.Success, record.Snapshot(false));
+		}
+
+		/// <summary>The slot of that name, made empty when there is none.</summary>
+		private static SavedGameRecord Slot(string filename)
+		{
+			SavedGameRecord record;
+			if (!Slots.TryGetValue(filename, out record))
+			{
+				record = new SavedGameRecord(filename, null);
+				Slots[filename] = record;
+			}
+			return record;
 		}
 	}
 }
