@@ -7,7 +7,10 @@ using UnityEngine;
 /// </summary>
 public class CoinDooberBehaviour : MonoBehaviour
 {
-    public float Lifetime = 1.5f;
+    /// <summary>
+    /// Seconds from launch until the doober heads home by itself.
+    /// </summary>
+    public float SecondsAlive = 1.5f;
     public float BurstRadius = 0.5f;
     public float BurstSeconds = 0.25f;
     public float FlightSeconds = 0.5f;
@@ -23,15 +26,6 @@ public class CoinDooberBehaviour : MonoBehaviour
     private bool delivered;
 
     public int Coins { get; private set; }
-
-    /// <summary>
-    /// Seconds from launch until the doober heads home by itself.
-    /// </summary>
-    public float SecondsAlive
-    {
-        get { return Lifetime; }
-        set { Lifetime = value; }
-    }
 
     public bool MuteSFX { get; set; }
 

@@ -8,12 +8,6 @@ public class DooberLauncher : MonoBehaviour
 {
     public IEnumerable<GameObject> LaunchDoobers(DooberMagazineMapping.DooberType type, int count, DooberReceiver receiver)
     {
-        DooberManager manager = DooberManagerSingleton.Instance.GetComponent<DooberManager>();
-        List<GameObject> launched = new List<GameObject>();
-        for (int i = 0; i < count; i++)
-        {
-            launched.Add(manager.Spawn(type, transform.position, receiver));
-        }
-        return launched;
+        return DooberManagerSingleton.Instance.GetComponent<DooberManager>().Spawn(type, count, transform.position, receiver);
     }
 }

@@ -13,15 +13,20 @@ public class DooberManager : MonoBehaviour
     private List<CoinDooberBehaviour> touches = new List<CoinDooberBehaviour>();
 
     /// <summary>
-    /// A new doober at position, headed for receiver; its coins are set by Initialize.
+    /// count new doobers at position, headed for receiver; their coins are set by Initialize.
     /// </summary>
-    public GameObject Spawn(DooberMagazineMapping.DooberType type, Vector3 position, DooberReceiver receiver)
+    public List<GameObject> Spawn(DooberMagazineMapping.DooberType type, int count, Vector3 position, DooberReceiver receiver)
     {
-        GameObject obj = Magazine.Create(type, position);
-        CoinDooberBehaviour doober = obj.GetComponent<CoinDooberBehaviour>();
-        doober.Launch(this, receiver);
-        doobers.Add(doober);
-        return obj;
+        List<GameObject> spawned = new List<GameObject>();
+        for (int i = 0; i < count; i++)
+        {
+            GameObject obj = Magazine.Create(type, position);
+            CoinDooberBehaviour doober = obj.GetComponent<CoinDooberBehaviour>();
+            doober.Launch(this, receiver);
+            doobers.Add(doober);
+            spawned.Add(obj);
+        }
+        return spawned;
     }
 
     public bool hasDoobers()

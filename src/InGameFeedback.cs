@@ -100,40 +100,21 @@ public abstract class InGameFeedback : MonoBehaviour, IFeedback
     }
 
     /// <summary>
-    /// Uses the source's DooberLauncher when it has one, else spawns at the source's position.
+    /// Spawns at the source's position, where a DooberLauncher on it would launch them too.
     /// A negative autoCollectTime keeps each doober's own lifetime.
     /// </summary>
-    private List<CoinDooberBehaviour> Launch(DooberMagazineMapping.DooberType type, GameObject source, int count, int coins, float autoCollectTime, DooberReceiver receiver)
+    private IEnumerable<CoinDooberBehaviour> Launch(DooberMagazineMapping.DooberType type, GameObject source, int count, int coins, float autoCollectTime, DooberReceiver receiver)
     {
-        List<GameObject> launched = new List<GameObject>();
-        DooberLauncher launcher = source.GetComponent<DooberLauncher>();
-        if (launcher != null)
+        IEnumerable<CoinDooberBehaviour> doobers = DooberManagerSingleton.Instance.GetComponent<DooberManager>()
+            .Spawn(type, count, source.transform.position, receiver)
+            .ComponentsIn<CoinDooberBehaviour>();
+        foreach (CoinDooberBehaviour doober in doobers)
         {
-            launched.AddRange(launcher.LaunchDoobers(type, count, receiver));
-        }
-        else
-        {
-            DooberManager manager = DooberManagerSingleton.Instance.GetComponent<DooberManager>();
-            for (int i = 0; i < count; i++)
-            {
-                launched.Add(manager.Spawn(type, source.transform.position, receiver));
-            }
-        }
-
-        List<CoinDooberBehaviour> doobers = new List<CoinDooberBehaviour>();
-        foreach (GameObject obj in launched)
-        {
-            CoinDooberBehaviour doober = obj.GetComponent<CoinDooberBehaviour>();
-            if (doober == null)
-            {
-                continue;
-            }
             doober.Initialize(coins);
             if (autoCollectTime >= 0)
             {
                 doober.SecondsAlive = Mathf.Min(autoCollectTime, doober.SecondsAlive);
             }
-            doobers.Add(doober);
         }
         return doobers;
     }
