@@ -59,7 +59,7 @@ public static class Program
             }
             else if (step == "show")
             {
-                Show();
+                Console.Write(World.Describe());
             }
             else
             {
@@ -67,10 +67,5 @@ public static class Program
             }
         }
         return 0;
-    }
-
-    public static void Show()
-    {
-        Console.Write(World.Describe());
     }
 }

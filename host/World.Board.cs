@@ -260,22 +260,14 @@ public static partial class World
         Dialog dialog = obj.AddComponent<Dialog>();
         dialog.showOnEnable = true;
         dialog.disableOnHide = true;
-        GameObject close = Child(obj, "CloseButton");
-        close.AddComponent<BoxCollider2D>();
-        close.AddComponent<Button>();
-        close.AddComponent<CloseDialogButtonResponder>().Dialog = dialog;
+        Clickable(obj, "CloseButton").gameObject.AddComponent<CloseDialogButtonResponder>().Dialog = dialog;
         return obj;
     }
 
-    /// <summary>A prefab child (outside the scene) of a feedback prefab.</summary>
-    private static GameObject Part(GameObject prefab, string name, params Type[] components)
-    {
-        return EngineHost.NewPrefab(name, prefab.transform, components);
-    }
-
+    /// <summary>A TextMesh on a prefab child (outside the scene) of a feedback prefab.</summary>
     private static TextMesh PartText(GameObject prefab, string name)
     {
-        return Part(prefab, name, typeof(TextMesh)).GetComponent<TextMesh>();
+        return EngineHost.NewPrefab(name, prefab.transform, typeof(TextMesh)).GetComponent<TextMesh>();
     }
 
     /// <summary>One prefab per feedback type the board queues.</summary>
@@ -313,7 +305,7 @@ public static partial class World
         patternFeedback.MultiplierRevealDuration = 0.5f;
         patternFeedback.AmountFormatters = new TextFormatter[0];
         patternFeedback.EffectPrefab = EngineHost.NewPrefab("PatternCompleteEffect", null, typeof(PatternCompleteEffect));
-        GameObject popup = Part(pattern, "PatternPopup");
+        GameObject popup = EngineHost.NewPrefab("PatternPopup", pattern.transform);
         Anim(popup);
         AnimationMessages messages = popup.AddComponent<AnimationMessages>();
         messages.Entries = new[]
@@ -340,9 +332,9 @@ public static partial class World
         winFeedback.SpinRedeemInterval = 0.1f;
         winFeedback.DoobersPerSecond = 20f;
         winFeedback.SpewDuration = 0.5f;
-        winFeedback.HeaderAnimNode = Part(win, "Header").transform;
-        winFeedback.SpewSource = Part(win, "Chest");
-        winFeedback.ExtraSpinsCountTexts = new[] { Part(win, "ExtraSpins", typeof(TextMesh), typeof(TextFormatter)).GetComponent<TextFormatter>() };
+        winFeedback.HeaderAnimNode = EngineHost.NewPrefab("Header", win.transform).transform;
+        winFeedback.SpewSource = EngineHost.NewPrefab("Chest", win.transform);
+        winFeedback.ExtraSpinsCountTexts = new[] { EngineHost.NewPrefab("ExtraSpins", win.transform, typeof(TextMesh), typeof(TextFormatter)).GetComponent<TextFormatter>() };
         winFeedback.SpewBurndownTexts = new TextFormatter[0];
         winFeedback.CongratulatoryTexts = new WinFeedback.CongratulatoryText[0];
         winFeedback.TierRingos = new Sprite[0];
@@ -351,20 +343,12 @@ public static partial class World
         add(InGameFeedback.FeedbackType.Win, winFeedback);
 
         // Poker hand and joker bonus: text and score, coins per card, over while the clip plays.
-        GameObject poker = EngineHost.NewPrefab("PokerHandFeedback", null);
-        Anim(poker, Clip("PokerHand", 1f));
-        PokerHandFeedback pokerFeedback = poker.AddComponent<PokerHandFeedback>();
-        pokerFeedback.BaseLocalizationKey = "PokerHand.";
-        pokerFeedback.typeTexts = new[] { PartText(poker, "PokerHandName") };
-        pokerFeedback.scoreTexts = new[] { PartText(poker, "PokerHandScore") };
-        add(InGameFeedback.FeedbackType.PokerHand, pokerFeedback);
-        GameObject joker = EngineHost.NewPrefab("JokerBonusFeedback", null);
-        Anim(joker, Clip("JokerBonus", 1f));
-        JokerBonusFeedback jokerFeedback = joker.AddComponent<JokerBonusFeedback>();
-        jokerFeedback.LocalizationKey = "JokerBonus";
-        jokerFeedback.typeTexts = new[] { PartText(joker, "JokerBonusName") };
-        jokerFeedback.scoreTexts = new[] { PartText(joker, "JokerBonusScore") };
-        add(InGameFeedback.FeedbackType.JokerBonus, jokerFeedback);
+        PokerHandFeedback poker = TextAndScore<PokerHandFeedback>("PokerHand");
+        poker.BaseLocalizationKey = "PokerHand.";
+        add(InGameFeedback.FeedbackType.PokerHand, poker);
+        JokerBonusFeedback joker = TextAndScore<JokerBonusFeedback>("JokerBonus");
+        joker.LocalizationKey = "JokerBonus";
+        add(InGameFeedback.FeedbackType.JokerBonus, joker);
 
         GameObject fullCard = EngineHost.NewPrefab("FullCardFeedback", null);
         Anim(fullCard, Clip("FullCard", 1f));
@@ -380,6 +364,17 @@ public static partial class World
         noCoins.AddComponent<NoCoinsFeedback>().HoldTime = 1f;
         add(InGameFeedback.FeedbackType.NoCoins, noCoins.GetComponent<NoCoinsFeedback>());
         return entries.ToArray();
+    }
+
+    /// <summary>The "{name}Feedback" prefab: a 1 s "{name}" clip, texts "{name}Name" and "{name}Score".</summary>
+    private static T TextAndScore<T>(string name) where T : TextAndScoreFeedback
+    {
+        GameObject prefab = EngineHost.NewPrefab(name + "Feedback", null);
+        Anim(prefab, Clip(name, 1f));
+        T feedback = prefab.AddComponent<T>();
+        feedback.typeTexts = new[] { PartText(prefab, name + "Name") };
+        feedback.scoreTexts = new[] { PartText(prefab, name + "Score") };
+        return feedback;
     }
 
     /// <summary>A clip whose events call AnimationMessages.MessageFromAnimation(key): (key, time) pairs.</summary>

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The decks as the boot scene holds them: two deck packs of three decks, the pattern order and
-/// the completed-deck pattern (plainest form; art is blank).
+/// the completed-deck pattern (plainest form; art is blank). The lobby reads each deck's art
+/// prefab (with its backing) and each pack's upsell card.
 /// </summary>
 public static partial class World
 {
@@ -20,12 +21,14 @@ public static partial class World
             packs[p] = Child(decks, "Pack" + (p + 1)).AddComponent<DeckPack>();
             packs[p].Name = "Pack" + (p + 1);
             packs[p].AlternateUnlockNames = new string[0];
+            packs[p].DeckPackUI = DeckPackCard();
             packs[p].Decks = new DeckConfigVO[DeckNames[p].Length];
             for (int d = 0; d < DeckNames[p].Length; d++)
             {
                 DeckConfigVO deck = Child(packs[p].gameObject, DeckNames[p][d]).AddComponent<DeckConfigVO>();
                 deck.deckName = DeckNames[p][d];
                 deck.levelTiers = new[] { 3, 3, 3 };
+                deck.deckArtPrefab = EngineHost.NewPrefab(deck.deckName + "Art", null, typeof(DeckBacking));
                 packs[p].Decks[d] = deck;
             }
         }
@@ -38,6 +41,24 @@ public static partial class World
             Pattern(10, "X.X.X", ".....", "X.X.X", ".....", "X.X.X"),
         };
         progression.CompletedDeckPattern = Pattern(10, "XXXXX", "X...X", "X...X", "X...X", "XXXXX");
+    }
+
+    /// <summary>The card an unpurchased deck pack shows in the lobby: a buy-with-coins panel.</summary>
+    private static DeckPackDisplay DeckPackCard()
+    {
+        GameObject card = EngineHost.NewPrefab("DeckPackCard", null, typeof(DeckPackDisplay), typeof(ZenteNix.Localization.TextLocalizer));
+        DeckPackDisplay display = card.GetComponent<DeckPackDisplay>();
+        GameObject slide = EngineHost.NewPrefab("SlideRoot", card.transform);
+        display.SlideAnimationRoot = slide.transform;
+        GameObject panel = EngineHost.NewPrefab("BuyPanel", slide.transform);
+        Button buy = ClickablePrefab("BuyDeckPackButton", panel.transform);
+        buy.gameObject.AddComponent<TextMesh>();
+        buy.gameObject.AddComponent<TextFormatter>().Format = "buy {0}";
+        display.DefaultPanel = New<DeckPackDisplay.ButtonPanel>("PanelObject", panel, "BuyWCoinsButton", buy);
+        display.IosPanel = display.DefaultPanel;
+        display.SellText = card.GetComponent<ZenteNix.Localization.TextLocalizer>();
+        display.SellTextKeys = new string[0];
+        return display;
     }
 
     /// <summary>A pattern from five rows of 'X' (in the pattern) and '.'.</summary>

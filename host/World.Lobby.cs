@@ -17,17 +17,6 @@ public static partial class World
         GameObject root = ScreenRoot(LobbyScene);
         AnimationCurve linear = AnimationCurve.Linear(0, 0, 1, 1);
 
-        // Deck data the lobby reads: each deck's art (with its backing) and each pack's upsell card.
-        PlayerProgression progression = Player.GetComponent<PlayerProgression>();
-        foreach (DeckPack pack in progression.DefaultDeckPackOrder.Concat(progression.EasedDeckPackOrder).Distinct())
-        {
-            pack.DeckPackUI = DeckPackCard();
-            foreach (DeckConfigVO deck in pack.Decks)
-            {
-                deck.deckArtPrefab = EngineHost.NewPrefab(deck.deckName + "Art", null, typeof(DeckBacking));
-            }
-        }
-
         SwipableCardCollection cards = root.AddComponent<SwipableCardCollection>();
         cards.AnteConfig = Child(root, "Ante").AddComponent<AnteConfigVO>();
         cards.AnteConfig.AnteCost = LobbyAnte;
@@ -117,24 +106,6 @@ public static partial class World
     private static Button ClickablePrefab(string name, Transform parent)
     {
         return EngineHost.NewPrefab(name, parent, typeof(BoxCollider2D), typeof(Button)).GetComponent<Button>();
-    }
-
-    /// <summary>The card an unpurchased deck pack shows in the lobby: a buy-with-coins panel.</summary>
-    private static DeckPackDisplay DeckPackCard()
-    {
-        GameObject card = EngineHost.NewPrefab("DeckPackCard", null, typeof(DeckPackDisplay), typeof(ZenteNix.Localization.TextLocalizer));
-        DeckPackDisplay display = card.GetComponent<DeckPackDisplay>();
-        GameObject slide = EngineHost.NewPrefab("SlideRoot", card.transform);
-        display.SlideAnimationRoot = slide.transform;
-        GameObject panel = EngineHost.NewPrefab("BuyPanel", slide.transform);
-        Button buy = ClickablePrefab("BuyDeckPackButton", panel.transform);
-        buy.gameObject.AddComponent<TextMesh>();
-        buy.gameObject.AddComponent<TextFormatter>().Format = "buy {0}";
-        display.DefaultPanel = New<DeckPackDisplay.ButtonPanel>("PanelObject", panel, "BuyWCoinsButton", buy);
-        display.IosPanel = display.DefaultPanel;
-        display.SellText = card.GetComponent<ZenteNix.Localization.TextLocalizer>();
-        display.SellTextKeys = new string[0];
-        return display;
     }
 
     static partial void DescribeLobby(List<string> lines)

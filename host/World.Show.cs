@@ -19,13 +19,13 @@ public static partial class World
             lines.Add("player: installed " + stats.InstallDate.ToString("u", CultureInfo.InvariantCulture) + ", device " + Player.GetComponent<Identity>().DeviceId
                 + ", install id " + Player.GetComponent<Identity>().InstallId + ", session " + stats.TotalSessions);
         }
-        foreach (Dialog dialog in EngineHost.AllObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Dialog>()).Where(d => d != null))
+        foreach (Dialog dialog in Object.FindObjectsOfType<Dialog>())
         {
             lines.Add("dialog: " + dialog.name);
         }
         DescribeLobby(lines);
         DescribeBoard(lines);
-        foreach (TextMesh text in EngineHost.AllObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<TextMesh>()).Where(t => t != null && !string.IsNullOrEmpty(t.text)))
+        foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>().Where(t => !string.IsNullOrEmpty(t.text)))
         {
             lines.Add("text " + text.name + ": " + text.text.Replace("\\n", " | "));
         }

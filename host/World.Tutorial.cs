@@ -27,7 +27,7 @@ public static partial class World
         GameState first = new GameState { BoardState = new BoardState(), RoundStats = new RoundStats() };
         first.DeckIndex = 0;
         first.RemainingSpins = 8;
-        CardState[][] columns = { first.BoardState.Column1, first.BoardState.Column2, first.BoardState.Column3, first.BoardState.Column4, first.BoardState.Column5 };
+        CardState[][] columns = first.BoardState.BoardCards;
         int[][] ranks =
         {
             new[] { 1, 2, 3, 4, 6 }, new[] { 5, 7, 8, 10, 11 }, new[] { 9, 12, 13, 2, 4 },

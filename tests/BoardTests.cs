@@ -1,24 +1,11 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>A round through the host's "BoardScene": setup, spins, matches, lines, pattern, poker hands, feedback.</summary>
-public class BoardTests : IDisposable
+public class BoardTests : WorldTest
 {
-    private readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-
-    public void Dispose()
-    {
-        EngineHost.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
     private static GameStateManager Round { get { return World.Round; } }
     private static BoardManager Board { get { return World.Round.board; } }
 

@@ -6,19 +6,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The lobby ("CardSelector"): choosing a deck, the ante, the short-of-coins path, the post-game steps.</summary>
-public class LobbyTests : IDisposable
+public class LobbyTests : WorldTest
 {
-    private readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-
-    public void Dispose()
-    {
-        EngineHost.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-    }
-
     /// <summary>
     /// Boots with the tutorial round won (Classic: one level) and the given coins; beforeLobbyIn runs
     /// once the lobby is built, before it comes on screen.
@@ -52,11 +41,6 @@ public class LobbyTests : IDisposable
     private static LevelCardProgression Card(string deck)
     {
         return EngineHost.AllObjects.Select(g => g.GetComponent<LevelCardProgression>()).First(c => c != null && c.DeckData.deckName == deck);
-    }
-
-    private static T Get<T>() where T : MonoBehaviour
-    {
-        return World.Player.GetComponent<T>();
     }
 
     [Fact]

@@ -6,18 +6,12 @@ using Xunit;
 using ZenteNix.GameServices;
 
 /// <summary>Start and save/resume, through the host's boot scene and the config server stand-in.</summary>
-public class StartupTests : IDisposable
+public class StartupTests : WorldTest
 {
-    private readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-
-    public void Dispose()
+    public override void Dispose()
     {
         World.StopServer();
-        EngineHost.Reset();
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
+        base.Dispose();
     }
 
     private static void Boot(string data, Action beforeStart = null)
@@ -28,11 +22,6 @@ public class StartupTests : IDisposable
             beforeStart();
         }
         EngineHost.Run(5);
-    }
-
-    private static T Get<T>() where T : MonoBehaviour
-    {
-        return World.Player.GetComponent<T>();
     }
 
     [Fact]
