@@ -15,9 +15,10 @@ public static partial class World
 
     private static void BuildBoard()
     {
-        GameObject root = ScreenRoot(BoardScene);
+        // The round is set up (and counted) before the transition's blockers ask about it.
+        GameObject root = ScreenRoot(BoardScene, typeof(GameStateManager));
         root.AddComponent<SFXList>();
-        GameStateManager gsm = Round = root.AddComponent<GameStateManager>();
+        GameStateManager gsm = Round = root.GetComponent<GameStateManager>();
         GameObject cards = Child(root, "Board");
         cards.AddComponent<PokerHandEvaluator>();
         BoardManager board = cards.AddComponent<BoardManager>();
@@ -176,12 +177,12 @@ public static partial class World
         gsm.SpinCostConfig = root.AddComponent<SpinCostConfigVO>();
         gsm.cardSelectionScreenName = LobbyScene;
         gsm.postGameSceneName = LobbyScene;
-        gsm.RestartButtons = new Button[0];
         gsm.MenuButton = Child(root, "MenuButton").AddComponent<BoxCollider2D>();
         gsm.coinsDialog = Child(root, "BuyCoins").AddComponent<BuyCoinsDialogController>();
         gsm.coinsDialog.Dialogs = new BuyCoinsDialogController.DialogMapping[0];
         gsm.settingsDialog = Child(root, "Settings");
         gsm.settingsDialog.SetActive(false);
+        BuildRoundEnd(root, gsm, spinButtons);
         root.SetActive(true);
     }
 
@@ -412,6 +413,10 @@ public static partial class World
         }
         lines.Add("reels: " + string.Join(" ", board.State.ReelCards.Select(x => RankName(x.Rank) + (x.Used ? "*" : ""))));
         lines.Add("spins left: " + gsm.AdjustedSpins + "  round coins: " + gsm.State.Coins + (board.AreGoalsMet() ? "  pattern complete" : "") + (gsm.State.Won ? "  won" : ""));
+        foreach (BannerController banner in gsm.Banners.Manager.GetComponentsInChildren<BannerController>().Where(b => b.IsShowing))
+        {
+            lines.Add("banner " + banner.name + ": " + string.Join(" ", banner.GetComponentsInChildren<Button>().Select(b => "[" + b.name + "]")));
+        }
     }
 
     private static string RankName(CardRank rank)

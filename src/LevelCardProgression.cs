@@ -414,7 +414,7 @@ public class LevelCardProgression : MonoBehaviour, ISwipableCard
         bool isAvailable = IncentivizedAdManager.Instance.IsAdAvailable(W2ELocation, out network);
         if (isAvailable)
         {
-            Stats.Count(CommonTaxonomy.ADS, CommonTaxonomy.W2E, "clicked", network);
+            Stats.Count(CommonTaxonomy.ADS, CommonTaxonomy.W2E, W2ELocation, "clicked", network);
             
             // Each shown ad subscribes once. OnCompletedRewardVideo unsubscribes both handlers, so
             // repeated clicks do not stack them.

@@ -173,6 +173,8 @@ public class BoardTests : WorldTest
         Assert.Equal(purse + won, World.Player.GetComponent<CoinPurse>().Coins);
         Assert.Equal(World.LobbyScene, World.StateSwitch.CurrentState);
         Assert.Equal(1, World.Player.GetComponent<PlayerProgression>().TotalRoundsWon);
+        // The lobby lights the deck's gem for the level won.
+        Assert.Equal(1, Card("Classic").GemTierContainers[0].GemInstances.Count(g => g.Enabled));
     }
 
     [Fact]
