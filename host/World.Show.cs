@@ -25,6 +25,7 @@ public static partial class World
         }
         DescribeLobby(lines);
         DescribeBoard(lines);
+        DescribeQuests(lines);
         foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>().Where(t => !string.IsNullOrEmpty(t.text)))
         {
             lines.Add("text " + text.name + ": " + text.text.Replace("\\n", " | "));
