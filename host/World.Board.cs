@@ -341,6 +341,7 @@ public static partial class World
         winFeedback.TierRingos = new Sprite[0];
         GameObject scorePopup = EngineHost.NewPrefab("CoinAmountPopup", null, typeof(TextMesh), typeof(TextFormatter), typeof(CoinAmountFeedbackController));
         winFeedback.ScorePopupPrefab = scorePopup.GetComponent<CoinAmountFeedbackController>();
+        winFeedback.ScorePopupPrefab.Texts = new[] { scorePopup.GetComponent<TextFormatter>() };
         add(InGameFeedback.FeedbackType.Win, winFeedback);
 
         // Poker hand and joker bonus: text and score, coins per card, over while the clip plays.

@@ -44,12 +44,6 @@ public class RoundEndTests : WorldTest
         get { return Round.Banners.Entries.Select(e => e.Banner).Single(b => b.IsShowing); }
     }
 
-    private static void Click(string name, float wait = 2f)
-    {
-        Assert.True(EngineHost.Click(name), "nothing clickable named " + name);
-        EngineHost.Run(wait);
-    }
-
     [Fact]
     public void OutOfSpinsAPackCostsTheNextProgressiveStepAndGivesItsSpins()
     {
@@ -59,7 +53,7 @@ public class RoundEndTests : WorldTest
         {
             RunOutOfSpins();
             Assert.Equal("PreWinPaidBanner", Shown.name);
-            Click("BuySpinsButton");
+            Click("BuySpinsButton", 2);
             coins -= cost;
             Assert.Equal(coins, Get<CoinPurse>().Coins);
             Assert.Equal(5, Round.AdjustedSpins);
@@ -73,7 +67,7 @@ public class RoundEndTests : WorldTest
         PlayFromLobby(300, "InGameW2E.Enabled", "true", "InGameW2E.PackSize", "3");
         RunOutOfSpins();
         Assert.Equal("PreWinW2EBanner", Shown.name);
-        Click("WatchAdButton");
+        Click("WatchAdButton", 2);
         Assert.Equal(3, Round.AdjustedSpins);
         Assert.Equal(3, Round.State.W2ESpins);
         Assert.Equal(200, Get<CoinPurse>().Coins);

@@ -58,4 +58,58 @@ public abstract class WorldTest : IDisposable
     {
         return World.Player.GetComponent<T>();
     }
+
+    /// <summary>A fresh data folder boots into the tutorial's preset round.</summary>
+    protected void Boot()
+    {
+        World.Build(data);
+        EngineHost.Run(5);
+        Assert.Equal(World.BoardScene, World.StateSwitch.CurrentState);
+    }
+
+    protected static void Click(string name, float wait = 0.5f)
+    {
+        Assert.True(EngineHost.Click(name), "nothing clickable named " + name);
+        EngineHost.Run(wait);
+    }
+
+    /// <summary>Spins with the given reels (ReelManager's own pick-specific switch) and lets them stop.</summary>
+    protected static void Spin(params CardRank[] reels)
+    {
+        ReelManager manager = World.Round.board.Reels;
+        manager.shouldPickSpecific = reels.Length > 0;
+        manager.specificRanks = reels;
+        WaitForSpinButton();
+        Click("SpinButton", 3f);
+    }
+
+    /// <summary>Until the buttons are back (the tutorial's messages hold them for a few seconds).</summary>
+    protected static void WaitForSpinButton()
+    {
+        for (int i = 0; i < 300 && !SpinButtonReady; i++)
+        {
+            EngineHost.Frame();
+        }
+        Assert.True(SpinButtonReady);
+    }
+
+    protected static bool SpinButtonReady
+    {
+        get { return EngineHost.Find("SpinButton").GetComponent<Button>().Clickable; }
+    }
+
+    /// <summary>The tutorial's pattern is both diagonals: A 7 K A 3 on the first spin, then 6 10 - 7 5; Card_5_5 is left.</summary>
+    protected static void MatchTheTutorialPatternButOne()
+    {
+        Spin(CardRank.Ace, CardRank.Seven, CardRank.King, CardRank.Ace, CardRank.Three);
+        foreach (string card in new[] { "Card_1_1", "Card_2_2", "Card_3_3", "Card_2_4", "Card_1_5" })
+        {
+            Click(card);
+        }
+        EngineHost.Run(3);
+        Spin(CardRank.Six, CardRank.Ten, CardRank.Nine, CardRank.Seven, CardRank.Five);
+        Click("Card_5_1");
+        Click("Card_4_2");
+        Click("Card_4_4");
+    }
 }
