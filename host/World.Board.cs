@@ -261,7 +261,10 @@ public static partial class World
         Dialog dialog = obj.AddComponent<Dialog>();
         dialog.showOnEnable = true;
         dialog.disableOnHide = true;
-        Clickable(obj, "CloseButton").gameObject.AddComponent<CloseDialogButtonResponder>().Dialog = dialog;
+        Button close = Clickable(obj, "CloseButton");
+        CloseDialogButtonResponder responder = close.gameObject.AddComponent<CloseDialogButtonResponder>();
+        responder.button = close;
+        responder.Dialog = dialog;
         return obj;
     }
 

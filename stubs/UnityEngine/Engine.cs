@@ -583,6 +583,10 @@ namespace UnityEngine
                     c.waitingOn = nested;
                     return;
                 }
+                // Resumed in the order they yielded, as Unity does: a routine started by another
+                // and yielding first also resumes first.
+                coroutines.Remove(c);
+                coroutines.Add(c);
                 c.yieldFrame = frame;
                 if (y is WaitForSeconds)
                 {
