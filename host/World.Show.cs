@@ -19,6 +19,7 @@ public static partial class World
             lines.Add("player: installed " + stats.InstallDate.ToString("u", CultureInfo.InvariantCulture) + ", device " + Player.GetComponent<Identity>().DeviceId
                 + ", install id " + Player.GetComponent<Identity>().InstallId + ", session " + stats.TotalSessions);
         }
+        DescribeGameServices(lines);
         foreach (Dialog dialog in Object.FindObjectsOfType<Dialog>())
         {
             lines.Add("dialog: " + dialog.name);

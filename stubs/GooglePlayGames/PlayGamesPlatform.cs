@@ -22,6 +22,8 @@ namespace GooglePlayGames
 		public static readonly Dictionary<string, SavedGameRecord> SavedGames = new Dictionary<string, SavedGameRecord>();
 		/// <summary>Test switch: reward data of a completed, unclaimed quest (null when there is none).</summary>
 		public static byte[] ClaimableQuestReward;
+		/// <summary>Test switch: the player has signed out and declines sign-in (Authenticate fails; a signed-in player reads as signed out).</summary>
+		public static bool SignedOut;
 
 		private static PlayGamesPlatform instance;
 
@@ -83,7 +85,7 @@ namespace GooglePlayGames
 
 		public bool IsAuthenticated()
 		{
-			return authenticated;
+			return authenticated && !SignedOut;
 		}
 
 		public void AddIdMapping(string fromId, string toId)
@@ -155,9 +157,9 @@ namespace GooglePlayGames
 
 			public void Authenticate(Action<bool> callback)
 			{
-				platform.authenticated = true;
-				Debug.Log("Play Games stand-in: signed in as the local player");
-				callback(true);
+				platform.authenticated = !SignedOut;
+				Debug.Log(SignedOut ? "Play Games stand-in: sign-in declined" : "Play Games stand-in: signed in as the local player");
+				callback(!SignedOut);
 			}
 		}
 

@@ -169,6 +169,7 @@ namespace ZenteNix.GameServices {
                     var cloudDataStore = new IOSCloudDataStore();
                     CloudDataStore = cloudDataStore;
                     cloudDataStore.Initialized += OnDataStoreInitialized;
+                    cloudDataStore.CloudDataChanged += (sender, e) => CloudDataChanged(this, e);
                     cloudDataStore.Initialize();
                 } else {
                     CloudDataStore = new NullPlatformCloudDataStore();
