@@ -57,6 +57,7 @@ public static partial class World
         coins.AddComponent<TextMesh>();
         coins.AddComponent<CoinsText>();
         BuildQuestNav(root, cards);
+        BuildGameServicesButtons(root);
         root.SetActive(true);
     }
 
