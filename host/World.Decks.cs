@@ -56,6 +56,7 @@ public static partial class World
         buy.gameObject.AddComponent<TextFormatter>().Format = "buy {0}";
         display.DefaultPanel = New<DeckPackDisplay.ButtonPanel>("PanelObject", panel, "BuyWCoinsButton", buy);
         display.IosPanel = display.DefaultPanel;
+        display.DefaultPanel.BuyWCashButton = DeckPackCashButton(panel);
         display.SellText = card.GetComponent<ZenteNix.Localization.TextLocalizer>();
         display.SellTextKeys = new string[0];
         return display;

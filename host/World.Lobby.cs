@@ -56,6 +56,7 @@ public static partial class World
         GameObject coins = Child(root, "Coins");
         coins.AddComponent<TextMesh>();
         coins.AddComponent<CoinsText>();
+        BuildLobbyStore(root, cards, tabs, coins);
         root.SetActive(true);
     }
 
@@ -68,6 +69,7 @@ public static partial class World
         progression.SlideAnimationRoot = slide;
         progression.PlayButton = ClickablePrefab("PlayButton", slide.transform);
         progression.W2EButton = ClickablePrefab("W2EButton", slide.transform);
+        progression.BuyDialogButton = ClickablePrefab("BuyCoinsButton", slide.transform);
         progression.W2ELocation = "lobby";
         GameObject cost = EngineHost.NewPrefab("AnteCost", slide.transform, typeof(TextMesh), typeof(TextFormatter));
         progression.CostText = cost.GetComponent<TextFormatter>();

@@ -213,11 +213,13 @@ public class ClientStoreAssets : IStoreAssets
 			{
 				// not much to do; skip the field and ignore the exception.
 				Debug.LogError(string.Format("Bad runtime payment offer <{0}>: Missing fields", offerId));
+				result = null;
 			}
 			catch (Exception ex)
 			{
 				Debug.LogError(string.Format("Bad runtime payment offer <{0}>: Invalid JSON", offerId));
 				Debug.LogException(ex);
+				result = null;
 			}
 			if (result != null)
 			{
@@ -299,6 +301,7 @@ public class ClientStoreAssets : IStoreAssets
 			{
 				Debug.LogError(string.Format("Bad runtime consumable offer <{0}>: Invalid JSON", offerId));
 				Debug.LogException(ex);
+				result = null;
 			}
 			if (result != null)
 			{

@@ -101,6 +101,7 @@ public class GoodsGranter : MonoBehaviour
         // Unsubscribe so that restores started elsewhere do not clear waitingForSoomla or finish a
         // later grant.
         GetComponent<ClientStore>().TransactionsRestored -= OnTransactionsRestored;
+        grantedGoods.AddRange(restoredItems.Select(id => new GrantedGood(id, GrantedGood.TYPE_DECK, id)));
         waitingForSoomla = false;
         if (HasFinished())
             GrantFinished();

@@ -1,0 +1,276 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Device;
+using Soomla.Store;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Coins and store: buying coins, deck packs, restore and granted goods, bonus and free coins.</summary>
+public class StoreTests : WorldTest
+{
+    public override void Dispose()
+    {
+        SoomlaStore.TestPays = false;
+        SoomlaStore.TestRestoredItemIds.Clear();
+        LocalNotifications.OpenedFromKind = null;
+        LocalNotifications.CancelAll();
+        World.StopServer();
+        base.Dispose();
+    }
+
+    private static ClientStore Store
+    {
+        get { return ClientStoreSingleton.Instance.GetComponent<ClientStore>(); }
+    }
+
+    /// <summary>The saved runtime config the next boot starts on (key, value, ...).</summary>
+    private void SaveConfig(params string[] keyValues)
+    {
+        var values = new Dictionary<string, object>();
+        for (int i = 0; i < keyValues.Length; i += 2)
+        {
+            values[keyValues[i]] = keyValues[i + 1];
+        }
+        Directory.CreateDirectory(data);
+        File.WriteAllText(Path.Combine(data, "runtime-configuration.json"),
+            AmplitudeNS.MiniJSON.Json.Serialize(new Dictionary<string, object> { { "version", "2.0" }, { "data", values } }));
+    }
+
+    private static string[] Texts(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(t => t.name == name).Select(t => t.text).ToArray();
+    }
+
+    private static void Click(string name, float seconds = 1)
+    {
+        Assert.True(EngineHost.Click(name), name);
+        EngineHost.Run(seconds);
+    }
+
+    [Fact]
+    public void ABoughtSlotIsCancelledWhileUnpaidAndPaysTheCoinsWhenPaid()
+    {
+        BootToLobby(1000);
+        Click("BuyCoinsButton");
+        Assert.Equal(new[] { "1,000 coins", "5,000 coins", "12,000 coins" }, Texts("CoinSlot(Clone)"));
+        Assert.Equal(new[] { "$0.99", "$3.99", "$7.99" }, Texts("Price"));
+
+        Click("BuySlotButton");
+        Assert.NotNull(EngineHost.Find("PurchaseVeil"));
+        Click("RetryPurchaseButton");
+        Assert.Single(EngineHost.AllObjects, g => g.name == "PurchaseCanceledDialog(Clone)");
+        Click("ClosePurchaseButton");
+        Assert.Null(EngineHost.Find("PurchaseCanceledDialog(Clone)"));
+        Assert.Null(EngineHost.Find("PurchaseVeil"));
+        Assert.Equal(1000, Get<CoinPurse>().Coins);
+
+        SoomlaStore.TestPays = true;
+        Click("BuySlotButton");
+        Assert.Equal(2000, Get<CoinPurse>().Coins);
+        Assert.Equal(new[] { "+1,000 coins" }, Texts("CoinAwardDialog(Clone)"));
+        Click("CollectCoinsButton");
+        Assert.Null(EngineHost.Find("CoinAwardDialog(Clone)"));
+        Assert.Equal(2000, Get<CoinPurse>().DisplayCoins);
+        Click("CloseStoreButton");
+        Assert.Null(EngineHost.Find("BuyCoinsDialog(Clone)"));
+    }
+
+    [Fact]
+    public void StoreConfigPicksTheSlotsByBuyerAndSkipsBadOffers()
+    {
+        SaveConfig("CoinOffers.promo", "{\"title\":\"Promo\",\"cost\":1.99,\"sku-gp\":\"coins_promo\",\"coins\":3000,\"stats-identifier\":\"promo\"}",
+            "CoinOffers.nocoins", "{\"title\":\"No coins\",\"cost\":0.99,\"sku-gp\":\"coins_nocoins\",\"stats-identifier\":\"nocoins\"}",
+            "CoinOffers.broken", "{oops",
+            "StoreConfig", "{\"first-time-buyer\":[{\"offer-id\":\"nocoins\"},{\"offer-id\":\"promo\"},{\"prefab\":\"none\"}],\"default\":[{\"offer-id\":\"coins-large\"}]}");
+        BootToLobby(1000);
+        Assert.Null(Store.Assets.GetOfferById("nocoins"));
+        Assert.Null(Store.Assets.GetOfferById("broken"));
+
+        Click("BuyCoinsButton");
+        Assert.Equal(new[] { "3,000 coins" }, Texts("CoinSlot(Clone)"));
+        SoomlaStore.TestPays = true;
+        Click("BuySlotButton");
+        Assert.Equal(4000, Get<CoinPurse>().Coins);
+        Assert.Contains(EngineHost.Log, l => l.Contains("buy:coins-medium"));
+        Click("CollectCoinsButton");
+        Click("CloseStoreButton");
+
+        // Once the player has paid, the default slots show; slots the list does not reach keep their own offers.
+        Click("BuyCoinsButton");
+        Assert.Equal(new[] { "12,000 coins", "5,000 coins", "12,000 coins" }, Texts("CoinSlot(Clone)"));
+    }
+
+    [Fact]
+    public void FailedPurchasesAnswerWithTheirErrorCodes()
+    {
+        BootToLobby(1000);
+        var responses = new List<PaymentResponse>();
+        Store.OnPurchase += responses.Add;
+        PurchasableVirtualItem small = Store.Assets.GetItemByItemId("coins_1000");
+
+        Store.PurchaseItem("coins_1000");
+        EngineHost.Frame();
+        Click("ClosePurchaseButton");
+        Store.PurchaseItem("no_such_item");
+        EngineHost.Frame();
+        Click("ClosePurchaseButton");
+        // A receipt whose payload the game never issued, and a refund.
+        StoreEvents.OnMarketPurchase(small, "forged", new Dictionary<string, string>());
+        StoreEvents.OnMarketRefund(small);
+
+        Assert.Equal(new[] { PaymentErrorCode.MARKET_PURCHASE_CANCELLED, PaymentErrorCode.UNEXPECTED_ERROR, PaymentErrorCode.UNMATCHED_PAYLOAD, PaymentErrorCode.MARKET_REFUND_CODE },
+            responses.Select(r => r.errorCode));
+        Assert.All(responses, r => Assert.False(r.success));
+        Assert.Equal(1000, Get<CoinPurse>().Coins);
+    }
+
+    [Theory]
+    [InlineData(null, 6000, 1000, true)]
+    [InlineData("2000", 3000, 1000, true)]
+    [InlineData(null, 4000, 4000, false)]
+    public void ADeckPackBoughtWithCoinsShowsItsDecksInTheLobby(string packCost, int coins, int coinsAfter, bool bought)
+    {
+        if (packCost != null)
+        {
+            SaveConfig("DeckPackCost.Pack2", packCost);
+        }
+        BootToLobby(coins);
+        Assert.Null(Card("Desert"));
+        SwipeLobby(-30);
+        Click("BuyDeckPackButton");
+
+        Assert.Equal(coinsAfter, Get<CoinPurse>().Coins);
+        Assert.Equal(bought, Get<PlayerProgression>().GetDeckPackPurchasedState("Pack2"));
+        Assert.Equal(bought, World.DeckNames[1].All(deck => Card(deck) != null));
+    }
+
+    [Fact]
+    public void ADeckPackBoughtWithCashUsesTheConfiguredOfferAndUnlocksOnlyWhenPaid()
+    {
+        SaveConfig("DeckPackOfferId", "deckpack-sale", "Consumables.deckpack-sale", "{\"title\":\"Sale\",\"cost\":0.99,\"sku-gp\":\"deckpack_sale\"}");
+        BootToLobby(1000);
+        SwipeLobby(-30);
+        Assert.Equal(new[] { "buy for $0.99" }, Texts("BuyDeckPackWithCashButton"));
+
+        Click("BuyDeckPackWithCashButton");
+        Click("ClosePurchaseButton");
+        Assert.False(Get<PlayerProgression>().GetDeckPackPurchasedState("Pack2"));
+
+        SoomlaStore.TestPays = true;
+        Click("BuyDeckPackWithCashButton");
+        Assert.Contains(EngineHost.Log, l => l.Contains("purchase of deckpack_sale paid"));
+        Assert.NotNull(EngineHost.Find("DeckPackPurchasedDialog(Clone)"));
+        Assert.True(Get<PlayerProgression>().GetDeckPackPurchasedState("Pack2"));
+        Assert.NotNull(Card("Desert"));
+        Assert.Equal(1000, Get<CoinPurse>().Coins);
+    }
+
+    private string WriteGrants(string json)
+    {
+        string path = Path.Combine(data, "grants.json");
+        Directory.CreateDirectory(data);
+        File.WriteAllText(path, "{\"00:00:00:00:00:00\":" + json + "}");
+        return path;
+    }
+
+    /// <summary>Clicks restore and returns the dialog's text after closing it.</summary>
+    private static string Restore()
+    {
+        Click("RestorePurchasesButton", 2);
+        Assert.Null(EngineHost.Find("RestoreVeil"));
+        string text = Texts("RestoreTransactionsDialog(Clone)").Single();
+        Click("RestoreOkButton");
+        return text;
+    }
+
+    [Fact]
+    public void RestoreAddsGrantedCoinsAndStarsAndTheRestoredDeckPacks()
+    {
+        World.StartServer(null, WriteGrants("[{\"ID\":\"g1\",\"Type\":\"Coins\",\"Quantity\":750},{\"ID\":\"g2\",\"Type\":\"Stars\",\"Subtype\":\"Relative\",\"Quantity\":2}]"));
+        SoomlaStore.TestRestoredItemIds.Add("Pack2");
+        BootToLobby(1000);
+
+        Assert.Equal("3 purchases restored", Restore());
+        Assert.Equal(1750, Get<CoinPurse>().Coins);
+        Assert.Equal(3, Get<PlayerProgression>().GetTotalNumCompletedLevels());
+        Assert.True(Get<PlayerProgression>().GetDeckPackPurchasedState("Pack2"));
+        Assert.NotNull(Card("Desert"));
+    }
+
+    [Fact]
+    public void GrantsAreRedeemedOnceAndAnUnreachableServerStillEndsTheRestore()
+    {
+        World.StartServer(null, WriteGrants("[{\"ID\":\"g1\",\"Type\":\"Coins\",\"Quantity\":750}]"));
+        BootToLobby(1000);
+        Assert.Equal("1 purchase restored", Restore());
+        Assert.Equal("0 purchases restored", Restore());
+        World.StopServer();
+        Assert.Equal("0 purchases restored", Restore());
+        Assert.Equal(1750, Get<CoinPurse>().Coins);
+    }
+
+    private static NotificationManager Notifications
+    {
+        get { return NotificationSingleton.Get<NotificationManager>(); }
+    }
+
+    [Fact]
+    public void TheBonusCoinsTabPaysOnceThenCountsDownAndSchedulesItsNotification()
+    {
+        BootToLobby(1000);
+        Assert.NotNull(EngineHost.Find("BonusReady"));
+        Click("BonusCoinsTab", 2);
+        Assert.Equal(1000 + World.BonusCoins, Get<CoinPurse>().Coins);
+        Assert.Equal(1000 + World.BonusCoins, Get<CoinPurse>().DisplayCoins);
+        Assert.Null(EngineHost.Find("BonusReady"));
+        Assert.Equal(new[] { "next bonus in 4h 00m" }, Texts("BonusCountdown"));
+
+        Click("BonusCoinsTab");
+        Assert.Equal(1000 + World.BonusCoins, Get<CoinPurse>().Coins);
+
+        Notifications.gameObject.SendMessage("OnApplicationPause", true);
+        LocalNotifications.Notification note = LocalNotifications.Scheduled.Single(n => n.Title == "Bonus coins");
+        Assert.Equal(Get<Appointments>().GetAppointmentByKey(World.BonusCoinsKey).Time, note.FireTimeUtc);
+    }
+
+    [Fact]
+    public void TheBonusComesBackAfterItsCooldownAndAnAdDialogLeftByNoStillPays()
+    {
+        SaveConfig("BonusCoins.Ad.LookbackCount", "1", "BonusCoins.Ad.RequiredCount", "1");
+        BootToLobby(1000);
+        Click("BonusCoinsTab");
+        Assert.Equal(1000, Get<CoinPurse>().Coins);
+        Click("BonusAdNoButton", 2);
+        Assert.Equal(1000 + World.BonusCoins, Get<CoinPurse>().Coins);
+        Assert.InRange(Get<Appointments>().GetTimeRemaining(World.BonusCoinsKey), TimeSpan.FromHours(4) - TimeSpan.FromMinutes(1), TimeSpan.FromHours(4));
+
+        // The cooldown runs out.
+        Get<Appointments>().GetAppointmentByKey(World.BonusCoinsKey).Time = DateTime.UtcNow;
+        EngineHost.Run(2);
+        Assert.NotNull(EngineHost.Find("BonusReady"));
+        Click("BonusCoinsTab");
+        Click("BonusAdOkButton", 2);
+        Assert.Equal(1000 + 2 * World.BonusCoins, Get<CoinPurse>().Coins);
+    }
+
+    [Fact]
+    public void FreeCoinsPayOnceWhenTheGameIsOpenedFromTheirNotification()
+    {
+        LocalNotifications.OpenedFromKind = NotificationType.FreeCoins.ToString();
+        BootToLobby(1000);
+        Assert.Equal(1000 + World.FreeCoins, Get<CoinPurse>().Coins);
+        Assert.Equal(new[] { "+500 coins" }, Texts("CoinAwardDialog(Clone)"));
+        EngineHost.Find(World.LobbyScene).SendMessage("OnScreenTransitionInFinished");
+        Assert.Equal(1000 + World.FreeCoins, Get<CoinPurse>().Coins);
+
+        // Going to the background schedules the next free coins, on a weekend day at 18:00 at least 12 hours on.
+        Notifications.gameObject.SendMessage("OnApplicationPause", true);
+        LocalNotifications.Notification note = LocalNotifications.Scheduled.Single(n => n.Title == "Collect 500 free coins!");
+        DateTime local = note.FireTimeUtc.ToLocalTime();
+        Assert.Contains(local.DayOfWeek, new[] { DayOfWeek.Saturday, DayOfWeek.Sunday });
+        Assert.Equal(TimeSpan.FromHours(18), local.TimeOfDay);
+        Assert.True(local >= DateTime.Now.AddHours(12));
+    }
+}
