@@ -178,8 +178,7 @@ public static partial class World
         gsm.cardSelectionScreenName = LobbyScene;
         gsm.postGameSceneName = LobbyScene;
         gsm.MenuButton = Child(root, "MenuButton").AddComponent<BoxCollider2D>();
-        gsm.coinsDialog = Child(root, "BuyCoins").AddComponent<BuyCoinsDialogController>();
-        gsm.coinsDialog.Dialogs = new BuyCoinsDialogController.DialogMapping[0];
+        gsm.coinsDialog = BuyCoinsScreen(root);
         gsm.settingsDialog = Child(root, "Settings");
         gsm.settingsDialog.SetActive(false);
         BuildRoundEnd(root, gsm, spinButtons);

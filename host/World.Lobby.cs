@@ -58,6 +58,7 @@ public static partial class World
         coins.AddComponent<CoinsText>();
         BuildQuestNav(root, cards);
         BuildGameServicesButtons(root);
+        BuildLobbyStore(root, cards, tabs, coins);
         root.SetActive(true);
     }
 
@@ -70,6 +71,7 @@ public static partial class World
         progression.SlideAnimationRoot = slide;
         progression.PlayButton = ClickablePrefab("PlayButton", slide.transform);
         progression.W2EButton = ClickablePrefab("W2EButton", slide.transform);
+        progression.BuyDialogButton = ClickablePrefab("BuyCoinsButton", slide.transform);
         progression.W2ELocation = "lobby";
         GameObject cost = EngineHost.NewPrefab("AnteCost", slide.transform, typeof(TextMesh), typeof(TextFormatter));
         progression.CostText = cost.GetComponent<TextFormatter>();

@@ -62,15 +62,7 @@ public class LobbyTests : WorldTest
     public void ALockedDeckCannotBeStarted()
     {
         BootToLobby(1000);
-        GameObject swipeArea = EngineHost.Find("SwipeArea");
-        Func<float, Vector3> at = x => Camera.main.WorldToScreenPoint(new Vector3(x, 0, 0));
-        EngineHost.MousePosition = at(0);
-        swipeArea.SendMessage("OnMouseDown");
-        EngineHost.Frame();
-        EngineHost.MousePosition = at(-10);
-        swipeArea.SendMessage("OnMouseDrag");
-        swipeArea.SendMessage("OnMouseUp");
-        EngineHost.Run(1);
+        SwipeLobby(-10);
 
         Assert.Equal("Garden", Get<PlayerProgression>().currentDeck.deckName);
         Assert.False(Card("Garden").Unlocked);

@@ -48,9 +48,10 @@ public abstract class WorldTest : IDisposable
         return EngineHost.AllObjects.Select(g => g.GetComponent<SwipableCardCollection>()).FirstOrDefault(c => c != null);
     }
 
+    /// <summary>The lobby's card of that deck, or null.</summary>
     protected static LevelCardProgression Card(string deck)
     {
-        return EngineHost.AllObjects.Select(g => g.GetComponent<LevelCardProgression>()).First(c => c != null && c.DeckData.deckName == deck);
+        return EngineHost.AllObjects.Select(g => g.GetComponent<LevelCardProgression>()).FirstOrDefault(c => c != null && c.DeckData.deckName == deck);
     }
 
     /// <summary>The player's component of that type.</summary>
@@ -111,5 +112,19 @@ public abstract class WorldTest : IDisposable
         Click("Card_5_1");
         Click("Card_4_2");
         Click("Card_4_4");
+    }
+
+    /// <summary>Drags the lobby's cards by dx (world units; one card is 10 to the left) and lets them settle.</summary>
+    protected static void SwipeLobby(float dx)
+    {
+        GameObject swipeArea = EngineHost.Find("SwipeArea");
+        Func<float, Vector3> at = x => Camera.main.WorldToScreenPoint(new Vector3(x, 0, 0));
+        EngineHost.MousePosition = at(0);
+        swipeArea.SendMessage("OnMouseDown");
+        EngineHost.Frame();
+        EngineHost.MousePosition = at(dx);
+        swipeArea.SendMessage("OnMouseDrag");
+        swipeArea.SendMessage("OnMouseUp");
+        EngineHost.Run(1);
     }
 }
