@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// The Unity player's part: builds the boot world, runs frames and the steps given on the command line.
-/// Usage: [--data DIR] [wait S | click NAME | show]...
+/// Usage: [--data DIR] [wait S | click NAME | key NAME | show]...
 /// </summary>
 public static class Program
 {
@@ -55,6 +55,18 @@ public static class Program
                 if (!EngineHost.Click(name))
                 {
                     Console.WriteLine("[host] nothing clickable named '" + name + "'");
+                }
+            }
+            else if (step == "key" && i + 1 < steps.Count)
+            {
+                KeyCode key;
+                if (Enum.TryParse(steps[++i], true, out key))
+                {
+                    EngineHost.PressKey(key);
+                }
+                else
+                {
+                    Console.WriteLine("[host] no key named '" + steps[i] + "'");
                 }
             }
             else if (step == "show")

@@ -180,8 +180,7 @@ public static partial class World
         gsm.MenuButton = Child(root, "MenuButton").AddComponent<BoxCollider2D>();
         gsm.coinsDialog = Child(root, "BuyCoins").AddComponent<BuyCoinsDialogController>();
         gsm.coinsDialog.Dialogs = new BuyCoinsDialogController.DialogMapping[0];
-        gsm.settingsDialog = Child(root, "Settings");
-        gsm.settingsDialog.SetActive(false);
+        gsm.settingsDialog = SettingsMenu(root, gsm.MenuButton.gameObject.AddComponent<Button>());
         root.SetActive(true);
     }
 

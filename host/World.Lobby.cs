@@ -56,6 +56,7 @@ public static partial class World
         GameObject coins = Child(root, "Coins");
         coins.AddComponent<TextMesh>();
         coins.AddComponent<CoinsText>();
+        BuildLobbyDialogs(root, cards);
         root.SetActive(true);
     }
 

@@ -23,6 +23,7 @@ public static partial class World
         {
             lines.Add("dialog: " + dialog.name);
         }
+        DescribeDialogs(lines);
         DescribeLobby(lines);
         DescribeBoard(lines);
         foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>().Where(t => !string.IsNullOrEmpty(t.text)))
@@ -39,4 +40,5 @@ public static partial class World
 
     static partial void DescribeLobby(List<string> lines);
     static partial void DescribeBoard(List<string> lines);
+    static partial void DescribeDialogs(List<string> lines);
 }

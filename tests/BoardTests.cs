@@ -17,40 +17,9 @@ public class BoardTests : WorldTest
         Assert.Equal(World.BoardScene, World.StateSwitch.CurrentState);
     }
 
-    private static void Click(string name, float wait = 0.5f)
-    {
-        Assert.True(EngineHost.Click(name), "nothing clickable named " + name);
-        EngineHost.Run(wait);
-    }
-
-    /// <summary>Spins with the given reels (ReelManager's own pick-specific switch) and lets them stop.</summary>
-    private static void Spin(params CardRank[] reels)
-    {
-        ReelManager manager = Board.Reels;
-        manager.shouldPickSpecific = reels.Length > 0;
-        manager.specificRanks = reels;
-        WaitForSpinButton();
-        Click("SpinButton", 3f);
-    }
-
-    /// <summary>Until the buttons are back (the tutorial's messages hold them for a few seconds).</summary>
-    private static void WaitForSpinButton()
-    {
-        for (int i = 0; i < 300 && !SpinButtonReady; i++)
-        {
-            EngineHost.Frame();
-        }
-        Assert.True(SpinButtonReady);
-    }
-
     private static CardState Cell(int row, int column)
     {
         return Board.State.BoardCards[column - 1][row - 1];
-    }
-
-    private static bool SpinButtonReady
-    {
-        get { return EngineHost.Find("SpinButton").GetComponent<Button>().Clickable; }
     }
 
     [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -8,36 +7,6 @@ using Xunit;
 /// <summary>The lobby ("CardSelector"): choosing a deck, the ante, the short-of-coins path, the post-game steps.</summary>
 public class LobbyTests : WorldTest
 {
-    /// <summary>
-    /// Boots with the tutorial round won (Classic: one level) and the given coins; beforeLobbyIn runs
-    /// once the lobby is built, before it comes on screen.
-    /// </summary>
-    private void BootToLobby(int coins, Action<SwipableCardCollection> beforeLobbyIn = null)
-    {
-        Directory.CreateDirectory(data);
-        File.WriteAllText(Path.Combine(data, "progression.json"),
-            "{\"version\":\"2.0\",\"data\":{\"progression-states\":{\"Classic\":{\"Unlocked\":true,\"CompletedLevelsCount\":1}}}}");
-        File.WriteAllText(Path.Combine(data, "coins.json"), "{\"version\":\"2.0\",\"data\":{\"amount\":" + coins + "}}");
-        World.Build(data);
-        SwipableCardCollection cards = null;
-        for (int i = 0; i < 300 && cards == null; i++)
-        {
-            EngineHost.Frame();
-            cards = Collection();
-        }
-        if (beforeLobbyIn != null)
-        {
-            beforeLobbyIn(cards);
-        }
-        EngineHost.Run(5);
-        Assert.Equal(World.LobbyScene, World.StateSwitch.CurrentState);
-    }
-
-    private static SwipableCardCollection Collection()
-    {
-        return EngineHost.AllObjects.Select(g => g.GetComponent<SwipableCardCollection>()).FirstOrDefault(c => c != null);
-    }
-
     private static LevelCardProgression Card(string deck)
     {
         return EngineHost.AllObjects.Select(g => g.GetComponent<LevelCardProgression>()).First(c => c != null && c.DeckData.deckName == deck);

@@ -152,6 +152,9 @@ namespace UnityEngine
             Input.pendingMouseUp.Add(0);
             return true;
         }
+
+        /// <summary>Presses and releases a key (the Android back key is Escape): Input.GetKeyUp reads it during the next frame.</summary>
+        public static void PressKey(KeyCode key) { Input.pendingKeyUp.Add(key); }
     }
 
     internal static class Engine

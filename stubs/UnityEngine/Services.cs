@@ -92,29 +92,35 @@ namespace UnityEngine
         internal static Vector3 mousePositionRaw;
         internal static HashSet<int> pendingMouseUp = new HashSet<int>();
         private static HashSet<int> mouseUp = new HashSet<int>();
+        internal static HashSet<KeyCode> pendingKeyUp = new HashSet<KeyCode>();
+        private static HashSet<KeyCode> keyUp = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get { return mousePositionRaw; } }
         public static int touchCount { get { return 0; } }
         public static bool GetMouseButtonUp(int button) { return mouseUp.Contains(button); }
 
-        /// <summary>No keys are pressed here (the host has no key step).</summary>
-        public static bool GetKeyUp(KeyCode key) { return false; }
+        /// <summary>True during the frame after the host pressed the key (EngineHost.PressKey).</summary>
+        public static bool GetKeyUp(KeyCode key) { return keyUp.Contains(key); }
 
         internal static void BeginFrame()
         {
             mouseUp = pendingMouseUp;
             pendingMouseUp = new HashSet<int>();
+            keyUp = pendingKeyUp;
+            pendingKeyUp = new HashSet<KeyCode>();
         }
 
         internal static void EndFrame()
         {
             mouseUp.Clear();
+            keyUp.Clear();
         }
 
         internal static void Reset()
         {
             EndFrame();
             pendingMouseUp.Clear();
+            pendingKeyUp.Clear();
             mousePositionRaw = Vector3.zero;
         }
     }
