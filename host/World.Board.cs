@@ -179,8 +179,7 @@ public static partial class World
         gsm.postGameSceneName = LobbyScene;
         gsm.MenuButton = Child(root, "MenuButton").AddComponent<BoxCollider2D>();
         gsm.coinsDialog = BuyCoinsScreen(root);
-        gsm.settingsDialog = Child(root, "Settings");
-        gsm.settingsDialog.SetActive(false);
+        gsm.settingsDialog = SettingsMenu(root, gsm.MenuButton.gameObject.AddComponent<Button>());
         BuildRoundEnd(root, gsm, spinButtons);
         root.SetActive(true);
     }

@@ -59,6 +59,7 @@ public static partial class World
         BuildQuestNav(root, cards);
         BuildGameServicesButtons(root);
         BuildLobbyStore(root, cards, tabs, coins);
+        BuildLobbyDialogs(root, cards);
         root.SetActive(true);
     }
 

@@ -27,11 +27,11 @@ public static partial class World
             paid.SpinCostConfig = gsm.SpinCostConfig;
             paid.BuyButton = Clickable(panel, "BuySpinsButton");
             paid.CloseButton = Clickable(panel, "NoThanksButton");
-            paid.SpinsText = Localized(panel, "SpinsText", null);
+            paid.SpinsText = Localized(panel, "SpinsText", null, false);
             paid.SingleSpinLocKey = "Banners.Paid.Spin";
             paid.MultipleSpinsLocKey = "Banners.Paid.Spins";
-            paid.CostText = Localized(panel, "CostText", "Banners.Paid.Cost");
-            paid.MaxPotText = Localized(panel, "MaxPotText", "Banners.MaxPot");
+            paid.CostText = Localized(panel, "CostText", "Banners.Paid.Cost", false);
+            paid.MaxPotText = Localized(panel, "MaxPotText", "Banners.MaxPot", false);
             paid.CoinMultiplier = postWin ? 2 : 1;
             paid.IncludePatternBonus = !postWin;
             paid.IncludeCurrentCoins = true;
@@ -42,14 +42,14 @@ public static partial class World
             w2e.W2ELocation = InGameW2ELocation;
             w2e.W2EButton = Clickable(panel, "WatchAdButton");
             w2e.CloseButton = Clickable(panel, "NoThanksButton");
-            w2e.SpinsText = Localized(panel, "SpinsText", "Banners.W2E.Spins");
+            w2e.SpinsText = Localized(panel, "SpinsText", "Banners.W2E.Spins", false);
 
             CashOutBannerController cashOut = Banner<CashOutBannerController>(banners, when + "CashOutBanner", out panel);
             cashOut.GameStateManager = gsm;
             cashOut.ContinueButton = Clickable(panel, "ContinueButton");
             cashOut.CashOutButton = Clickable(panel, "CashOutButton");
             cashOut.CloseButton = Clickable(panel, "CloseButton");
-            cashOut.MaxPotText = Localized(panel, "MaxPotText", "Banners.MaxPot");
+            cashOut.MaxPotText = Localized(panel, "MaxPotText", "Banners.MaxPot", false);
             cashOut.CoinMultiplier = paid.CoinMultiplier;
             cashOut.IncludePatternBonus = paid.IncludePatternBonus;
             cashOut.IncludeCurrentCoins = true;
@@ -68,7 +68,7 @@ public static partial class World
         adOnRestart.AdDisplay = Child(root, "AdDisplay").AddComponent<AdDisplay>();
         adOnRestart.BannerManager = manager;
         adOnRestart.ThanksBanner = Banner<BannerController>(banners, "ThanksBanner", out thanksPanel);
-        Localized(thanksPanel, "ThanksText", "Banners.Thanks");
+        Localized(thanksPanel, "ThanksText", "Banners.Thanks", false);
         adOnRestart.SpinButtonController = spinButtons;
         root.AddComponent<BannerShower>();
     }
@@ -88,15 +88,5 @@ public static partial class World
     private static GameStateManager.BannerCollection.StateEntry BannerEntry(GameStateManager.BannerCollection.State state, BannerController banner)
     {
         return new GameStateManager.BannerCollection.StateEntry { State = state, Banner = banner };
-    }
-
-    /// <summary>A one-line localized text.</summary>
-    private static TextLocalizer Localized(GameObject parent, string name, string key)
-    {
-        GameObject obj = Child(parent, name);
-        TextLocalizer text = obj.AddComponent<TextLocalizer>();
-        text.Key = key;
-        text.Lines = new[] { new TextLocalizer.Line { Meshes = new[] { obj.AddComponent<TextMesh>() } } };
-        return text;
     }
 }

@@ -24,6 +24,7 @@ public static partial class World
         {
             lines.Add("dialog: " + dialog.name);
         }
+        DescribeDialogs(lines);
         DescribeLobby(lines);
         DescribeBoard(lines);
         DescribeQuests(lines);
@@ -41,4 +42,5 @@ public static partial class World
 
     static partial void DescribeLobby(List<string> lines);
     static partial void DescribeBoard(List<string> lines);
+    static partial void DescribeDialogs(List<string> lines);
 }

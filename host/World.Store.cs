@@ -9,7 +9,7 @@ using ZenteNix.Unity;
 /// the deck pack unlock, each deck pack as a restorable item named after it) and ClientStore's
 /// dialogs; in the lobby the buy-coins dialog (opened by the focused deck's "BuyCoinsButton"), the
 /// bonus coins tab ("BonusCoinsTab", a countdown while it cools down), the free-coins award on the
-/// root (screen messages reach only the root) and a restore purchases button.
+/// root (screen messages reach only the root); the restore purchases button that the settings menu holds.
 /// </summary>
 public static partial class World
 {
@@ -48,7 +48,6 @@ public static partial class World
         free.NotificationDays = new[] { DayOfWeek.Saturday, DayOfWeek.Sunday };
         free.NotificationTime = new SerializableTimeSpan { Hours = 18 };
         free.MinimumTimeDelta = new SerializableTimeSpan { Hours = 12 };
-        RestorePurchasesButton(root);
     }
 
     /// <summary>The buy-coins dialog: three slots (CoinOfferIds by default), a purchase veil and "CloseStoreButton".</summary>

@@ -178,6 +178,7 @@ public class StoreTests : WorldTest
     /// <summary>Clicks restore and returns the dialog's text after closing it.</summary>
     private static string Restore()
     {
+        Click("SettingsButton", 1);
         Click("RestorePurchasesButton", 2);
         Assert.Null(EngineHost.Find("RestoreVeil"));
         string text = Texts("RestoreTransactionsDialog(Clone)").Single();

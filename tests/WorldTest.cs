@@ -18,16 +18,23 @@ public abstract class WorldTest : IDisposable
         }
     }
 
-    /// <summary>
-    /// Boots with Classic at the given completed levels (default: the tutorial round won) and the
-    /// given coins; beforeLobbyIn runs once the lobby is built, before it comes on screen.
-    /// </summary>
-    protected void BootToLobby(int coins, Action<SwipableCardCollection> beforeLobbyIn = null, int completedLevels = 1)
+    /// <summary>Writes the save file of the component with that serialization key, as GamePersistence does.</summary>
+    protected void Save(string key, string dataJson)
     {
         Directory.CreateDirectory(data);
-        File.WriteAllText(Path.Combine(data, "progression.json"),
-            "{\"version\":\"2.0\",\"data\":{\"progression-states\":{\"Classic\":{\"Unlocked\":true,\"CompletedLevelsCount\":" + completedLevels + "}}}}");
-        File.WriteAllText(Path.Combine(data, "coins.json"), "{\"version\":\"2.0\",\"data\":{\"amount\":" + coins + "}}");
+        File.WriteAllText(Path.Combine(data, key + ".json"), "{\"version\":\"2.0\",\"data\":" + dataJson + "}");
+    }
+
+    /// <summary>
+    /// Boots with Classic at the given completed levels (default: the tutorial round won), the given
+    /// coins and age (adult by default, so the age gate stays shut; -1: never asked); beforeLobbyIn
+    /// runs once the lobby is built, before it comes on screen.
+    /// </summary>
+    protected void BootToLobby(int coins, Action<SwipableCardCollection> beforeLobbyIn = null, int completedLevels = 1, int age = 30)
+    {
+        Save("progression", "{\"progression-states\":{\"Classic\":{\"Unlocked\":true,\"CompletedLevelsCount\":" + completedLevels + "}}}");
+        Save("coins", "{\"amount\":" + coins + "}");
+        Save("identity", "{\"Age\":" + age + "}");
         World.Build(data);
         SwipableCardCollection cards = null;
         for (int i = 0; i < 300 && cards == null; i++)
@@ -60,9 +67,10 @@ public abstract class WorldTest : IDisposable
         return World.Player.GetComponent<T>();
     }
 
-    /// <summary>A fresh data folder boots into the tutorial's preset round.</summary>
+    /// <summary>A fresh data folder (but for an adult age, so no age gate) boots into the tutorial's preset round.</summary>
     protected void Boot()
     {
+        Save("identity", "{\"Age\":30}");
         World.Build(data);
         EngineHost.Run(5);
         Assert.Equal(World.BoardScene, World.StateSwitch.CurrentState);
