@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// The Unity player's part: builds the boot world, runs frames and the steps given on the command line.
-/// Usage: [--data DIR] [wait S | click NAME | key NAME | show]...
+/// Usage: [--data DIR] [wait S | click NAME | drag NAME DX | key NAME | show]...
 /// </summary>
 public static class Program
 {
@@ -55,6 +55,15 @@ public static class Program
                 if (!EngineHost.Click(name))
                 {
                     Console.WriteLine("[host] nothing clickable named '" + name + "'");
+                }
+            }
+            else if (step == "drag" && i + 2 < steps.Count)
+            {
+                string name = steps[++i];
+                float dx;
+                if (!float.TryParse(steps[++i], NumberStyles.Float, CultureInfo.InvariantCulture, out dx) || !EngineHost.Drag(name, dx))
+                {
+                    Console.WriteLine("[host] can't drag '" + name + "' by '" + steps[i] + "'");
                 }
             }
             else if (step == "key" && i + 1 < steps.Count)

@@ -125,14 +125,7 @@ public abstract class WorldTest : IDisposable
     /// <summary>Drags the lobby's cards by dx (world units; one card is 10 to the left) and lets them settle.</summary>
     protected static void SwipeLobby(float dx)
     {
-        GameObject swipeArea = EngineHost.Find("SwipeArea");
-        Func<float, Vector3> at = x => Camera.main.WorldToScreenPoint(new Vector3(x, 0, 0));
-        EngineHost.MousePosition = at(0);
-        swipeArea.SendMessage("OnMouseDown");
-        EngineHost.Frame();
-        EngineHost.MousePosition = at(dx);
-        swipeArea.SendMessage("OnMouseDrag");
-        swipeArea.SendMessage("OnMouseUp");
+        Assert.True(EngineHost.Drag("SwipeArea", dx));
         EngineHost.Run(1);
     }
 }

@@ -139,8 +139,7 @@ namespace UnityEngine
         /// </summary>
         public static bool Click(string name)
         {
-            GameObject target = Engine.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy
-                && g.GetComponents<Collider2D>().Any(c => c.enabled));
+            GameObject target = Touchable(name);
             if (target == null)
             {
                 return false;
@@ -151,6 +150,32 @@ namespace UnityEngine
             target.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
             Input.pendingMouseUp.Add(0);
             return true;
+        }
+
+        /// <summary>
+        /// Swipes across the first such object by dx world units: OnMouseDown, a frame, then
+        /// OnMouseDrag and OnMouseUp at the end point.
+        /// </summary>
+        public static bool Drag(string name, float dx)
+        {
+            GameObject target = Touchable(name);
+            if (target == null)
+            {
+                return false;
+            }
+            Vector3 start = target.transform.position;
+            Input.mousePositionRaw = Camera.main.WorldToScreenPoint(start);
+            target.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+            Frame();
+            Input.mousePositionRaw = Camera.main.WorldToScreenPoint(start + new Vector3(dx, 0f, 0f));
+            target.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
+            target.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+            return true;
+        }
+
+        private static GameObject Touchable(string name)
+        {
+            return Engine.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy && g.GetComponents<Collider2D>().Any(c => c.enabled));
         }
 
         /// <summary>Presses and releases a key (the Android back key is Escape): Input.GetKeyUp reads it during the next frame.</summary>
