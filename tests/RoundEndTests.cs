@@ -62,6 +62,19 @@ public class RoundEndTests : WorldTest
     }
 
     [Fact]
+    public void APackTooDearForThePurseShowsNoCoinsAndOpensTheBuyCoinsDialog()
+    {
+        PlayFromLobby(300);
+        RunOutOfSpins();
+        Click("BuySpinsButton", 3);
+        Assert.Equal(200, Get<CoinPurse>().Coins);
+        Assert.Equal(0, Round.AdjustedSpins);
+        Assert.Contains(EngineHost.Log, l => l.Contains("ui_actions:buy_coins_screen:open:auto:desp_buy"));
+        Assert.NotNull(EngineHost.Find("BuyCoinsDialog(Clone)"));
+        Assert.Equal("PreWinPaidBanner", Shown.name);
+    }
+
+    [Fact]
     public void ShortOfCoinsTheAdBannerGivesTheAdPackOfSpins()
     {
         PlayFromLobby(300, "InGameW2E.Enabled", "true", "InGameW2E.PackSize", "3");
