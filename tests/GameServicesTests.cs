@@ -80,6 +80,9 @@ public class GameServicesTests : WorldTest
         // The round's end posts the lifetime count of straights.
         Assert.Equal(1L, PlayGamesPlatform.Scores["gpg.lb_poker_straight"]);
         Assert.Contains(EngineHost.Log, l => l.Contains("Play Games stand-in: score 1 on gpg.lb_poker_straight"));
+        // The poker hand's feedback ends, so the won round goes back to the lobby.
+        EngineHost.Run(15);
+        Assert.Equal(World.LobbyScene, World.StateSwitch.CurrentState);
     }
 
     [Fact]
