@@ -105,8 +105,8 @@ public static partial class World
         GameObject spinsDisplay = Child(spins, "SpinsLeft");
         Anim(spinsDisplay);
         RemainingSpinNumberDisplay display = spinsDisplay.AddComponent<RemainingSpinNumberDisplay>();
-        display.CurrentText = Text(spinsDisplay, "SpinsLeftText", "{0}");
-        display.NextText = Text(spinsDisplay, "SpinsNextText", "{0}");
+        display.CurrentText = Text(spinsDisplay, "SpinsLeftText", "{0}", false);
+        display.NextText = Text(spinsDisplay, "SpinsNextText", "{0}", false);
         display.DecrementAnimation = Clip("SpinsDecrement", 0.2f);
         display.IncrementAnimation = Clip("SpinsIncrement", 0.1f);
         display.ActiveAnimation = Clip("SpinsActive");
@@ -122,7 +122,7 @@ public static partial class World
         SpinButtonController spinButtons = gsm.spinButtons = buttons.AddComponent<SpinButtonController>();
         GameObject free = Child(buttons, "FreeSpin");
         SpinButtonContainer container = free.AddComponent<SpinButtonContainer>();
-        container.SpinButton = Clickable(free, "SpinButton");
+        container.SpinButton = Clickable(free, "SpinButton", false);
         spinButtons.States = new[] { new SpinButtonController.StateEntry { State = SpinButtonController.State.Free, Container = container, Transitions = new SpinButtonController.StateEntry.Transition[0] } };
         spinButtons.Hints = new ShowHideAnimationController[0];
 
@@ -131,7 +131,7 @@ public static partial class World
         CoinReceiver receiver = roundCoins.AddComponent<CoinReceiver>();
         gsm.SessionCoinsDisplay = roundCoins.AddComponent<CoinAmountDisplay>();
         gsm.SessionCoinsDisplay.Receiver = receiver;
-        gsm.SessionCoinsDisplay.Text = Text(roundCoins, "RoundCoinsText", "round coins {0}");
+        gsm.SessionCoinsDisplay.Text = Text(roundCoins, "RoundCoinsText", "round coins {0}", false);
         gsm.SessionCoinsDisplay.Chest = Child(roundCoins, "Chest");
         Child(root, "Purse").AddComponent<GlobalCoinReceiver>();
 
@@ -149,7 +149,9 @@ public static partial class World
 
         GameObject ftueDialogs = Child(root, "FTUEDialogs");
         board.FTUEDialogs = gsm.FTUEDialogs = ftueDialogs.AddComponent<FTUEDialogs>();
-        gsm.FTUEDialogs.Dialogs = new[] { new FTUEDialogs.Entry { Step = FTUEStep.JokerIntro, Dialog = TutorialDialog(ftueDialogs, "JokerIntroDialog"), Constraints = new RuntimeConfiguration.Constraint[0] } };
+        Dialog jokerIntro = NewDialog<Dialog>(ftueDialogs, "JokerIntroDialog", null);
+        CloseButton(jokerIntro, "CloseButton", false);
+        gsm.FTUEDialogs.Dialogs = new[] { new FTUEDialogs.Entry { Step = FTUEStep.JokerIntro, Dialog = jokerIntro.gameObject, Constraints = new RuntimeConfiguration.Constraint[0] } };
 
         GameObject container2 = Child(root, "BoardContainer");
         BoardContainerController boardContainer = container2.AddComponent<BoardContainerController>();
@@ -234,36 +236,6 @@ public static partial class World
         Anim(obj, card.useAnimation);
         card.ViewControllers = new CardViewController[0];
         return card;
-    }
-
-    private static TextFormatter Text(GameObject parent, string name, string format)
-    {
-        GameObject obj = Child(parent, name);
-        obj.AddComponent<TextMesh>();
-        TextFormatter formatter = obj.AddComponent<TextFormatter>();
-        formatter.Format = format;
-        return formatter;
-    }
-
-    private static Button Clickable(GameObject parent, string name)
-    {
-        GameObject obj = Child(parent, name);
-        obj.AddComponent<BoxCollider2D>();
-        return obj.AddComponent<Button>();
-    }
-
-    private static GameObject TutorialDialog(GameObject parent, string name)
-    {
-        GameObject obj = Child(parent, name);
-        obj.SetActive(false);
-        Dialog dialog = obj.AddComponent<Dialog>();
-        dialog.showOnEnable = true;
-        dialog.disableOnHide = true;
-        Button close = Clickable(obj, "CloseButton");
-        CloseDialogButtonResponder responder = close.gameObject.AddComponent<CloseDialogButtonResponder>();
-        responder.button = close;
-        responder.Dialog = dialog;
-        return obj;
     }
 
     /// <summary>A TextMesh on a prefab child (outside the scene) of a feedback prefab.</summary>

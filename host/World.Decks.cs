@@ -51,7 +51,7 @@ public static partial class World
         GameObject slide = EngineHost.NewPrefab("SlideRoot", card.transform);
         display.SlideAnimationRoot = slide.transform;
         GameObject panel = EngineHost.NewPrefab("BuyPanel", slide.transform);
-        Button buy = ClickablePrefab("BuyDeckPackButton", panel.transform);
+        Button buy = Clickable(panel, "BuyDeckPackButton", true);
         buy.gameObject.AddComponent<TextMesh>();
         buy.gameObject.AddComponent<TextFormatter>().Format = "buy {0}";
         display.DefaultPanel = New<DeckPackDisplay.ButtonPanel>("PanelObject", panel, "BuyWCoinsButton", buy);

@@ -1,9 +1,7 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using ZenteNix.Haptics;
-using ZenteNix.Localization;
 
 /// <summary>
 /// Dialogs and menus: the lobby's start-of-session dialogs (MotdMediator on the lobby's in-transition:
@@ -38,10 +36,10 @@ public static partial class World
         rating.CardCollection = cards;
         rating.QualityPromptDialog = QualityPromptDialog(rating.gameObject);
         rating.LeaveAReviewDialog = NewDialog<Dialog>(rating.gameObject, "LeaveAReviewDialog", "Dialogs.LeaveAReview.Message");
-        Respond<OpenAppPageButtonResponder>(ClickablePrefab("ReviewButton", rating.LeaveAReviewDialog.transform));
-        CloseButton(rating.LeaveAReviewDialog, "ReviewCloseButton");
+        Respond<OpenAppPageButtonResponder>(Clickable(rating.LeaveAReviewDialog.gameObject, "ReviewButton", true));
+        CloseButton(rating.LeaveAReviewDialog, "ReviewCloseButton", true);
 
-        SettingsMenu(root, Clickable(root, "SettingsButton"));
+        SettingsMenu(root, Clickable(root, "SettingsButton", false));
         Child(root, "BackButton").AddComponent<BackButtonQuitter>();
     }
 
@@ -63,30 +61,30 @@ public static partial class World
             new SettingsMenuController.SettingsState { state = SettingsMenuController.SettingsMenuState.Connect, gameObject = connect },
             new SettingsMenuController.SettingsState { state = SettingsMenuController.SettingsMenuState.HowTo, gameObject = howTo },
         };
-        Redispatch(menu, ClickablePrefab("ConnectButton", top.transform), "TransitionConnect").gameObject.AddComponent<PlatformActiveController>().GooglePlay = true;
-        Redispatch(menu, ClickablePrefab("HowToButton", top.transform), "TransitionHow");
-        Redispatch(menu, ClickablePrefab("ConnectBackButton", connect.transform), "TransitionTop");
-        Redispatch(menu, ClickablePrefab("HowToBackButton", howTo.transform), "TransitionTop");
+        Redispatch(menu, Clickable(top, "ConnectButton", true), "TransitionConnect").gameObject.AddComponent<PlatformActiveController>().GooglePlay = true;
+        Redispatch(menu, Clickable(top, "HowToButton", true), "TransitionHow");
+        Redispatch(menu, Clickable(connect, "ConnectBackButton", true), "TransitionTop");
+        Redispatch(menu, Clickable(howTo, "HowToBackButton", true), "TransitionTop");
         Anim(howTo, Clip("HowTo")).gameObject.AddComponent<SettingsHowToController>();
 
-        Button sound = ClickablePrefab("SoundButton", top.transform);
+        Button sound = Clickable(top, "SoundButton", true);
         MuteButtonController mute = sound.gameObject.AddComponent<MuteButtonController>();
         Anim(sound.gameObject, mute.TurnOnAnimation = Clip("SoundOn"), mute.TurnOffAnimation = Clip("SoundOff"));
         mute.ToggleButton = sound;
         mute.ToggleOnTaxonomy = new[] { "settings", "sound_on" };
         mute.ToggleOffTaxonomy = new[] { "settings", "sound_off" };
-        Button haptics = ClickablePrefab("HapticsButton", top.transform);
+        Button haptics = Clickable(top, "HapticsButton", true);
         HapticsMuteButtonController hapticsMute = haptics.gameObject.AddComponent<HapticsMuteButtonController>();
         Anim(haptics.gameObject, hapticsMute.TurnOnAnimation = Clip("HapticsOn"), hapticsMute.TurnOffAnimation = Clip("HapticsOff"));
         hapticsMute.ToggleButton = haptics;
         hapticsMute.ToggleOnTaxonomy = new[] { "settings", "haptics_on" };
         hapticsMute.ToggleOffTaxonomy = new[] { "settings", "haptics_off" };
-        EmailUs(ClickablePrefab("EmailUsButton", top.transform));
+        EmailUs(Clickable(top, "EmailUsButton", true));
         RestorePurchasesButton(top);
-        Redispatch(null, ClickablePrefab("PrivacyButton", top.transform), "OpenUrl").gameObject.AddComponent<DispatchUrl>().Url = "https://example.com/privacy";
+        Redispatch(null, Clickable(top, "PrivacyButton", true), "OpenUrl").gameObject.AddComponent<DispatchUrl>().Url = "https://example.com/privacy";
         GameObject version = Part(top, "VersionText", typeof(TextMesh), typeof(VersionText));
         version.GetComponent<VersionText>().Text = version.GetComponent<TextMesh>();
-        CloseButton(dialog, "SettingsCloseButton");
+        CloseButton(dialog, "SettingsCloseButton", true);
 
         Respond<SetActiveOnButton>(opener).Target = menu;
         return menu;
@@ -102,10 +100,10 @@ public static partial class World
         gate.Attempt2 = Localized(unlocked, "AgeGateRetry", "Dialogs.AgeGate.Retry", true).gameObject;
         gate.Attempt2.SetActive(false);
         AgeGateInput input = Part(unlocked, "AgeInput", typeof(AgeGateInput)).GetComponent<AgeGateInput>();
-        input.TextButton = ClickablePrefab("AgeButton", input.transform);
+        input.TextButton = Clickable(input.gameObject, "AgeButton", true);
         input.TextButton.gameObject.AddComponent<TextMesh>().text = "0";
         input.Text = input.TextButton.gameObject.AddComponent<TextFormatter>();
-        input.ConfirmButton = ClickablePrefab("AgeConfirmButton", input.transform);
+        input.ConfirmButton = Clickable(input.gameObject, "AgeConfirmButton", true);
         input.DisabledConfirmButton = Part(input.gameObject, "AgeConfirmDisabled");
         gate.AgeInput = input;
         gate.Locked = Localized(gate.gameObject, "AgeGateLocked", "Dialogs.AgeGate.Locked", true).gameObject;
@@ -117,17 +115,16 @@ public static partial class World
     private static Dialog ForcedUpdateDialog()
     {
         Dialog dialog = NewDialog<Dialog>(null, "ForcedUpdateDialog", "Dialogs.ForcedUpdate.Message");
-        Respond<OpenAppPageButtonResponder>(ClickablePrefab("UpdateButton", dialog.transform));
-        CloseButton(dialog, "UpdateCloseButton");
+        Respond<OpenAppPageButtonResponder>(Clickable(dialog.gameObject, "UpdateButton", true));
+        CloseButton(dialog, "UpdateCloseButton", true);
         return dialog;
     }
 
     private static ReactivationDialog ReactivationDialog()
     {
         ReactivationDialog dialog = NewDialog<ReactivationDialog>(null, "ReactivationDialog", "Dialogs.Reactivation.Title");
-        dialog.CoinAmountText = Part(dialog.gameObject, "ReactivationCoins", typeof(TextMesh), typeof(TextFormatter)).GetComponent<TextFormatter>();
-        dialog.CoinAmountText.Format = "+{0}";
-        dialog.CloseButton = ClickablePrefab("ReactivationCloseButton", dialog.transform);
+        dialog.CoinAmountText = Text(dialog.gameObject, "ReactivationCoins", "+{0}", true);
+        dialog.CloseButton = Clickable(dialog.gameObject, "ReactivationCloseButton", true);
         return dialog;
     }
 
@@ -135,57 +132,21 @@ public static partial class World
     private static QualityPromptDialog QualityPromptDialog(GameObject parent)
     {
         QualityPromptDialog quality = NewDialog<QualityPromptDialog>(parent, "QualityPromptDialog", "Dialogs.QualityPrompt.Question");
-        quality.SatisfiedButton = ClickablePrefab("EnjoyYesButton", quality.transform);
-        quality.DissatisfiedButton = ClickablePrefab("EnjoyNoButton", quality.transform);
-        quality.CloseButton = ClickablePrefab("QualityCloseButton", quality.transform);
+        quality.SatisfiedButton = Clickable(quality.gameObject, "EnjoyYesButton", true);
+        quality.DissatisfiedButton = Clickable(quality.gameObject, "EnjoyNoButton", true);
+        quality.CloseButton = Clickable(quality.gameObject, "QualityCloseButton", true);
 
         RatePromptDialog rate = NewDialog<RatePromptDialog>(parent, "RatePromptDialog", "Dialogs.RatePrompt.Message");
-        rate.YesButton = ClickablePrefab("RateYesButton", rate.transform);
-        rate.LaterButton = ClickablePrefab("RateLaterButton", rate.transform);
-        rate.NoButton = ClickablePrefab("RateNoButton", rate.transform);
+        rate.YesButton = Clickable(rate.gameObject, "RateYesButton", true);
+        rate.LaterButton = Clickable(rate.gameObject, "RateLaterButton", true);
+        rate.NoButton = Clickable(rate.gameObject, "RateNoButton", true);
         quality.SatisfiedDialog = rate;
 
         EmailPromptDialog email = NewDialog<EmailPromptDialog>(parent, "EmailPromptDialog", "Dialogs.EmailPrompt.Message");
-        email.EmailButton = EmailUs(ClickablePrefab("EmailPromptSendButton", email.transform));
-        email.CloseButton = ClickablePrefab("EmailPromptCloseButton", email.transform);
+        email.EmailButton = EmailUs(Clickable(email.gameObject, "EmailPromptSendButton", true));
+        email.CloseButton = Clickable(email.gameObject, "EmailPromptCloseButton", true);
         quality.DissatisfiedDialog = email;
         return quality;
-    }
-
-    /// <summary>
-    /// A dialog that opens when enabled and turns itself off once hidden: a prefab (parent null) or an
-    /// inactive scene object; with a key, its first text line is localized.
-    /// </summary>
-    private static T NewDialog<T>(GameObject parent, string name, string textKey) where T : Dialog
-    {
-        GameObject obj = parent == null ? EngineHost.NewPrefab(name, null) : Child(parent, name);
-        obj.SetActive(parent == null);
-        T dialog = obj.AddComponent<T>();
-        dialog.showOnEnable = true;
-        dialog.disableOnHide = true;
-        if (textKey != null)
-        {
-            Localized(obj, name + "Text", textKey, true);
-        }
-        return dialog;
-    }
-
-    /// <summary>A part of a dialog or menu (under an inactive or prefab root: woken with it).</summary>
-    private static GameObject Part(GameObject parent, string name, params Type[] components)
-    {
-        return EngineHost.NewPrefab(name, parent.transform, components);
-    }
-
-    private static T Respond<T>(Button button) where T : ButtonResponder
-    {
-        T responder = button.gameObject.AddComponent<T>();
-        responder.button = button;
-        return responder;
-    }
-
-    private static void CloseButton(Dialog dialog, string name)
-    {
-        Respond<CloseDialogButtonResponder>(ClickablePrefab(name, dialog.transform)).Dialog = dialog;
     }
 
     /// <summary>The button's click as a message to the target's object (the button's own when null).</summary>

@@ -70,13 +70,11 @@ public static partial class World
         LevelCardProgression progression = card.GetComponent<LevelCardProgression>();
         GameObject slide = EngineHost.NewPrefab("SlideRoot", card.transform);
         progression.SlideAnimationRoot = slide;
-        progression.PlayButton = ClickablePrefab("PlayButton", slide.transform);
-        progression.W2EButton = ClickablePrefab("W2EButton", slide.transform);
-        progression.BuyDialogButton = ClickablePrefab("BuyCoinsButton", slide.transform);
+        progression.PlayButton = Clickable(slide, "PlayButton", true);
+        progression.W2EButton = Clickable(slide, "W2EButton", true);
+        progression.BuyDialogButton = Clickable(slide, "BuyCoinsButton", true);
         progression.W2ELocation = "lobby";
-        GameObject cost = EngineHost.NewPrefab("AnteCost", slide.transform, typeof(TextMesh), typeof(TextFormatter));
-        progression.CostText = cost.GetComponent<TextFormatter>();
-        progression.CostText.Format = "ante {0}";
+        progression.CostText = Text(slide, "AnteCost", "ante {0}", true);
         progression.LockedState = EngineHost.NewPrefab("Locked", card.transform);
         progression.OutOfCoinsAnimation = new AnimationClip { name = "OutOfCoins" };
         progression.ShowPlayButtonAnimation = new AnimationClip { name = "ShowPlayButton" };
@@ -106,11 +104,6 @@ public static partial class World
         display.EnabledState = EngineHost.NewPrefab("Lit", gem.transform);
         display.DisabledState = EngineHost.NewPrefab("Unlit", gem.transform);
         return gem;
-    }
-
-    private static Button ClickablePrefab(string name, Transform parent)
-    {
-        return EngineHost.NewPrefab(name, parent, typeof(BoxCollider2D), typeof(Button)).GetComponent<Button>();
     }
 
     static partial void DescribeLobby(List<string> lines)

@@ -1,14 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ZenteNix.Localization;
 
 /// <summary>
 /// The lobby's quest button between the two section tabs (QuestNavButtonSelector shows the daily
 /// quests' "DailyQuestsButton" or the Play Games quests' "PlatformQuestsButton"), the
 /// DailyQuestsDialog prefab (three quest slots, prize, countdown, "CollectButton", the reward
 /// sequence, the completed state, "QuestsCloseButton") and the CoinAwardDialog prefab a claimed
-/// platform quest opens ("CoinAwardOkButton"). The lobby's coin text receives the reward's doobers.
+/// platform quest opens ("CollectCoinsButton"). The lobby's coin text receives the reward's doobers.
 /// </summary>
 public static partial class World
 {
@@ -59,7 +58,7 @@ public static partial class World
         GameObject prefab = EngineHost.NewPrefab("DailyQuestsDialog", null);
         DailyQuestsDialog dialog = prefab.AddComponent<DailyQuestsDialog>();
         GameObject states = EngineHost.NewPrefab("States", prefab.transform);
-        Button close = Closes(PrefabButton(prefab, "QuestsCloseButton"), dialog);
+        Button close = CloseButton(dialog, "QuestsCloseButton", true);
 
         GameObject reward = EngineHost.NewPrefab("Reward", prefab.transform, typeof(DailyQuestsRewardController));
         reward.SetActive(false);
@@ -72,13 +71,13 @@ public static partial class World
         GameObject inProgress = EngineHost.NewPrefab("InProgress", states.transform, typeof(QuestInProgressStateController));
         QuestDialogSlotController[] slots = Enumerable.Range(1, DailyQuests.QUESTS_PER_DAY).Select(i => QuestSlot(inProgress, "Quest" + i, dialog)).ToArray();
         Fields(inProgress.GetComponent<QuestInProgressStateController>(), "_prizeText", Localized(inProgress, "QuestPrize", "Dialogs.DailyQuest.Prize", true),
-            "_slots", slots, "_timeLeft", PrefabText(inProgress, "QuestsTimeLeft", "new quests in {0}:{1:00}:{2:00}"),
-            "_collectButton", PrefabButton(inProgress, "CollectButton"),
+            "_slots", slots, "_timeLeft", Text(inProgress, "QuestsTimeLeft", "new quests in {0}:{1:00}:{2:00}", true),
+            "_collectButton", Clickable(inProgress, "CollectButton", true),
             "_disabledCollectButton", EngineHost.NewPrefab("CollectButtonDisabled", inProgress.transform, typeof(Button)).GetComponent<Button>(),
             "_rewardController", reward.GetComponent<DailyQuestsRewardController>());
 
         GameObject completed = EngineHost.NewPrefab("Completed", states.transform, typeof(QuestCompletedStateController));
-        Set(completed.GetComponent<QuestCompletedStateController>(), "_timeLeft", PrefabText(completed, "QuestsDoneTimeLeft", "all collected, new quests in {0}:{1:00}:{2:00}"));
+        Set(completed.GetComponent<QuestCompletedStateController>(), "_timeLeft", Text(completed, "QuestsDoneTimeLeft", "all collected, new quests in {0}:{1:00}:{2:00}", true));
         return Fields(dialog, "_inProgressState", inProgress.GetComponent<QuestInProgressStateController>(), "_completedState", completed.GetComponent<QuestCompletedStateController>());
     }
 
@@ -93,62 +92,6 @@ public static partial class World
         return Fields(slot.GetComponent<QuestDialogSlotController>(), "_questText", Localized(slot, name + "Text", null, true),
             "_questProgress", Localized(slot, name + "Progress", "Dialogs.DailyQuest.Progress", true), "_completedCheckmark", check,
             "_completeAnim", Clip("QuestComplete"), "_parentDialog", dialog, "_progressBar", bar.GetComponent<DailyQuestProgressBar>());
-    }
-
-    /// <summary>The CoinAwardDialog prefab: the amount text and an OK button that spews the coins and closes it.</summary>
-    private static CoinAwardDialog CoinAwardDialogPrefab()
-    {
-        GameObject prefab = EngineHost.NewPrefab("CoinAwardDialog", null);
-        CoinAwardDialog dialog = prefab.AddComponent<CoinAwardDialog>();
-        dialog.CoinAmountLocalizer = Localized(prefab, "CoinAwardText", "Dialogs.CoinAward.Amount", true);
-        Button ok = PrefabButton(prefab, "CoinAwardOkButton");
-        dialog.SuccessEffect = ok.gameObject.AddComponent<PaymentSuccessEffect>();
-        dialog.SuccessEffect.button = ok;
-        dialog.SuccessEffect.Dialog = dialog;
-        dialog.SuccessEffect.StaticObjects = new GameObject[0];
-        dialog.SuccessEffect.DooberLaunchers = new[] { EngineHost.NewPrefab("CoinAwardSpout", prefab.transform, typeof(DooberLauncher)).GetComponent<DooberLauncher>() };
-        Closes(ok, dialog);
-        return dialog;
-    }
-
-    private static Button Closes(Button button, Dialog dialog)
-    {
-        CloseDialogButtonResponder closer = button.gameObject.AddComponent<CloseDialogButtonResponder>();
-        closer.button = button;
-        closer.Dialog = dialog;
-        return button;
-    }
-
-    private static T Fields<T>(T target, params object[] fieldValues)
-    {
-        for (int i = 0; i < fieldValues.Length; i += 2)
-        {
-            Set(target, (string)fieldValues[i], fieldValues[i + 1]);
-        }
-        return target;
-    }
-
-    /// <summary>A TextLocalizer with one TextMesh line, on a prefab part or (prefabPart false) a scene child.</summary>
-    private static TextLocalizer Localized(GameObject parent, string name, string key, bool prefabPart)
-    {
-        GameObject obj = prefabPart ? EngineHost.NewPrefab(name, parent.transform) : Child(parent, name);
-        obj.AddComponent<TextMesh>();
-        TextLocalizer localizer = obj.AddComponent<TextLocalizer>();
-        localizer.Key = key;
-        localizer.Lines = new[] { new TextLocalizer.Line { Meshes = new[] { obj.GetComponent<TextMesh>() } } };
-        return localizer;
-    }
-
-    private static TextFormatter PrefabText(GameObject parent, string name, string format)
-    {
-        TextFormatter formatter = EngineHost.NewPrefab(name, parent.transform, typeof(TextMesh), typeof(TextFormatter)).GetComponent<TextFormatter>();
-        formatter.Format = format;
-        return formatter;
-    }
-
-    private static Button PrefabButton(GameObject parent, string name)
-    {
-        return EngineHost.NewPrefab(name, parent.transform, typeof(BoxCollider2D), typeof(Button)).GetComponent<Button>();
     }
 
     /// <summary>`show`: the day's quests (progress of requirement, done, seen) and whether the set was collected.</summary>

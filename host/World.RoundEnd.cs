@@ -25,8 +25,8 @@ public static partial class World
             DespBuyBannerController paid = Banner<DespBuyBannerController>(banners, when + "PaidBanner", out panel);
             paid.GameStateManager = gsm;
             paid.SpinCostConfig = gsm.SpinCostConfig;
-            paid.BuyButton = Clickable(panel, "BuySpinsButton");
-            paid.CloseButton = Clickable(panel, "NoThanksButton");
+            paid.BuyButton = Clickable(panel, "BuySpinsButton", false);
+            paid.CloseButton = Clickable(panel, "NoThanksButton", false);
             paid.SpinsText = Localized(panel, "SpinsText", null, false);
             paid.SingleSpinLocKey = "Banners.Paid.Spin";
             paid.MultipleSpinsLocKey = "Banners.Paid.Spins";
@@ -40,15 +40,15 @@ public static partial class World
             w2e.SpinCostConfig = gsm.SpinCostConfig;
             w2e.Board = gsm.board;
             w2e.W2ELocation = InGameW2ELocation;
-            w2e.W2EButton = Clickable(panel, "WatchAdButton");
-            w2e.CloseButton = Clickable(panel, "NoThanksButton");
+            w2e.W2EButton = Clickable(panel, "WatchAdButton", false);
+            w2e.CloseButton = Clickable(panel, "NoThanksButton", false);
             w2e.SpinsText = Localized(panel, "SpinsText", "Banners.W2E.Spins", false);
 
             CashOutBannerController cashOut = Banner<CashOutBannerController>(banners, when + "CashOutBanner", out panel);
             cashOut.GameStateManager = gsm;
-            cashOut.ContinueButton = Clickable(panel, "ContinueButton");
-            cashOut.CashOutButton = Clickable(panel, "CashOutButton");
-            cashOut.CloseButton = Clickable(panel, "CloseButton");
+            cashOut.ContinueButton = Clickable(panel, "ContinueButton", false);
+            cashOut.CashOutButton = Clickable(panel, "CashOutButton", false);
+            cashOut.CloseButton = Clickable(panel, "CloseButton", false);
             cashOut.MaxPotText = Localized(panel, "MaxPotText", "Banners.MaxPot", false);
             cashOut.CoinMultiplier = paid.CoinMultiplier;
             cashOut.IncludePatternBonus = paid.IncludePatternBonus;
@@ -59,7 +59,7 @@ public static partial class World
             entries.Add(BannerEntry(postWin ? GameStateManager.BannerCollection.State.PostWinCashOut : GameStateManager.BannerCollection.State.PreWinCashOut, cashOut));
         }
         gsm.Banners = new GameStateManager.BannerCollection { Manager = manager, Entries = entries.ToArray() };
-        gsm.RestartButtons = new[] { Clickable(root, "RestartButton") };
+        gsm.RestartButtons = new[] { Clickable(root, "RestartButton", false) };
 
         GameObject thanksPanel;
         AdOnRestart adOnRestart = root.AddComponent<AdOnRestart>();

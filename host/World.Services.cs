@@ -45,13 +45,8 @@ public static partial class World
     /// <summary>Opens itself when instantiated; its close button hides it.</summary>
     private static Dialog NotReadyDialog()
     {
-        Dialog dialog = EngineHost.NewPrefab("GameServicesNotReadyDialog", null, typeof(Dialog)).GetComponent<Dialog>();
-        dialog.showOnEnable = true;
-        dialog.disableOnHide = true;
-        GameObject close = EngineHost.NewPrefab("NotReadyCloseButton", dialog.transform, typeof(BoxCollider2D), typeof(Button), typeof(CloseDialogButtonResponder));
-        CloseDialogButtonResponder responder = close.GetComponent<CloseDialogButtonResponder>();
-        responder.button = close.GetComponent<Button>();
-        responder.Dialog = dialog;
+        Dialog dialog = NewDialog<Dialog>(null, "GameServicesNotReadyDialog", null);
+        CloseButton(dialog, "NotReadyCloseButton", true);
         return dialog;
     }
 

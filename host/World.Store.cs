@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using ZenteNix.Localization;
 using ZenteNix.Unity;
 
 /// <summary>
@@ -23,11 +22,12 @@ public static partial class World
         config.Offers = new[] { CoinOffer(CoinOfferIds[0], 1000, 0.99), CoinOffer(CoinOfferIds[1], 5000, 3.99), CoinOffer(CoinOfferIds[2], 12000, 7.99) };
         config.ConsumableOffers = new[] { New<ConsumableOffer>("OfferId", "deckpackunlock-default", "Title", "Deck pack", "cost", 1.99, "ItemIdAndroid", "deckpack_unlock") };
         config.NonConsumableOffers = DeckNames.Select((d, p) => New<NonConsumablePaymentOffer>("Title", "Pack" + (p + 1), "ItemId", "Pack" + (p + 1), "cost", 1.99)).ToArray();
-        store.CoinsSuccessDialogPrefab = AwardDialogPrefab();
-        store.CanceledDialogPrefab = DialogPrefab<PurchaseCanceledDialog>("PurchaseCanceledDialog", null);
-        store.CanceledDialogPrefab.TryAgainButton = ClickablePrefab("RetryPurchaseButton", store.CanceledDialogPrefab.transform);
-        store.CanceledDialogPrefab.CloseButton = ClickablePrefab("ClosePurchaseButton", store.CanceledDialogPrefab.transform);
-        store.DeckPackSuccessDialogPrefab = DialogPrefab<Dialog>("DeckPackPurchasedDialog", "DeckPackOkButton");
+        store.CoinsSuccessDialogPrefab = CoinAwardDialogPrefab();
+        PurchaseCanceledDialog canceled = store.CanceledDialogPrefab = NewDialog<PurchaseCanceledDialog>(null, "PurchaseCanceledDialog", null);
+        canceled.TryAgainButton = Clickable(canceled.gameObject, "RetryPurchaseButton", true);
+        canceled.CloseButton = Clickable(canceled.gameObject, "ClosePurchaseButton", true);
+        store.DeckPackSuccessDialogPrefab = NewDialog<Dialog>(null, "DeckPackPurchasedDialog", null);
+        CloseButton(store.DeckPackSuccessDialogPrefab, "DeckPackOkButton", true);
     }
 
     private static PaymentOffer CoinOffer(string id, int coins, double cost)
@@ -44,7 +44,7 @@ public static partial class World
         free.CallToAction = "Collect {0} free coins!";
         free.NotifMessages = new[] { "Your free coins are waiting" };
         free.CoinBonus = FreeCoins;
-        free.FreeCoinBonusDialog = AwardDialogPrefab();
+        free.FreeCoinBonusDialog = CoinAwardDialogPrefab();
         free.NotificationDays = new[] { DayOfWeek.Saturday, DayOfWeek.Sunday };
         free.NotificationTime = new SerializableTimeSpan { Hours = 18 };
         free.MinimumTimeDelta = new SerializableTimeSpan { Hours = 12 };
@@ -55,7 +55,8 @@ public static partial class World
     {
         BuyCoinsDialogController controller = Child(parent, "BuyCoins").AddComponent<BuyCoinsDialogController>();
         controller.Dialogs = new BuyCoinsDialogController.DialogMapping[0];
-        BuyCoinsDialog dialog = controller.DefaultDialog = DialogPrefab<BuyCoinsDialog>("BuyCoinsDialog", "CloseStoreButton");
+        BuyCoinsDialog dialog = controller.DefaultDialog = NewDialog<BuyCoinsDialog>(null, "BuyCoinsDialog", null);
+        CloseButton(dialog, "CloseStoreButton", true);
         dialog.showOnEnable = false;
         dialog.veil = EngineHost.NewPrefab("PurchaseVeil", dialog.transform);
         dialog.Slots = CoinOfferIds.Select((id, i) => New<BuyCoinsDialog.SlotMapping>("Parent", EngineHost.NewPrefab("Slot" + (i + 1), dialog.transform),
@@ -64,7 +65,7 @@ public static partial class World
         slot.CoinsText = slot.GetComponent<TextFormatter>();
         slot.CoinsText.Format = "{0:n0} coins";
         slot.CostText = EngineHost.NewPrefab("Price", slot.transform, typeof(TextMesh)).GetComponent<TextMesh>();
-        slot.BuyButton = ClickablePrefab("BuySlotButton", slot.transform);
+        slot.BuyButton = Clickable(slot.gameObject, "BuySlotButton", true);
         dialog.SlotPrefabs = new[] { New<BuyCoinsDialog.SlotPrefabMapping>("Id", "plain", "Prefab", slot) };
         return controller;
     }
@@ -81,7 +82,7 @@ public static partial class World
         button.UnselectedState = Child(tab, "BonusCountdown");
         AppointmentTimer timer = button.UnselectedState.AddComponent<AppointmentTimer>();
         timer.AppointmentKey = BonusCoinsKey;
-        timer.Text = Localizer(button.UnselectedState, "BonusCoins.Countdown");
+        timer.Text = Localized(button.UnselectedState, "BonusCoins.Countdown");
 
         BonusCoinsButtonController bonus = Child(root, "BonusCoins").AddComponent<BonusCoinsButtonController>();
         bonus.AppointmentKey = BonusCoinsKey;
@@ -90,9 +91,9 @@ public static partial class World
         bonus.Button = button;
         bonus.DooberLaunchers = new[] { tab.AddComponent<DooberLauncher>() };
         bonus.AdDisplay = bonus.gameObject.AddComponent<AdDisplay>();
-        ConfirmationDialog adDialog = bonus.AdDisplayedDialog = DialogPrefab<ConfirmationDialog>("BonusAdDialog", null);
-        adDialog.ConfirmButton = CloseButton("BonusAdOkButton", adDialog);
-        adDialog.DenyButton = CloseButton("BonusAdNoButton", adDialog);
+        ConfirmationDialog adDialog = bonus.AdDisplayedDialog = NewDialog<ConfirmationDialog>(null, "BonusAdDialog", null);
+        adDialog.ConfirmButton = CloseButton(adDialog, "BonusAdOkButton", true);
+        adDialog.DenyButton = CloseButton(adDialog, "BonusAdNoButton", true);
     }
 
     /// <summary>The restore purchases button: a veil while goods are gathered, then the count dialog beside it.</summary>
@@ -105,57 +106,15 @@ public static partial class World
         restore.Veil = Child(go, "RestoreVeil");
         restore.Veil.SetActive(false);
         restore.DialogSibling = go;
-        restore.CompleteDialogPrefab = DialogPrefab<RestoreTransactionsDialog>("RestoreTransactionsDialog", "RestoreOkButton");
-        restore.CompleteDialogPrefab.LocalizedText = Localizer(restore.CompleteDialogPrefab.gameObject, "Store.PurchasesRestored");
-    }
-
-    /// <summary>The coin award: its text, and "CollectCoinsButton" that launches the coins to the purse and closes it.</summary>
-    private static CoinAwardDialog AwardDialogPrefab()
-    {
-        CoinAwardDialog award = DialogPrefab<CoinAwardDialog>("CoinAwardDialog", null);
-        award.CoinAmountLocalizer = Localizer(award.gameObject, "Store.CoinAward");
-        Button collect = CloseButton("CollectCoinsButton", award);
-        award.SuccessEffect = collect.gameObject.AddComponent<PaymentSuccessEffect>();
-        award.SuccessEffect.button = collect;
-        award.SuccessEffect.Dialog = award;
-        award.SuccessEffect.StaticObjects = new GameObject[0];
-        award.SuccessEffect.DooberLaunchers = new[] { collect.gameObject.AddComponent<DooberLauncher>() };
-        return award;
-    }
-
-    /// <summary>A dialog prefab that shows when made and is put away when hidden; closeButton (if any) hides it.</summary>
-    private static T DialogPrefab<T>(string name, string closeButton) where T : Dialog
-    {
-        T dialog = EngineHost.NewPrefab(name, null, typeof(T)).GetComponent<T>();
-        dialog.showOnEnable = dialog.disableOnHide = true;
-        if (closeButton != null)
-        {
-            CloseButton(closeButton, dialog);
-        }
-        return dialog;
-    }
-
-    private static Button CloseButton(string name, Dialog dialog)
-    {
-        Button button = ClickablePrefab(name, dialog.transform);
-        CloseDialogButtonResponder close = button.gameObject.AddComponent<CloseDialogButtonResponder>();
-        close.button = button;
-        close.Dialog = dialog;
-        return button;
-    }
-
-    private static TextLocalizer Localizer(GameObject go, string key)
-    {
-        TextLocalizer text = go.AddComponent<TextLocalizer>();
-        text.Key = key;
-        text.Lines = new[] { New<TextLocalizer.Line>("Meshes", new[] { go.AddComponent<TextMesh>() }) };
-        return text;
+        restore.CompleteDialogPrefab = NewDialog<RestoreTransactionsDialog>(null, "RestoreTransactionsDialog", null);
+        CloseButton(restore.CompleteDialogPrefab, "RestoreOkButton", true);
+        restore.CompleteDialogPrefab.LocalizedText = Localized(restore.CompleteDialogPrefab.gameObject, "Store.PurchasesRestored");
     }
 
     /// <summary>The deck pack card's buy-with-cash button, showing the offer's price.</summary>
     private static Button DeckPackCashButton(GameObject panel)
     {
-        Button button = ClickablePrefab("BuyDeckPackWithCashButton", panel.transform);
+        Button button = Clickable(panel, "BuyDeckPackWithCashButton", true);
         button.gameObject.AddComponent<TextMesh>();
         button.gameObject.AddComponent<TextFormatter>().Format = "buy for ${0}";
         return button;

@@ -128,10 +128,10 @@ public class QuestTests : WorldTest
         Click("PlatformQuestsButton", 1);
         Assert.Equal(1250, Get<CoinPurse>().Coins);
         Assert.True(DialogOpen<CoinAwardDialog>());
-        Assert.Equal("250 coins", Text("CoinAwardText"));
+        Assert.Equal("+250 coins", Text("CoinAwardDialog(Clone)"));
         Assert.Null(EngineHost.Find("PlatformQuestsButtonBadge"));
 
-        Click("CoinAwardOkButton", 2);
+        Click("CollectCoinsButton", 2);
         Assert.False(DialogOpen<CoinAwardDialog>());
         Click("PlatformQuestsButton", 1);
         Assert.Equal(1250, Get<CoinPurse>().Coins);
