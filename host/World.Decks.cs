@@ -50,13 +50,22 @@ public static partial class World
         DeckPackDisplay display = card.GetComponent<DeckPackDisplay>();
         GameObject slide = EngineHost.NewPrefab("SlideRoot", card.transform);
         display.SlideAnimationRoot = slide.transform;
+        // The coins-and-cash panel; a free pack, or one without a cash offer, shows the coins-only
+        // panel, whose button text is localized. Short of coins, the panel's clip plays, then the
+        // buy-coins dialog opens.
+        display.NotEnoughCoinsAnim = Clip("NotEnoughCoins", 0.3f);
         GameObject panel = EngineHost.NewPrefab("BuyPanel", slide.transform);
+        Anim(panel, display.NotEnoughCoinsAnim);
         Button buy = Clickable(panel, "BuyDeckPackButton", true);
         buy.gameObject.AddComponent<TextMesh>();
         buy.gameObject.AddComponent<TextFormatter>().Format = "buy {0}";
-        display.DefaultPanel = New<DeckPackDisplay.ButtonPanel>("PanelObject", panel, "BuyWCoinsButton", buy);
-        display.IosPanel = display.DefaultPanel;
-        display.DefaultPanel.BuyWCashButton = DeckPackCashButton(panel);
+        display.DefaultPanel = New<DeckPackDisplay.ButtonPanel>("PanelObject", panel, "BuyWCoinsButton", buy, "BuyWCashButton", DeckPackCashButton(panel), "ShowBuyScreen", true);
+        GameObject coinsOnly = EngineHost.NewPrefab("CoinsOnlyPanel", slide.transform);
+        Anim(coinsOnly, display.NotEnoughCoinsAnim);
+        Button buyForCoins = Clickable(coinsOnly, "BuyDeckPackButton", true);
+        Localized(buyForCoins.gameObject, "DeckPack.BuyWithCoins");
+        display.IosPanel = New<DeckPackDisplay.ButtonPanel>("PanelObject", coinsOnly, "BuyWCoinsButton", buyForCoins, "ShowBuyScreen", true);
+        display.FreeTextKey = "DeckPack.Free";
         display.SellText = card.GetComponent<ZenteNix.Localization.TextLocalizer>();
         display.SellTextKeys = new string[0];
         return display;

@@ -39,7 +39,9 @@ public static partial class World
         Respond<OpenAppPageButtonResponder>(Clickable(rating.LeaveAReviewDialog.gameObject, "ReviewButton", true));
         CloseButton(rating.LeaveAReviewDialog, "ReviewCloseButton", true);
 
-        SettingsMenu(root, Clickable(root, "SettingsButton", false));
+        Button settings = Clickable(root, "SettingsButton", false);
+        Respond<StatsButtonResponder>(settings).taxonomy = new[] { CommonTaxonomy.UI_ACTIONS, "settings", "open" };
+        SettingsMenu(root, settings);
         Child(root, "BackButton").AddComponent<BackButtonQuitter>();
     }
 

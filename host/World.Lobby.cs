@@ -18,6 +18,7 @@ public static partial class World
         AnimationCurve linear = AnimationCurve.Linear(0, 0, 1, 1);
 
         SwipableCardCollection cards = root.AddComponent<SwipableCardCollection>();
+        root.AddComponent<DailyPlayerStatCounts>();
         cards.AnteConfig = Child(root, "Ante").AddComponent<AnteConfigVO>();
         cards.AnteConfig.AnteCost = LobbyAnte;
         cards.AnteConfig.Overrides = new AnteConfigVO.Override[0];

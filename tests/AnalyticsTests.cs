@@ -16,8 +16,13 @@ public class AnalyticsTests : WorldTest
     public void APlayedRoundSendsItsEventsWithTheStandardFields()
     {
         BootToLobby(1000);
+        Click("SettingsButton");
+        Click("SettingsCloseButton");
         Assert.True(EngineHost.Click("PlayButton"));
         EngineHost.Run(5);
+        Assert.NotNull(Sent("GameAnalytics stand-in: design ui_actions:settings:open"));
+        // Leaving the lobby counts the day's coin bucket once.
+        Assert.NotNull(Sent("GameAnalytics stand-in: design economy:coin_buckets:0001"));
         string roundStart = Sent("PellaNo stand-in: event round_start 1 - 0 ");
         Assert.NotNull(roundStart);
         string session = Get<PlayerStatistics>().ThisSession.SessionId;

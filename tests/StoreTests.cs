@@ -73,6 +73,19 @@ public class StoreTests : WorldTest
         Click("CollectCoinsButton");
         Assert.Null(EngineHost.Find("CoinAwardDialog(Clone)"));
         Assert.Equal(2000, Get<CoinPurse>().DisplayCoins);
+        // The economy trackers hear of the sale; Adjust counts a first sale once.
+        foreach (string sent in new[] { "Adjust stand-in: event adjust-sale_count revenue 0.99 USD", "1000 coins coins_1000 IAP 0.99 x1 USD",
+            "Swrve stand-in: iap coins_1000 0.99 USD", "PellaNo stand-in: purchase inapp coins_1000 $0.99 USD" })
+        {
+            Assert.Contains(EngineHost.Log, l => l.Contains(sent));
+        }
+        Func<int> firstSales = () => EngineHost.Log.Count(l => l.Contains("event adjust-first_time_sale_count"));
+        int afterFirst = firstSales();
+        Assert.True(afterFirst > 0);
+        Click("BuySlotButton");
+        Click("CollectCoinsButton");
+        Assert.Equal(3000, Get<CoinPurse>().Coins);
+        Assert.Equal(afterFirst, firstSales());
         Click("CloseStoreButton");
         Assert.Null(EngineHost.Find("BuyCoinsDialog(Clone)"));
     }
@@ -129,6 +142,7 @@ public class StoreTests : WorldTest
     [Theory]
     [InlineData(null, 6000, 1000, true)]
     [InlineData("2000", 3000, 1000, true)]
+    [InlineData("0", 100, 100, true)]
     [InlineData(null, 4000, 4000, false)]
     public void ADeckPackBoughtWithCoinsShowsItsDecksInTheLobby(string packCost, int coins, int coinsAfter, bool bought)
     {
@@ -139,11 +153,13 @@ public class StoreTests : WorldTest
         BootToLobby(coins);
         Assert.Null(Card("Desert"));
         SwipeLobby(-30);
-        Click("BuyDeckPackButton");
+        Click("BuyDeckPackButton", 1);
 
         Assert.Equal(coinsAfter, Get<CoinPurse>().Coins);
         Assert.Equal(bought, Get<PlayerProgression>().GetDeckPackPurchasedState("Pack2"));
         Assert.Equal(bought, World.DeckNames[1].All(deck => Card(deck) != null));
+        // Short of coins, the buy-coins dialog opens.
+        Assert.Equal(!bought, EngineHost.Find("BuyCoinsDialog(Clone)") != null);
     }
 
     [Fact]
