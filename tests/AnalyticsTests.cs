@@ -65,9 +65,38 @@ public class AnalyticsTests : WorldTest
         BootToLobby(1000);
         PlayerProgression progression = Get<PlayerProgression>();
         Assert.False(progression.GetDeckPackPurchasedState("Pack2"));
+        Device.LocalNotifications.PushPermissionRequested = false;
         SwrveSDK.TestDeliverAction("deckpackunlock;requestpushnotifs");
         Assert.True(progression.GetDeckPackPurchasedState("Pack2"));
         Assert.True(Device.LocalNotifications.PushPermissionRequested);
+    }
+
+    [Fact]
+    public void SwrvePurchaseActionsGoOnOnlyAfterAPaidPurchase()
+    {
+        BootToLobby(1000);
+        PlayerProgression progression = Get<PlayerProgression>();
+        SwrveSDK.TestDeliverAction("purchaseiap=coins_1000;deckpackunlock");
+        EngineHost.Run(1);
+        Assert.Equal(1000, Get<CoinPurse>().Coins);
+        Assert.False(progression.GetDeckPackPurchasedState("Pack2"));
+
+        Soomla.Store.SoomlaStore.TestPays = true;
+        Device.LocalNotifications.PushPermissionRequested = false;
+        try
+        {
+            SwrveSDK.TestDeliverAction("deckpurchase=deckpack_unlock,x;deckpackunlock");
+            Assert.False(progression.GetDeckPackPurchasedState("Pack2"));
+            SwrveSDK.TestDeliverAction("purchaseiap=coins_1000;requestpushnotifs");
+            Assert.Equal(2000, Get<CoinPurse>().Coins);
+            Assert.True(Device.LocalNotifications.PushPermissionRequested);
+            SwrveSDK.TestDeliverAction("deckpurchase=deckpack_unlock,1");
+            Assert.True(progression.GetDeckPackPurchasedState("Pack2"));
+        }
+        finally
+        {
+            Soomla.Store.SoomlaStore.TestPays = false;
+        }
     }
 
     [Theory]
