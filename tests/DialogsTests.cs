@@ -17,16 +17,6 @@ public class DialogsTests : WorldTest
     private const string Reactivation = "ReactivationDialog(Clone)";
     private const string LockOutKey = "age_gate_lockout_end_time";
 
-    private static GameObject Find(string name)
-    {
-        return EngineHost.Find(name);
-    }
-
-    private static string Text(string name)
-    {
-        return Find(name).GetComponent<TextMesh>().text;
-    }
-
     /// <summary>The lobby has come on screen (its in-transition finished and opened the cards panel).</summary>
     private static bool LobbyIn
     {
@@ -60,16 +50,16 @@ public class DialogsTests : WorldTest
     public void TheFirstLobbyAsksTheAgeAndAnAdultEntryLetsItIn()
     {
         BootToLobby(1000, age: -1);
-        Assert.NotNull(Find(AgeGate));
+        Assert.NotNull(EngineHost.Find(AgeGate));
         Assert.Equal("How old are you?", Text("AgeGateQuestion"));
         Assert.False(LobbyIn);
 
         EnterAge(20);
-        Assert.Null(Find(AgeGate));
+        Assert.Null(EngineHost.Find(AgeGate));
         Assert.Equal(20, Get<Identity>().Age);
         Assert.True(LobbyIn);
         Reboot();
-        Assert.Null(Find(AgeGate));
+        Assert.Null(EngineHost.Find(AgeGate));
         Assert.True(LobbyIn);
     }
 
@@ -78,25 +68,25 @@ public class DialogsTests : WorldTest
     {
         BootToLobby(1000, age: -1);
         EnterAge(3);
-        Assert.NotNull(Find("AgeGateRetry"));
-        Assert.Null(Find("AgeGateQuestion"));
+        Assert.NotNull(EngineHost.Find("AgeGateRetry"));
+        Assert.Null(EngineHost.Find("AgeGateQuestion"));
         EnterAge(5);
         Assert.Equal(4, Get<Identity>().Age);
-        Assert.NotNull(Find("AgeGateLocked"));
-        Assert.Null(Find("AgeButton"));
+        Assert.NotNull(EngineHost.Find("AgeGateLocked"));
+        Assert.Null(EngineHost.Find("AgeButton"));
         DateTime end = DateTime.Parse((string)Get<GenericDataStore>().GetData(LockOutKey), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
         Assert.InRange((end - DateTime.UtcNow).TotalHours, 3.9, 4.0);
 
         // Still locked on the next start; once the lock-out has passed the gate asks again.
         Reboot();
-        Assert.NotNull(Find("AgeGateLocked"));
+        Assert.NotNull(EngineHost.Find("AgeGateLocked"));
         Assert.False(LobbyIn);
         Get<GenericDataStore>().SetData(LockOutKey, DateTime.UtcNow.AddMinutes(-1).ToString("o", CultureInfo.InvariantCulture));
         EngineHost.Frame();
         Reboot();
-        Assert.Null(Find("AgeGateLocked"));
-        Assert.NotNull(Find("AgeGateQuestion"));
-        Assert.NotNull(Find("AgeButton"));
+        Assert.Null(EngineHost.Find("AgeGateLocked"));
+        Assert.NotNull(EngineHost.Find("AgeGateQuestion"));
+        Assert.NotNull(EngineHost.Find("AgeButton"));
     }
 
     [Theory]
@@ -107,14 +97,14 @@ public class DialogsTests : WorldTest
     {
         SaveDaysPlayed(10);
         BootToLobby(1000, cards => Get<RuntimeConfiguration>().SetValue("MinRequiredVersion", minVersion), age: -1);
-        Assert.NotNull(Find(AgeGate));
-        Assert.Null(Find(Update));
-        Assert.Null(Find(Reactivation));
+        Assert.NotNull(EngineHost.Find(AgeGate));
+        Assert.Null(EngineHost.Find(Update));
+        Assert.Null(EngineHost.Find(Reactivation));
 
         EnterAge(18);
-        Assert.Null(Find(AgeGate));
-        Assert.Equal(update, Find(Update) != null);
-        Assert.Equal(!update, Find(Reactivation) != null);
+        Assert.Null(EngineHost.Find(AgeGate));
+        Assert.Equal(update, EngineHost.Find(Update) != null);
+        Assert.Equal(!update, EngineHost.Find(Reactivation) != null);
         Assert.False(LobbyIn);
         if (update)
         {
@@ -122,8 +112,8 @@ public class DialogsTests : WorldTest
             Assert.Contains(EngineHost.Log, l => l.Contains("open rate page"));
         }
         Click(update ? "UpdateCloseButton" : "ReactivationCloseButton", 1);
-        Assert.Null(Find(Update));
-        Assert.Null(Find(Reactivation));
+        Assert.Null(EngineHost.Find(Update));
+        Assert.Null(EngineHost.Find(Reactivation));
         Assert.True(LobbyIn);
         Assert.Equal(update ? 1000 : 3500, Get<CoinPurse>().Coins);
     }
@@ -136,7 +126,7 @@ public class DialogsTests : WorldTest
     {
         SaveDaysPlayed(gap);
         BootToLobby(1000, cards => Get<RuntimeConfiguration>().SetValue("Reactivation.CoinAmount", "300"));
-        Assert.Equal(paid, Find(Reactivation) != null);
+        Assert.Equal(paid, EngineHost.Find(Reactivation) != null);
         Assert.Equal(paid ? 1300 : 1000, Get<CoinPurse>().Coins);
         if (paid)
         {
@@ -146,7 +136,7 @@ public class DialogsTests : WorldTest
         Assert.True(LobbyIn);
 
         Reboot();
-        Assert.Null(Find(Reactivation));
+        Assert.Null(EngineHost.Find(Reactivation));
         Assert.Equal(paid ? 1300 : 1000, Get<CoinPurse>().Coins);
     }
 
@@ -172,17 +162,17 @@ public class DialogsTests : WorldTest
         EngineHost.Run(15);
         Assert.Equal(World.LobbyScene, World.StateSwitch.CurrentState);
 
-        Assert.NotNull(Find("QualityPromptDialog"));
+        Assert.NotNull(EngineHost.Find("QualityPromptDialog"));
         Assert.Equal("Are you enjoying the game?", Text("QualityPromptDialogText"));
-        Assert.NotNull(Find("AwardClickBlocker"));
+        Assert.NotNull(EngineHost.Find("AwardClickBlocker"));
         Click("EnjoyYesButton", 1);
-        Assert.Null(Find("QualityPromptDialog"));
-        Assert.NotNull(Find("RatePromptDialog"));
+        Assert.Null(EngineHost.Find("QualityPromptDialog"));
+        Assert.NotNull(EngineHost.Find("RatePromptDialog"));
         Click("RateYesButton", 1);
-        Assert.Null(Find("RatePromptDialog"));
+        Assert.Null(EngineHost.Find("RatePromptDialog"));
         Assert.Contains(EngineHost.Log, l => l.Contains("open rate page"));
         Assert.True(Get<SeenFlags>().HasSeen("RatingOptOut"));
-        Assert.Null(Find("AwardClickBlocker"));
+        Assert.Null(EngineHost.Find("AwardClickBlocker"));
     }
 
     [Fact]
@@ -263,7 +253,7 @@ public class DialogsTests : WorldTest
 
         Click("ConnectButton", 1);
         Assert.Contains("settings: Connect pane", World.Describe());
-        Assert.Null(Find("SoundButton"));
+        Assert.Null(EngineHost.Find("SoundButton"));
         Click("ConnectBackButton", 1);
         Click("HowToButton", 1);
         Assert.Contains("settings: HowTo pane", World.Describe());
@@ -272,7 +262,7 @@ public class DialogsTests : WorldTest
         Assert.Contains(EngineHost.Log, l => l.StartsWith("Log: OpenURL: mailto:support@example.com?subject=Feedback&body=Tell%20us%20what%20you%20think%3A")
             && l.Contains("User%20ID%3A%20" + Get<Identity>().InstallId));
         Click("SettingsCloseButton", 1);
-        Assert.Null(Find("SettingsMenu"));
+        Assert.Null(EngineHost.Find("SettingsMenu"));
 
         Reboot();
         Assert.True(SoundSingleton.Instance.GetComponent<SoundManager>().Muted);
@@ -322,7 +312,7 @@ public class DialogsTests : WorldTest
             Assert.Equal("How old are you?", Text("AgeGateQuestion"));
 
             // A missing key shows itself; replacements pick plural forms by the number.
-            TextLocalizer text = Find("AgeGateQuestion").GetComponent<TextLocalizer>();
+            TextLocalizer text = EngineHost.Find("AgeGateQuestion").GetComponent<TextLocalizer>();
             text.Key = "{0} {0:card|cards}, {1:no|one|many} left";
             text.SetReplacements(1, 0);
             Assert.Equal("1 card, no left", Text("AgeGateQuestion"));

@@ -33,20 +33,6 @@ public class QuestTests : WorldTest
         }
     }
 
-    /// <summary>
-    /// Saved config, for values read before the lobby is built: the game starts on it when the config
-    /// server is not there (another process serving the server's port replaces it: a clash).
-    /// </summary>
-    private void SaveConfig(params string[] pairs)
-    {
-        var values = new Dictionary<string, object>();
-        for (int i = 0; i < pairs.Length; i += 2)
-        {
-            values[pairs[i]] = pairs[i + 1];
-        }
-        Save("runtime-configuration", values);
-    }
-
     /// <summary>A saved quest set: (type, difficulty, progress) triples; complete quests were already seen complete.</summary>
     private void SaveQuests(DateTime date, bool collected, params object[] quests)
     {
@@ -56,19 +42,7 @@ public class QuestTests : WorldTest
             int progress = (int)quests[3 * i + 2];
             set.Quests[i] = new DailyQuests.Quest { Type = (QuestType)quests[3 * i], Difficulty = (int)quests[3 * i + 1], CurrentProgress = progress, SeenComplete = progress > 0 };
         }
-        Save("daily-quests", new Dictionary<string, object> { { "current-quests", set.Serialize() } });
-    }
-
-    private void Save(string key, Dictionary<string, object> values)
-    {
-        Directory.CreateDirectory(data);
-        File.WriteAllText(Path.Combine(data, key + ".json"), Json.Serialize(new Dictionary<string, object> { { "version", "2.0" }, { "data", values } }));
-    }
-
-    private static string Text(string name)
-    {
-        GameObject obj = EngineHost.Find(name);
-        return obj != null ? obj.GetComponent<TextMesh>().text : null;
+        Save("daily-quests", Json.Serialize(new Dictionary<string, object> { { "current-quests", set.Serialize() } }));
     }
 
     private static bool DialogOpen<T>() where T : Dialog

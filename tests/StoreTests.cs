@@ -25,52 +25,33 @@ public class StoreTests : WorldTest
         get { return ClientStoreSingleton.Instance.GetComponent<ClientStore>(); }
     }
 
-    /// <summary>The saved runtime config the next boot starts on (key, value, ...).</summary>
-    private void SaveConfig(params string[] keyValues)
-    {
-        var values = new Dictionary<string, object>();
-        for (int i = 0; i < keyValues.Length; i += 2)
-        {
-            values[keyValues[i]] = keyValues[i + 1];
-        }
-        Directory.CreateDirectory(data);
-        File.WriteAllText(Path.Combine(data, "runtime-configuration.json"),
-            AmplitudeNS.MiniJSON.Json.Serialize(new Dictionary<string, object> { { "version", "2.0" }, { "data", values } }));
-    }
-
     private static string[] Texts(string name)
     {
         return UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(t => t.name == name).Select(t => t.text).ToArray();
-    }
-
-    private static void Click(string name, float seconds = 1)
-    {
-        Assert.True(EngineHost.Click(name), name);
-        EngineHost.Run(seconds);
     }
 
     [Fact]
     public void ABoughtSlotIsCancelledWhileUnpaidAndPaysTheCoinsWhenPaid()
     {
         BootToLobby(1000);
-        Click("BuyCoinsButton");
+        Click("BuyCoinsButton", 1);
         Assert.Equal(new[] { "1,000 coins", "5,000 coins", "12,000 coins" }, Texts("CoinSlot(Clone)"));
         Assert.Equal(new[] { "$0.99", "$3.99", "$7.99" }, Texts("Price"));
 
-        Click("BuySlotButton");
+        Click("BuySlotButton", 1);
         Assert.NotNull(EngineHost.Find("PurchaseVeil"));
-        Click("RetryPurchaseButton");
+        Click("RetryPurchaseButton", 1);
         Assert.Single(EngineHost.AllObjects, g => g.name == "PurchaseCanceledDialog(Clone)");
-        Click("ClosePurchaseButton");
+        Click("ClosePurchaseButton", 1);
         Assert.Null(EngineHost.Find("PurchaseCanceledDialog(Clone)"));
         Assert.Null(EngineHost.Find("PurchaseVeil"));
         Assert.Equal(1000, Get<CoinPurse>().Coins);
 
         SoomlaStore.TestPays = true;
-        Click("BuySlotButton");
+        Click("BuySlotButton", 1);
         Assert.Equal(2000, Get<CoinPurse>().Coins);
         Assert.Equal(new[] { "+1,000 coins" }, Texts("CoinAwardDialog(Clone)"));
-        Click("CollectCoinsButton");
+        Click("CollectCoinsButton", 1);
         Assert.Null(EngineHost.Find("CoinAwardDialog(Clone)"));
         Assert.Equal(2000, Get<CoinPurse>().DisplayCoins);
         // The economy trackers hear of the sale; Adjust counts a first sale once.
@@ -82,11 +63,11 @@ public class StoreTests : WorldTest
         Func<int> firstSales = () => EngineHost.Log.Count(l => l.Contains("event adjust-first_time_sale_count"));
         int afterFirst = firstSales();
         Assert.True(afterFirst > 0);
-        Click("BuySlotButton");
-        Click("CollectCoinsButton");
+        Click("BuySlotButton", 1);
+        Click("CollectCoinsButton", 1);
         Assert.Equal(3000, Get<CoinPurse>().Coins);
         Assert.Equal(afterFirst, firstSales());
-        Click("CloseStoreButton");
+        Click("CloseStoreButton", 1);
         Assert.Null(EngineHost.Find("BuyCoinsDialog(Clone)"));
     }
 
@@ -101,17 +82,17 @@ public class StoreTests : WorldTest
         Assert.Null(Store.Assets.GetOfferById("nocoins"));
         Assert.Null(Store.Assets.GetOfferById("broken"));
 
-        Click("BuyCoinsButton");
+        Click("BuyCoinsButton", 1);
         Assert.Equal(new[] { "3,000 coins" }, Texts("CoinSlot(Clone)"));
         SoomlaStore.TestPays = true;
-        Click("BuySlotButton");
+        Click("BuySlotButton", 1);
         Assert.Equal(4000, Get<CoinPurse>().Coins);
         Assert.Contains(EngineHost.Log, l => l.Contains("buy:coins-medium"));
-        Click("CollectCoinsButton");
-        Click("CloseStoreButton");
+        Click("CollectCoinsButton", 1);
+        Click("CloseStoreButton", 1);
 
         // Once the player has paid, the default slots show; slots the list does not reach keep their own offers.
-        Click("BuyCoinsButton");
+        Click("BuyCoinsButton", 1);
         Assert.Equal(new[] { "12,000 coins", "5,000 coins", "12,000 coins" }, Texts("CoinSlot(Clone)"));
     }
 
@@ -125,10 +106,10 @@ public class StoreTests : WorldTest
 
         Store.PurchaseItem("coins_1000");
         EngineHost.Frame();
-        Click("ClosePurchaseButton");
+        Click("ClosePurchaseButton", 1);
         Store.PurchaseItem("no_such_item");
         EngineHost.Frame();
-        Click("ClosePurchaseButton");
+        Click("ClosePurchaseButton", 1);
         // A receipt whose payload the game never issued, and a refund.
         StoreEvents.OnMarketPurchase(small, "forged", new Dictionary<string, string>());
         StoreEvents.OnMarketRefund(small);
@@ -170,12 +151,12 @@ public class StoreTests : WorldTest
         SwipeLobby(-30);
         Assert.Equal(new[] { "buy for $0.99" }, Texts("BuyDeckPackWithCashButton"));
 
-        Click("BuyDeckPackWithCashButton");
-        Click("ClosePurchaseButton");
+        Click("BuyDeckPackWithCashButton", 1);
+        Click("ClosePurchaseButton", 1);
         Assert.False(Get<PlayerProgression>().GetDeckPackPurchasedState("Pack2"));
 
         SoomlaStore.TestPays = true;
-        Click("BuyDeckPackWithCashButton");
+        Click("BuyDeckPackWithCashButton", 1);
         Assert.Contains(EngineHost.Log, l => l.Contains("purchase of deckpack_sale paid"));
         Assert.NotNull(EngineHost.Find("DeckPackPurchasedDialog(Clone)"));
         Assert.True(Get<PlayerProgression>().GetDeckPackPurchasedState("Pack2"));
@@ -198,7 +179,7 @@ public class StoreTests : WorldTest
         Click("RestorePurchasesButton", 2);
         Assert.Null(EngineHost.Find("RestoreVeil"));
         string text = Texts("RestoreTransactionsDialog(Clone)").Single();
-        Click("RestoreOkButton");
+        Click("RestoreOkButton", 1);
         return text;
     }
 
@@ -244,7 +225,7 @@ public class StoreTests : WorldTest
         Assert.Null(EngineHost.Find("BonusReady"));
         Assert.Equal(new[] { "next bonus in 4h 00m" }, Texts("BonusCountdown"));
 
-        Click("BonusCoinsTab");
+        Click("BonusCoinsTab", 1);
         Assert.Equal(1000 + World.BonusCoins, Get<CoinPurse>().Coins);
 
         Notifications.gameObject.SendMessage("OnApplicationPause", true);
@@ -257,7 +238,7 @@ public class StoreTests : WorldTest
     {
         SaveConfig("BonusCoins.Ad.LookbackCount", "1", "BonusCoins.Ad.RequiredCount", "1");
         BootToLobby(1000);
-        Click("BonusCoinsTab");
+        Click("BonusCoinsTab", 1);
         Assert.Equal(1000, Get<CoinPurse>().Coins);
         Click("BonusAdNoButton", 2);
         Assert.Equal(1000 + World.BonusCoins, Get<CoinPurse>().Coins);
@@ -267,7 +248,7 @@ public class StoreTests : WorldTest
         Get<Appointments>().GetAppointmentByKey(World.BonusCoinsKey).Time = DateTime.UtcNow;
         EngineHost.Run(2);
         Assert.NotNull(EngineHost.Find("BonusReady"));
-        Click("BonusCoinsTab");
+        Click("BonusCoinsTab", 1);
         Click("BonusAdOkButton", 2);
         Assert.Equal(1000 + 2 * World.BonusCoins, Get<CoinPurse>().Coins);
     }

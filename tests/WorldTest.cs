@@ -26,6 +26,27 @@ public abstract class WorldTest : IDisposable
     }
 
     /// <summary>
+    /// The saved runtime config (key, value, ...) the next boot starts on: values read before a screen
+    /// is built. A config server answering on its port replaces it.
+    /// </summary>
+    protected void SaveConfig(params string[] keyValues)
+    {
+        var values = new System.Collections.Generic.Dictionary<string, object>();
+        for (int i = 0; i < keyValues.Length; i += 2)
+        {
+            values[keyValues[i]] = keyValues[i + 1];
+        }
+        Save("runtime-configuration", AmplitudeNS.MiniJSON.Json.Serialize(values));
+    }
+
+    /// <summary>The text of the active object of that name (null when there is none).</summary>
+    protected static string Text(string name)
+    {
+        GameObject obj = EngineHost.Find(name);
+        return obj != null ? obj.GetComponent<TextMesh>().text : null;
+    }
+
+    /// <summary>
     /// Boots with Classic at the given completed levels (default: the tutorial round won), the given
     /// coins and age (adult by default, so the age gate stays shut; -1: never asked); beforeLobbyIn
     /// runs once the lobby is built, before it comes on screen.
