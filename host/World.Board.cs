@@ -62,8 +62,10 @@ public static partial class World
                 card.AddComponent<BoxCollider2D>();
                 BoardCardManager manager = card.AddComponent<BoardCardManager>();
                 manager.MaskController = card.AddComponent<CardMaskController>();
-                manager.MaskController.CardMask = manager.MaskController.MultiplierMask = card.AddComponent<SpriteRenderer>();
-                manager.MaskController.Multipliers = new GameObject[0];
+                manager.MaskController.CardMask = card.AddComponent<SpriteRenderer>();
+                manager.MaskController.MultiplierMask = Child(card, "MultiplierMask").AddComponent<SpriteRenderer>();
+                manager.Multipliers = new[] { MultiplierBadge(card) };
+                manager.MaskController.Multipliers = new[] { manager.Multipliers[0].Burst };
                 manager.PatternState = CardLook(card, "Pattern");
                 manager.NoPatternState = CardLook(card, "NoPattern");
             }
@@ -123,6 +125,7 @@ public static partial class World
         GameObject free = Child(buttons, "FreeSpin");
         SpinButtonContainer container = free.AddComponent<SpinButtonContainer>();
         container.SpinButton = Clickable(free, "SpinButton", false);
+        container.QuitButton = WayOut(Clickable(free, "QuitButton", false));
         spinButtons.States = new[] { new SpinButtonController.StateEntry { State = SpinButtonController.State.Free, Container = container, Transitions = new SpinButtonController.StateEntry.Transition[0] } };
         spinButtons.Hints = new ShowHideAnimationController[0];
 
@@ -143,15 +146,25 @@ public static partial class World
         mapping.StateManager = gsm;
         mapping.CoinReceiver = mapping.DefaultCoinReceiver = receiver;
         mapping.PopupCoordinator = feedback.AddComponent<PopupFeedbackCoordinator>();
-        mapping.SpinnerFeedback = new InGameFeedbackMapping.FeedbackTypeEntry[0];
+        // The spinner flips between the spin button and the spinner feedbacks (message, no coins).
+        GameObject spinner = Child(buttons, "Spinner");
+        mapping.Spinner = spinButtons.Spinner = spinner.AddComponent<SpinnerController>();
+        Anim(spinner, mapping.Spinner.FlipAnimation = Clip("SpinnerFlip", 0.3f));
+        InGameFeedbackMapping.FeedbackTypeEntry[] feedbackPrefabs = FeedbackPrefabs(receiver);
+        mapping.SpinnerFeedback = feedbackPrefabs.Where(e => e.feedbackPrefab is SpinnerFeedback).ToArray();
+        mapping.StandaloneFeedback = feedbackPrefabs.Except(mapping.SpinnerFeedback).ToArray();
         mapping.PokerHandFeedback = new BoardFeedbackMapping.PokerHandTypeEntry[0];
-        mapping.StandaloneFeedback = FeedbackPrefabs(receiver);
 
+        // The tutorial's dialogs; the paid-spins intro tops the purse up to one spin pack.
+        gsm.SpinCostConfig = root.AddComponent<SpinCostConfigVO>();
         GameObject ftueDialogs = Child(root, "FTUEDialogs");
         board.FTUEDialogs = gsm.FTUEDialogs = ftueDialogs.AddComponent<FTUEDialogs>();
         Dialog jokerIntro = NewDialog<Dialog>(ftueDialogs, "JokerIntroDialog", null);
-        CloseButton(jokerIntro, "CloseButton", false);
-        gsm.FTUEDialogs.Dialogs = new[] { new FTUEDialogs.Entry { Step = FTUEStep.JokerIntro, Dialog = jokerIntro.gameObject, Constraints = new RuntimeConfiguration.Constraint[0] } };
+        Respond<FTUEStatsButtonResponder>(CloseButton(jokerIntro, "CloseButton", false)).StatKey = "joker-intro-closed";
+        Dialog paidSpinsIntro = NewDialog<Dialog>(ftueDialogs, "PaidSpinsIntroDialog", null);
+        Respond<FTUEStatsButtonResponder>(CloseButton(paidSpinsIntro, "CloseButton", false)).StatKey = "paid-spins-intro-closed";
+        paidSpinsIntro.gameObject.AddComponent<FTUECoinAwarder>().SpinCostConfig = gsm.SpinCostConfig;
+        gsm.FTUEDialogs.Dialogs = new[] { FTUEDialog(FTUEStep.JokerIntro, jokerIntro), FTUEDialog(FTUEStep.PaidSpinsIntro, paidSpinsIntro) };
 
         GameObject container2 = Child(root, "BoardContainer");
         BoardContainerController boardContainer = container2.AddComponent<BoardContainerController>();
@@ -173,10 +186,10 @@ public static partial class World
         intro.DealInterval = 0.02f;
         intro.DealDuration = 0.1f;
         intro.PositionInterpolation = intro.RotationInterpolation = intro.ScaleInterpolation = AnimationCurve.Linear(0, 0, 1, 1);
-        intro.PatternNameTexts = new TextFormatter[0];
+        intro.PatternNameTexts = new[] { Text(root, "PatternName", "{0}", false) };
+        intro.BaseLocalizationKey = "Patterns.";
 
         gsm.board = board;
-        gsm.SpinCostConfig = root.AddComponent<SpinCostConfigVO>();
         gsm.cardSelectionScreenName = LobbyScene;
         gsm.postGameSceneName = LobbyScene;
         gsm.MenuButton = Child(root, "MenuButton").AddComponent<BoxCollider2D>();
@@ -184,6 +197,30 @@ public static partial class World
         gsm.settingsDialog = SettingsMenu(root, gsm.MenuButton.gameObject.AddComponent<Button>());
         BuildRoundEnd(root, gsm, spinButtons);
         root.SetActive(true);
+    }
+
+    private static FTUEDialogs.Entry FTUEDialog(FTUEStep step, Dialog dialog)
+    {
+        return new FTUEDialogs.Entry { Step = step, Dialog = dialog.gameObject, Constraints = new RuntimeConfiguration.Constraint[0] };
+    }
+
+    /// <summary>A way out of the round (quit, restart, cash out): shown once the tutorial's NoQuit step is complete.</summary>
+    private static Button WayOut(Button button)
+    {
+        button.gameObject.AddComponent<FTUEActiveController>().Step = FTUEStep.NoQuit;
+        return button;
+    }
+
+    /// <summary>A card's multiplier badge (hot mode's x2): a burst and the current and last multiplier texts.</summary>
+    private static MultiplierBurstController MultiplierBadge(GameObject card)
+    {
+        GameObject badge = Child(card, "Multiplier");
+        MultiplierBurstController multiplier = badge.AddComponent<MultiplierBurstController>();
+        Anim(badge, multiplier.AppearAnimation = Clip("MultiplierAppear", 0.2f), multiplier.IncrementAnimation = Clip("MultiplierIncrement", 0.2f));
+        multiplier.Burst = Child(badge, "MultiplierBurst");
+        multiplier.CurrentMultiplierText = Text(badge, "MultiplierText", "x{0}", false).gameObject;
+        multiplier.LastMultiplierText = Text(badge, "LastMultiplierText", "x{0}", false).gameObject;
+        return multiplier;
     }
 
     private static PayoutTable.ValueEntry Value(int amount)
@@ -315,6 +352,8 @@ public static partial class World
         GameObject scorePopup = EngineHost.NewPrefab("CoinAmountPopup", null, typeof(TextMesh), typeof(TextFormatter), typeof(CoinAmountFeedbackController));
         winFeedback.ScorePopupPrefab = scorePopup.GetComponent<CoinAmountFeedbackController>();
         winFeedback.ScorePopupPrefab.Texts = new[] { scorePopup.GetComponent<TextFormatter>() };
+        Anim(scorePopup, Clip("CoinAmountPopup", 0.5f)).playAutomatically = true;
+        scorePopup.AddComponent<AutoDestroyAnimation>();
         add(InGameFeedback.FeedbackType.Win, winFeedback);
 
         // Poker hand and joker bonus: text and score, coins per card, over while the clip plays.

@@ -3,7 +3,9 @@ using UnityEngine;
 /// <summary>
 /// The decks as the boot scene holds them: two deck packs of three decks, the pattern order and
 /// the completed-deck pattern (plainest form; art is blank). The lobby reads each deck's art
-/// prefab (with its backing) and each pack's upsell card.
+/// prefab (with its backing) and each pack's upsell card. The tutorial's rounds play the patterns
+/// in turn, the fourth the first again: each has the free spins that FTUEReelsPicker's targets need
+/// (its spin n is the one after n spins used), but the fourth round's full card takes a bought pack.
 /// </summary>
 public static partial class World
 {
@@ -36,11 +38,11 @@ public static partial class World
         progression.EasedDeckPackOrder = packs;
         progression.PatternOrder = new[]
         {
-            Pattern(8, "X...X", ".X.X.", "..X..", ".X.X.", "X...X"),
-            Pattern(8, "XXXXX", ".....", ".....", ".....", "XXXXX"),
-            Pattern(10, "X.X.X", ".....", "X.X.X", ".....", "X.X.X"),
+            Pattern("Cross", 14, "X...X", ".X.X.", "..X..", ".X.X.", "X...X"),
+            Pattern("Stripes", 13, "XXXXX", ".....", ".....", ".....", "XXXXX"),
+            Pattern("Dots", 11, "X.X.X", ".....", "X.X.X", ".....", "X.X.X"),
         };
-        progression.CompletedDeckPattern = Pattern(10, "XXXXX", "X...X", "X...X", "X...X", "XXXXX");
+        progression.CompletedDeckPattern = Pattern("Frame", 10, "XXXXX", "X...X", "X...X", "X...X", "XXXXX");
     }
 
     /// <summary>The card an unpurchased deck pack shows in the lobby: a buy-with-coins panel.</summary>
@@ -71,10 +73,11 @@ public static partial class World
         return display;
     }
 
-    /// <summary>A pattern from five rows of 'X' (in the pattern) and '.'.</summary>
-    public static BoardPattern Pattern(int spins, params string[] rows)
+    /// <summary>A named pattern from five rows of 'X' (in the pattern) and '.'.</summary>
+    public static BoardPattern Pattern(string name, int spins, params string[] rows)
     {
         BoardPattern pattern = ScriptableObject.CreateInstance<BoardPattern>();
+        pattern.name = name;
         for (int r = 0; r < BoardPattern.ROWS; r++)
         {
             for (int c = 0; c < BoardPattern.COLUMNS; c++)

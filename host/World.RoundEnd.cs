@@ -47,7 +47,7 @@ public static partial class World
             CashOutBannerController cashOut = Banner<CashOutBannerController>(banners, when + "CashOutBanner", out panel);
             cashOut.GameStateManager = gsm;
             cashOut.ContinueButton = Clickable(panel, "ContinueButton", false);
-            cashOut.CashOutButton = Clickable(panel, "CashOutButton", false);
+            cashOut.CashOutButton = WayOut(Clickable(panel, "CashOutButton", false));
             cashOut.CloseButton = Clickable(panel, "CloseButton", false);
             cashOut.MaxPotText = Localized(panel, "MaxPotText", "Banners.MaxPot", false);
             cashOut.CoinMultiplier = paid.CoinMultiplier;
@@ -59,7 +59,7 @@ public static partial class World
             entries.Add(BannerEntry(postWin ? GameStateManager.BannerCollection.State.PostWinCashOut : GameStateManager.BannerCollection.State.PreWinCashOut, cashOut));
         }
         gsm.Banners = new GameStateManager.BannerCollection { Manager = manager, Entries = entries.ToArray() };
-        gsm.RestartButtons = new[] { Clickable(root, "RestartButton", false) };
+        gsm.RestartButtons = new[] { WayOut(Clickable(root, "RestartButton", false)) };
 
         GameObject thanksPanel;
         AdOnRestart adOnRestart = root.AddComponent<AdOnRestart>();

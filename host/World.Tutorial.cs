@@ -13,6 +13,14 @@ public static partial class World
         FTUEStep.JokerIntro, FTUEStep.NoQuit, FTUEStep.PaidSpinsIntro,
     };
 
+    /// <summary>The tutorial's stats in the order a new player reaches them (the ordinals).</summary>
+    private static readonly string[] StatOrder =
+    {
+        "game-load-successful", "round1-touch-spin-clicked", "round1-first-natural-spin", "round1-complete",
+        "round2-play-clicked", "joker-intro-closed", "round2-complete", "round3-play-clicked", "round3-hot-mode-activated",
+        "round3-complete", "round4-play-clicked", "paid-spins-intro-closed", "round4-complete", "round5-play-clicked", "round5-complete",
+    };
+
     private static void BuildTutorial(FTUE ftue)
     {
         ftue.StepDependencies = StepOrder.Select((step, i) => new FTUE.StepDefinition
@@ -22,11 +30,11 @@ public static partial class World
         }).ToArray();
         ftue.FirstSpinReels = new[] { CardRank.Ace, CardRank.Five, CardRank.Nine, CardRank.King, CardRank.Three };
         ftue.StatMappings = new FTUE.StatMapping[0];
-        ftue.DefaultStatMapping = new FTUE.StatMapping { Constraints = new RuntimeConfiguration.Constraint[0], StatSpecifier = "default", Entries = new FTUE.StatEntry[0] };
+        ftue.DefaultStatMapping = new FTUE.StatMapping { Constraints = new RuntimeConfiguration.Constraint[0], StatSpecifier = "default", Entries = StatOrder.Select((key, i) => new FTUE.StatEntry { Key = key, Ordinal = (i + 1).ToString("D2") }).ToArray() };
 
         GameState first = new GameState { BoardState = new BoardState(), RoundStats = new RoundStats() };
         first.DeckIndex = 0;
-        first.RemainingSpins = 8;
+        first.RemainingSpins = 14;
         CardState[][] columns = first.BoardState.BoardCards;
         int[][] ranks =
         {

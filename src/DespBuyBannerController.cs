@@ -88,7 +88,7 @@ public class DespBuyBannerController : BannerController
 		
 		if(CostText != null)
 		{
-			CostText.SetReplacements(SpinCostConfig.SpinPackCost);
+			CostText.SetReplacements(SpinCostConfig.GetProgressiveSpinPackCost(GameStateManager.TotalDesperateBuys));
 		}
 		
 		if(MatchesText != null)

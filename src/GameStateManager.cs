@@ -305,6 +305,7 @@ public class GameStateManager : MonoBehaviour
       spinButtons.PaidClicked += OnPaidClicked;
       spinButtons.W2ESucceeded += OnW2ESucceeded;
       spinButtons.W2EFailed += OnW2EFailed;
+      spinButtons.QuitClicked += Quit;
     }
 
     if (Banners != null)
@@ -362,6 +363,7 @@ public class GameStateManager : MonoBehaviour
       spinButtons.PaidClicked -= OnPaidClicked;
       spinButtons.W2ESucceeded -= OnW2ESucceeded;
       spinButtons.W2EFailed -= OnW2EFailed;
+      spinButtons.QuitClicked -= Quit;
     }
 
     if (Banners != null)

@@ -18,7 +18,7 @@ public class BoardTests : WorldTest
     public void TheTutorialRoundIsLaidOutWithItsPatternSpinsAndEmptyReels()
     {
         Boot();
-        Assert.Equal(8, Round.AdjustedSpins);
+        Assert.Equal(14, Round.AdjustedSpins);
         Assert.All(Board.State.ReelCards, x => Assert.Equal(CardRank.None, x.Rank));
         BoardCardManager card = EngineHost.Find("Card_3_3").GetComponent<BoardCardManager>();
         Assert.Equal(2, card.Row);
@@ -44,7 +44,7 @@ public class BoardTests : WorldTest
         FTUE ftue = World.Player.GetComponent<FTUE>();
         Assert.Equal(ftue.FirstSpinReels, Board.State.ReelCards.Select(x => x.Rank).ToArray());
         Assert.True(ftue.StepIsComplete(FTUEStep.FirstSpin));
-        Assert.Equal(7, Round.AdjustedSpins);
+        Assert.Equal(13, Round.AdjustedSpins);
         Assert.False(SpinButtonReady);
         Assert.True(Board.HasMatches());
     }
@@ -113,11 +113,11 @@ public class BoardTests : WorldTest
         int before = Round.State.Coins;
         Assert.True(EngineHost.Click("Card_5_5"));
         // Card_4_2 closed the SW-NE diagonal; the last card closes the NW-SE one (100) and the
-        // pattern (500); a first-round pattern wins, paying the 6 unused spins (50 each).
+        // pattern (500); a first-round pattern wins, paying the 12 unused spins (50 each).
         Assert.True(Board.AreGoalsMet());
         Assert.True(Round.State.Won);
         Assert.Equal(2, Round.State.RoundStats.LineCounts[0]);
-        Assert.Equal(before + 100 + 500 + 300, Round.State.Coins);
+        Assert.Equal(before + 100 + 500 + 600, Round.State.Coins);
         int won = Round.State.Coins;
         int purse = World.Player.GetComponent<CoinPurse>().Coins;
         EngineHost.Run(15);
@@ -143,8 +143,8 @@ public class BoardTests : WorldTest
         int afterSpin = Round.State.Coins;
         Assert.True(EngineHost.Click("Card_2_1"));
         Assert.True(Board.CompletedFullCard());
-        // Row 2 and column 1 (two lines, 300), the full card (1000), 7 unused spins (350).
-        Assert.Equal(afterSpin + 300 + 1000 + 350, Round.State.Coins);
+        // Row 2 and column 1 (two lines, 300), the full card (1000), 13 unused spins (650).
+        Assert.Equal(afterSpin + 300 + 1000 + 650, Round.State.Coins);
         Assert.True(Round.State.Won);
     }
 

@@ -53,6 +53,7 @@ public class RoundEndTests : WorldTest
         {
             RunOutOfSpins();
             Assert.Equal("PreWinPaidBanner", Shown.name);
+            Assert.Equal("for " + cost + " coins", EngineHost.Find("CostText").GetComponent<TextMesh>().text);
             Click("BuySpinsButton", 2);
             coins -= cost;
             Assert.Equal(coins, Get<CoinPurse>().Coins);
@@ -150,6 +151,31 @@ public class RoundEndTests : WorldTest
         Assert.Equal(coins, Get<CoinPurse>().Coins);
         Assert.Equal(1, Get<PlayerStatistics>().TotalRestarts);
         Assert.Equal(levels, progression.GetNumCompletedLevels(progression.currentDeck.deckName));
+    }
+
+    [Fact]
+    public void QuitLeavesTheRoundAsALoss()
+    {
+        PlayFromLobby(1000);
+        Spin(Round.board.State.BoardCards.Select(column => column[0].Rank).ToArray());
+        for (int c = 1; c <= 5; c++)
+        {
+            Click("Card_1_" + c);
+        }
+        WaitForSpinButton();
+        string deck = Get<PlayerProgression>().currentDeck.deckName;
+        Click("QuitButton", 5);
+        Assert.Equal(World.LobbyScene, World.StateSwitch.CurrentState);
+        Assert.Equal(1, Get<PlayerProgression>().GetConsecutiveLosses(deck));
+        Assert.Null(Get<PersistentGameState>().CurrentState);
+    }
+
+    [Fact]
+    public void TheTutorialRoundHasNoWayOut()
+    {
+        Boot();
+        Assert.Null(EngineHost.Find("QuitButton"));
+        Assert.Null(EngineHost.Find("RestartButton"));
     }
 
     [Fact]

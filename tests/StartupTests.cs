@@ -57,7 +57,7 @@ public class StartupTests : WorldTest
         Assert.Equal(World.BoardScene, World.StateSwitch.CurrentState);
         GameState round = Get<PersistentGameState>().CurrentState;
         Assert.True(round.BoardState.Column1[0].Used);
-        Assert.Equal(7, round.RemainingSpins);
+        Assert.Equal(13, round.RemainingSpins);
     }
 
     [Fact]
