@@ -420,8 +420,8 @@ namespace UnityEngine
 
     public static class Social
     {
-        /// <summary>The platform everything forwards to (set by the sign-in stand-in).</summary>
-        public static SocialPlatforms.ISocialPlatform Active { get; set; }
+        /// <summary>The platform everything forwards to: Unity's local one until another is activated (by the sign-in stand-in).</summary>
+        public static SocialPlatforms.ISocialPlatform Active { get; set; } = new SocialPlatforms.Local();
 
         public static SocialPlatforms.ILocalUser localUser { get { return Active.localUser; } }
         public static void ReportScore(long score, string board, Action<bool> callback) { Active.ReportScore(score, board, callback); }
@@ -447,6 +447,34 @@ namespace UnityEngine.SocialPlatforms
         void ReportProgress(string achievementID, double progress, Action<bool> callback);
         void ShowAchievementsUI();
         void ShowLeaderboardUI();
+    }
+
+    /// <summary>
+    /// Unity's default platform: its local user signs in at once; reports are refused (logged,
+    /// called back false) until then; the UIs are logged.
+    /// </summary>
+    public class Local : ISocialPlatform, ILocalUser
+    {
+        private bool authenticated;
+
+        public ILocalUser localUser { get { return this; } }
+
+        public void Authenticate(Action<bool> callback)
+        {
+            authenticated = true;
+            callback(true);
+        }
+
+        public void ReportScore(long score, string board, Action<bool> callback) { Report("score " + score + " on " + board, callback); }
+        public void ReportProgress(string achievementID, double progress, Action<bool> callback) { Report("achievement " + achievementID + " at " + progress + "%", callback); }
+        public void ShowAchievementsUI() { Debug.Log("Local social platform: show achievements"); }
+        public void ShowLeaderboardUI() { Debug.Log("Local social platform: show leaderboards"); }
+
+        private void Report(string report, Action<bool> callback)
+        {
+            Debug.Log("Local social platform: " + report + (authenticated ? "" : " refused, no user signed in"));
+            callback(authenticated);
+        }
     }
 }
 
