@@ -33,7 +33,14 @@ public static partial class World
             }
         }
         progression.DefaultDeckPackOrder = packs;
-        progression.EasedDeckPackOrder = packs;
+        // The eased order has one more pack: a third, the second's decks again under new names.
+        DeckPack third = Object.Instantiate(packs[1]);
+        third.Name = "Pack3";
+        foreach (DeckConfigVO deck in third.Decks)
+        {
+            deck.deckName += "2";
+        }
+        progression.EasedDeckPackOrder = new[] { packs[0], packs[1], third };
         progression.PatternOrder = new[]
         {
             Pattern(8, "X...X", ".X.X.", "..X..", ".X.X.", "X...X"),

@@ -6,7 +6,8 @@ using UnityEngine;
 /// The "CardSelector" scene: the lobby. The screen messages reach only the root, so the card
 /// collection and the sections controller sit there; the cards panel carries the launch transition;
 /// two section tabs switch the cards and free-coins panels. Each deck card's play button is named
-/// "PlayButton" (only the focused card's is active).
+/// "PlayButton" (only the focused card's is active). The Swrve placement is the last post-game step;
+/// the play call-to-action dialog points its click proxy at the intro deck's play button.
 /// </summary>
 public static partial class World
 {
@@ -21,7 +22,7 @@ public static partial class World
         root.AddComponent<DailyPlayerStatCounts>();
         cards.AnteConfig = Child(root, "Ante").AddComponent<AnteConfigVO>();
         cards.AnteConfig.AnteCost = LobbyAnte;
-        cards.AnteConfig.Overrides = new AnteConfigVO.Override[0];
+        cards.AnteConfig.Overrides = new[] { new AnteConfigVO.Override { DeckIndex = 0, LevelIndex = 1, AnteCost = LobbyAnte } };
         cards.DeckProgressionPrefab = DeckCard();
         GameObject swipeArea = Child(root, "SwipeArea");
         swipeArea.AddComponent<BoxCollider2D>();
@@ -61,6 +62,11 @@ public static partial class World
         BuildGameServicesButtons(root);
         BuildLobbyStore(root, cards, tabs, coins);
         BuildLobbyDialogs(root, cards);
+        Child(root, "SwrvePlacement").AddComponent<LobbySwrvePlacement>().CardCollection = cards;
+        PlayButtonCTAController cta = Child(root, "PlayButtonCTA").AddComponent<PlayButtonCTAController>();
+        cta.CardCollection = cards;
+        cta.Dialog = NewDialog<Dialog>(cta.gameObject, "PlayButtonCTADialog", null);
+        cta.ButtonProxy = Child(cta.Dialog.gameObject, "PlayButtonCTAProxy").AddComponent<ClickProxy>();
         root.SetActive(true);
     }
 

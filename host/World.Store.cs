@@ -87,6 +87,7 @@ public static partial class World
         BonusCoinsButtonController bonus = Child(root, "BonusCoins").AddComponent<BonusCoinsButtonController>();
         bonus.AppointmentKey = BonusCoinsKey;
         bonus.DefaultAwardAmount = BonusCoins;
+        bonus.AchievementName = "ach_2000_coins";
         bonus.NotificationText = New<NotificationText>("Entries", new[] { New<NotificationText.Entry>("Title", "Bonus coins", "Message", "Your bonus coins are ready") });
         bonus.Button = button;
         bonus.DooberLaunchers = new[] { tab.AddComponent<DooberLauncher>() };
