@@ -6,19 +6,24 @@ using UnityEngine;
 
 /// <summary>
 /// The Unity player's part: builds the boot world, runs frames and the steps given on the command line.
-/// Usage: [--data DIR] [wait S | click NAME | drag NAME DX | key NAME | show]...
+/// Usage: [--data DIR] [--cloud DIR] [wait S | click NAME | drag NAME DX | key NAME | show]...
 /// </summary>
 public static class Program
 {
     public static int Main(string[] args)
     {
         string dataDir = null;
+        string cloudDir = null;
         List<string> steps = new List<string>();
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--data" && i + 1 < args.Length)
             {
                 dataDir = args[++i];
+            }
+            else if (args[i] == "--cloud" && i + 1 < args.Length)
+            {
+                cloudDir = args[++i];
             }
             else
             {
@@ -27,7 +32,7 @@ public static class Program
         }
 
         World.StartServer();
-        World.Build(dataDir);
+        World.Build(dataDir, cloudDir);
         EngineHost.Frame();
         if (steps.Count == 0)
         {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using AmplitudeNS.MiniJSON;
@@ -132,6 +133,21 @@ public class GameServicesTests : WorldTest
         Assert.Equal(3, cloud["levelsCompleted.1"]);
         Assert.Equal(1, cloud["deckPackPurchased.Pack2"]);
         Assert.Equal(4, cloud["PokerHandCounts.Straight"]);
+    }
+
+    [Fact]
+    public void AnotherDeviceOnTheSameCloudFolderGetsTheLevelsAndBoughtDeckPacksAtSignIn()
+    {
+        string cloud = Path.Combine(data, "cloud");
+        Save("progression", "{\"progression-states\":{\"Classic\":{\"Unlocked\":true,\"CompletedLevelsCount\":2}},\"pack-status\":{\"Pack2\":{\"Purchased\":true}}}");
+        World.Build(data, cloud);
+        EngineHost.Run(5);
+
+        World.Build(Path.Combine(data, "other-device"), cloud);
+        EngineHost.Run(5);
+        PlayerProgression progression = Get<PlayerProgression>();
+        Assert.Equal(2, progression.GetNumCompletedLevels("Classic"));
+        Assert.True(progression.GetDeckPackPurchasedState("Pack2"));
     }
 
     [Theory]

@@ -1,6 +1,7 @@
-// Stand-in for Google Play Games' platform: sign-in succeeds with a local player; achievements, scores, events, quests and saved games are kept in memory (static, test-readable and -settable) and logged.
+// Stand-in for Google Play Games' platform: sign-in succeeds with a local player; achievements, scores, events, quests and saved games are kept in memory (static, test-readable and -settable) and logged; saved games also in a folder when the host gives one.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.Events;
 using GooglePlayGames.BasicApi.Quests;
@@ -24,6 +25,9 @@ namespace GooglePlayGames
 		public static byte[] ClaimableQuestReward;
 		/// <summary>Test switch: the player has signed out and declines sign-in (Authenticate fails; a signed-in player reads as signed out).</summary>
 		public static bool SignedOut;
+
+		/// <summary>The folder the saved games are kept in, a file a slot (null: in memory only).</summary>
+		internal static string SavedGamesFolder;
 
 		private static PlayGamesPlatform instance;
 
@@ -55,6 +59,24 @@ namespace GooglePlayGames
 		public static void InitializeInstance(PlayGamesClientConfiguration configuration)
 		{
 			instance = new PlayGamesPlatform();
+		}
+
+		/// <summary>
+		/// The saved games start afresh: from the files of that folder, where each commit is then
+		/// written too, or (folder null) empty and in memory only.
+		/// </summary>
+		public static void KeepSavedGamesIn(string folder)
+		{
+			SavedGames.Clear();
+			SavedGamesFolder = folder;
+			if (folder != null)
+			{
+				Directory.CreateDirectory(folder);
+				foreach (string file in Directory.GetFiles(folder))
+				{
+					SavedGames[Path.GetFileName(file)] = new SavedGameRecord(Path.GetFileName(file), File.ReadAllBytes(file));
+				}
+			}
 		}
 
 		public static PlayGamesPlatform Activate()

@@ -1,6 +1,7 @@
-// Stand-in for Google Play Games saved games: slots are kept in memory (PlayGamesPlatform.SavedGames, test-readable and -settable); every request succeeds at once.
+// Stand-in for Google Play Games saved games: slots are kept in memory (PlayGamesPlatform.SavedGames, test-readable and -settable) and, given a folder (PlayGamesPlatform.KeepSavedGamesIn), written there on commit; every request succeeds at once.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -130,6 +131,10 @@ namespace GooglePlayGames.BasicApi.SavedGame
 				record.Description = updateForMetadata.UpdatedDescription;
 			}
 
+			if (PlayGamesPlatform.SavedGamesFolder != null)
+			{
+				File.WriteAllBytes(Path.Combine(PlayGamesPlatform.SavedGamesFolder, record.Filename), record.Data);
+			}
 			Debug.Log("Play Games stand-in: saved game " + record.Filename + " committed (" + record.Data.Length + " bytes)");
 			callback(SavedGameRequestStatus.Success, record.Snapshot(false));
 		}
