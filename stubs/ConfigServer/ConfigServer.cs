@@ -15,14 +15,14 @@ using System.Threading;
 /// {"Status":200,"Data":encrypted JSON} with the same key and IV, or {"Status":n,"Message":text,"Data":""}.
 /// The config file is a JSON object of key to value; the grants file maps a device id to a list
 /// of {"ID","Type","Subtype","Quantity"}. Both are read at every request. Redeemed grant ids are
-/// kept in memory and no longer sent.
+/// kept in redeemed.txt beside the grants file (a device id/grant id a line) and no longer sent.
 /// </summary>
 public class ConfigServer
 {
     private HttpListener listener;
     private string configPath;
     private string grantsPath;
-    private readonly HashSet<string> redeemed = new HashSet<string>();
+    private string redeemedPath;
     private readonly RSA rsa = RSA.Create();
 
     public ConfigServer()
@@ -37,6 +37,7 @@ public class ConfigServer
     {
         configPath = configJsonPath;
         grantsPath = grantsJsonPath;
+        redeemedPath = Path.Combine(Path.GetDirectoryName(grantsJsonPath), "redeemed.txt");
         Port = port;
         listener = new HttpListener();
         listener.Prefixes.Add(Url);
@@ -107,14 +108,12 @@ public class ConfigServer
         }
         else if (method == "GetGrants")
         {
+            string[] redeemed = ReadFile(redeemedPath, "").Split('\n');
             data = JsonSerializer.Serialize(Grants(device).Where(x => !redeemed.Contains(GrantKey(device, x.GetProperty("ID").GetString()))));
         }
         else if (method == "RedeemGrants")
         {
-            foreach (JsonElement id in body.GetProperty("GrantIds").EnumerateArray())
-            {
-                redeemed.Add(GrantKey(device, id.GetString()));
-            }
+            File.AppendAllLines(redeemedPath, body.GetProperty("GrantIds").EnumerateArray().Select(id => GrantKey(device, id.GetString())));
             return Status(200, null);
         }
         else
