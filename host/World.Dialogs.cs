@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -168,6 +169,22 @@ public static partial class World
         email.subject = "Settings.Email.Subject";
         email.body = "Settings.Email.Body";
         return button;
+    }
+
+    /// <summary>
+    /// The host's click: while a dialog is open its backing takes every touch outside the open dialogs
+    /// (true then, as the touch landed); otherwise EngineHost.Click.
+    /// </summary>
+    public static bool Click(string name)
+    {
+        GameObject target = EngineHost.Find(name);
+        Dialog own = target != null ? target.GetComponentInParent<Dialog>() : null;
+        if (target != null && (own == null || !own.Active) && UnityEngine.Object.FindObjectsOfType<Dialog>().Any(d => d.Active))
+        {
+            Console.WriteLine("[host] '" + name + "' is behind an open dialog: its backing takes the touch");
+            return true;
+        }
+        return EngineHost.Click(name);
     }
 
     static partial void DescribeDialogs(List<string> lines)

@@ -20,6 +20,7 @@ public static partial class World
                 + ", install id " + Player.GetComponent<Identity>().InstallId + ", session " + stats.TotalSessions);
         }
         DescribeGameServices(lines);
+        lines.AddRange(Notifications());
         foreach (Dialog dialog in Object.FindObjectsOfType<Dialog>())
         {
             lines.Add("dialog: " + dialog.name);
@@ -38,6 +39,12 @@ public static partial class World
             sb.AppendLine(line);
         }
         return sb.ToString();
+    }
+
+    /// <summary>The notifications the device has scheduled: kind, time (UTC), title and message.</summary>
+    public static IEnumerable<string> Notifications()
+    {
+        return Device.LocalNotifications.Scheduled.Select(n => "notification: " + n.Kind + " at " + n.FireTimeUtc.ToString("u", CultureInfo.InvariantCulture) + ": " + n.Title + " | " + n.Message);
     }
 
     static partial void DescribeLobby(List<string> lines);

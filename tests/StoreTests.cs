@@ -209,11 +209,6 @@ public class StoreTests : WorldTest
         Assert.Equal(1750, Get<CoinPurse>().Coins);
     }
 
-    private static NotificationManager Notifications
-    {
-        get { return NotificationSingleton.Get<NotificationManager>(); }
-    }
-
     [Fact]
     public void TheBonusCoinsTabPaysOnceThenCountsDownAndSchedulesItsNotification()
     {
@@ -228,7 +223,7 @@ public class StoreTests : WorldTest
         Click("BonusCoinsTab", 1);
         Assert.Equal(1000 + World.BonusCoins, Get<CoinPurse>().Coins);
 
-        Notifications.gameObject.SendMessage("OnApplicationPause", true);
+        EngineHost.Pause(true);
         LocalNotifications.Notification note = LocalNotifications.Scheduled.Single(n => n.Title == "Bonus coins");
         Assert.Equal(Get<Appointments>().GetAppointmentByKey(World.BonusCoinsKey).Time, note.FireTimeUtc);
     }
@@ -264,7 +259,7 @@ public class StoreTests : WorldTest
         Assert.Equal(1000 + World.FreeCoins, Get<CoinPurse>().Coins);
 
         // Going to the background schedules the next free coins, on a weekend day at 18:00 at least 12 hours on.
-        Notifications.gameObject.SendMessage("OnApplicationPause", true);
+        EngineHost.Pause(true);
         LocalNotifications.Notification note = LocalNotifications.Scheduled.Single(n => n.Title == "Collect 500 free coins!");
         DateTime local = note.FireTimeUtc.ToLocalTime();
         Assert.Contains(local.DayOfWeek, new[] { DayOfWeek.Saturday, DayOfWeek.Sunday });

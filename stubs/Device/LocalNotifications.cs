@@ -1,4 +1,4 @@
-// Stand-in for the OS local and push notification service: records scheduled notifications and lets a test or the host say the app was opened from one.
+// Stand-in for the OS local and push notification service: records scheduled notifications, logs a push permission request and lets a test or the host say the app was opened from one.
 using System;
 using System.Collections.Generic;
 
@@ -46,6 +46,7 @@ namespace Device
         public static void RequestPushPermission()
         {
             PushPermissionRequested = true;
+            UnityEngine.Debug.Log("Notifications stand-in: push permission requested");
         }
     }
 }

@@ -48,6 +48,21 @@ namespace Device
             }
         }
 
+        /// <summary>
+        /// Presses the button of that label on the latest alert still open (the host's `alert` step);
+        /// false when it has no such button.
+        /// </summary>
+        public static bool Press(string button)
+        {
+            Alert open = Shown.FindLast(a => a.Closed != null);
+            if (open == null || (button != open.PositiveButton && button != open.NegativeButton))
+            {
+                return false;
+            }
+            Close(open, button == open.PositiveButton);
+            return true;
+        }
+
         private static void Close(Alert alert, bool positive)
         {
             Action<bool> closed = alert.Closed;

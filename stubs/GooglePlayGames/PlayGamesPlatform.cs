@@ -20,9 +20,9 @@ namespace GooglePlayGames
 		public static readonly Dictionary<string, ulong> EventCounts = new Dictionary<string, ulong>();
 		/// <summary>Test-readable and -settable: saved-game slots by filename.</summary>
 		public static readonly Dictionary<string, SavedGameRecord> SavedGames = new Dictionary<string, SavedGameRecord>();
-		/// <summary>Test switch: reward data of a completed, unclaimed quest (null when there is none).</summary>
+		/// <summary>Test switch and the host's --quest-reward: reward data of a completed, unclaimed quest (null when there is none).</summary>
 		public static byte[] ClaimableQuestReward;
-		/// <summary>Test switch: the player has signed out and declines sign-in (Authenticate fails; a signed-in player reads as signed out).</summary>
+		/// <summary>Test switch and the host's --signed-out: the player has signed out and declines sign-in (Authenticate fails; a signed-in player reads as signed out).</summary>
 		public static bool SignedOut;
 
 		private static PlayGamesPlatform instance;

@@ -1,4 +1,4 @@
-// Stand-in for Google Play Games quests: one claimable quest when a test sets PlayGamesPlatform.ClaimableQuestReward; the quest UI claims it at once.
+// Stand-in for Google Play Games quests: one claimable quest when a test or the host sets PlayGamesPlatform.ClaimableQuestReward; the quest UI claims it at once.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

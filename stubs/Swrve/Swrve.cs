@@ -1,4 +1,4 @@
-// Stand-in for the Swrve SDK: the component's Config exists before Init and its SDK after; events are recorded in SwrveSDK.Sent; a test delivers message actions with SwrveSDK.TestDeliverAction.
+// Stand-in for the Swrve SDK: the component's Config exists before Init and its SDK after; events are recorded in SwrveSDK.Sent; a test or the host's `swrve` step delivers message actions with SwrveSDK.TestDeliverAction.
 using System.Collections.Generic;
 using System.Linq;
 using Swrve.Messaging;
@@ -87,7 +87,7 @@ public class SwrveSDK
 	}
 
 	/// <summary>
-	/// Test call: does what the Swrve service does when an in-app message with a custom button is
+	/// Test and host call: does what the Swrve service does when an in-app message with a custom button is
 	/// shown and the button pressed: show, button action, dismiss.
 	/// </summary>
 	public static void TestDeliverAction(string customAction)

@@ -180,6 +180,15 @@ namespace UnityEngine
 
         /// <summary>Presses and releases a key (the Android back key is Escape): Input.GetKeyUp reads it during the next frame.</summary>
         public static void PressKey(KeyCode key) { Input.pendingKeyUp.Add(key); }
+
+        /// <summary>The app goes to the background (true) or comes back (false): OnApplicationPause to every live script.</summary>
+        public static void Pause(bool paused) { Engine.SendToAll("OnApplicationPause", true, paused); }
+
+        /// <summary>The app is closed: OnApplicationQuit to every live script.</summary>
+        public static void Quit() { Engine.SendToAll("OnApplicationQuit", false, null); }
+
+        /// <summary>Whether the game called Application.Quit.</summary>
+        public static bool QuitRequested { get { return Application.quitRequested; } }
     }
 
     internal static class Engine
@@ -767,6 +776,15 @@ namespace UnityEngine
                 {
                     Call(b, message);
                 }
+            }
+        }
+
+        /// <summary>A message to every enabled script on an active object, as the player sends app events.</summary>
+        internal static void SendToAll(string name, bool hasArg, object value)
+        {
+            foreach (MonoBehaviour b in LiveBehaviours())
+            {
+                Invoke(b, name, hasArg, value);
             }
         }
 

@@ -54,6 +54,7 @@ namespace UnityEngine
     public static class Application
     {
         internal static string dataPathOverride;
+        internal static bool quitRequested;
 
         /// <summary>The host's data folder (--data DIR), else ~/.cardgame-data; created when read.</summary>
         public static string persistentDataPath
@@ -71,7 +72,8 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
 
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
-        public static void Quit() { Debug.Log("Application.Quit"); }
+        /// <summary>Logged; the host ends the run (EngineHost.QuitRequested).</summary>
+        public static void Quit() { Debug.Log("Application.Quit"); quitRequested = true; }
     }
 
     public static class SystemInfo
