@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The decks as the boot scene holds them: two deck packs of three decks, the pattern order and
+/// The decks as the boot scene holds them: three deck packs of three decks, the pattern order and
 /// the completed-deck pattern (plainest form; art is blank). The lobby reads each deck's art
 /// prefab (with its backing) and each pack's upsell card. The tutorial's rounds play the patterns
 /// in turn, the fourth the first again: each has the free spins that FTUEReelsPicker's targets need
@@ -13,6 +13,7 @@ public static partial class World
     {
         new[] { "Classic", "Garden", "Ocean" },
         new[] { "Desert", "Forest", "Night" },
+        new[] { "Canyon", "River", "Meadow" },
     };
 
     private static void BuildProgression(PlayerProgression progression, GameObject decks)
@@ -34,15 +35,9 @@ public static partial class World
                 packs[p].Decks[d] = deck;
             }
         }
-        progression.DefaultDeckPackOrder = packs;
-        // The eased order has one more pack: a third, the second's decks again under new names.
-        DeckPack third = Object.Instantiate(packs[1]);
-        third.Name = "Pack3";
-        foreach (DeckConfigVO deck in third.Decks)
-        {
-            deck.deckName += "2";
-        }
-        progression.EasedDeckPackOrder = new[] { packs[0], packs[1], third };
+        // The eased order has one more pack ahead (the second); the default order goes on to the third.
+        progression.EasedDeckPackOrder = packs;
+        progression.DefaultDeckPackOrder = new[] { packs[0], packs[2] };
         progression.PatternOrder = new[]
         {
             Pattern("Cross", 14, "X...X", ".X.X.", "..X..", ".X.X.", "X...X"),

@@ -66,7 +66,8 @@ public static partial class World
         PlayButtonCTAController cta = Child(root, "PlayButtonCTA").AddComponent<PlayButtonCTAController>();
         cta.CardCollection = cards;
         cta.Dialog = NewDialog<Dialog>(cta.gameObject, "PlayButtonCTADialog", null);
-        cta.ButtonProxy = Child(cta.Dialog.gameObject, "PlayButtonCTAProxy").AddComponent<ClickProxy>();
+        // The dialog's opening over the intro deck's play button: a tap there closes it and passes on.
+        cta.ButtonProxy = CloseButton(cta.Dialog, "PlayButtonCTAProxy", false).gameObject.AddComponent<ClickProxy>();
         root.SetActive(true);
     }
 

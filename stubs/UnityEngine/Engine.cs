@@ -134,8 +134,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Taps the first active object of that name with an enabled Collider2D: OnMouseDown, OnMouseUp,
-        /// OnMouseUpAsButton now; mouse button 0 reads as released during the next frame.
+        /// Taps the first active object of that name with an enabled Collider2D: OnMouseEnter, OnMouseDown,
+        /// OnMouseUp, OnMouseUpAsButton, OnMouseExit now; mouse button 0 reads as released during the next frame.
         /// </summary>
         public static bool Click(string name)
         {
@@ -145,9 +145,11 @@ namespace UnityEngine
                 return false;
             }
             Input.mousePositionRaw = Camera.main.WorldToScreenPoint(target.transform.position);
+            target.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
             target.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
             target.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
             target.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+            target.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
             Input.pendingMouseUp.Add(0);
             return true;
         }
@@ -180,6 +182,15 @@ namespace UnityEngine
 
         /// <summary>Presses and releases a key (the Android back key is Escape): Input.GetKeyUp reads it during the next frame.</summary>
         public static void PressKey(KeyCode key) { Input.pendingKeyUp.Add(key); }
+
+        /// <summary>The app goes to the background (true) or comes back (false): OnApplicationPause to every live script.</summary>
+        public static void Pause(bool paused) { Engine.SendToAll("OnApplicationPause", true, paused); }
+
+        /// <summary>The app is closed: OnApplicationQuit to every live script.</summary>
+        public static void Quit() { Engine.SendToAll("OnApplicationQuit", false, null); }
+
+        /// <summary>Whether the game called Application.Quit.</summary>
+        public static bool QuitRequested { get { return Application.quitRequested; } }
     }
 
     internal static class Engine
@@ -767,6 +778,15 @@ namespace UnityEngine
                 {
                     Call(b, message);
                 }
+            }
+        }
+
+        /// <summary>A message to every enabled script on an active object, as the player sends app events.</summary>
+        internal static void SendToAll(string name, bool hasArg, object value)
+        {
+            foreach (MonoBehaviour b in LiveBehaviours())
+            {
+                Invoke(b, name, hasArg, value);
             }
         }
 
