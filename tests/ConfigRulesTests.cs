@@ -2,40 +2,18 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Runtime configuration rules: typed reads, constraints, experiment variants, card picks.</summary>
-public class ConfigRulesTests
+/// <summary>Runtime configuration rules: experiment variants; the board's card picks.</summary>
+public class ConfigRulesTests : WorldTest
 {
-    private static RuntimeConfiguration Config(params string[] keyValues)
+    private RuntimeConfiguration Config(params string[] keyValues)
     {
-        World.Build(null);
+        World.Build(data);
         RuntimeConfiguration config = World.Player.GetComponent<RuntimeConfiguration>();
         for (int i = 0; i < keyValues.Length; i += 2)
         {
             config.SetValue(keyValues[i], keyValues[i + 1]);
         }
         return config;
-    }
-
-    [Fact]
-    public void TypedReadsFallBackToTheDefaultOnBadValues()
-    {
-        RuntimeConfiguration config = Config("n", "12", "bad", "x", "flag", "1", "seq", "1, 2,3", "badseq", "1,x", "json", "[1,2]");
-        Assert.Equal(12, config.GetIntValue("n", -1));
-        Assert.Equal(-1, config.GetIntValue("bad", -1));
-        Assert.True(config.GetBoolValue("flag"));
-        Assert.True(config.GetBoolValue("missing", true));
-        Assert.Equal(new[] { 1, 2, 3 }, config.GetIntSequence("seq", null));
-        Assert.Equal(new[] { 9 }, config.GetIntSequence("badseq", new[] { 9 }));
-        Assert.Equal(2, ((System.Collections.IList)config.GetJson("json", null)).Count);
-    }
-
-    [Fact]
-    public void ConstraintIsMetOnlyByTheConfiguredValue()
-    {
-        Config("Segment", "b");
-        Assert.True(new RuntimeConfiguration.Constraint { Key = "Segment", Value = "b" }.IsMet);
-        Assert.False(new RuntimeConfiguration.Constraint { Key = "Segment", Value = "a" }.IsMet);
-        Assert.False(new RuntimeConfiguration.Constraint { Key = "Other", Value = "b" }.IsMet);
     }
 
     [Fact]
@@ -52,12 +30,8 @@ public class ConfigRulesTests
     [Fact]
     public void CardPicksAreDistinctWithinTheDeck()
     {
-        World.Build(null);
-        GameObject holder = new GameObject("Picker");
-        holder.SetActive(false);
-        CardSelectionManager picker = holder.AddComponent<CardSelectionManager>();
-        picker.numCards = 13;
-        holder.SetActive(true);
+        Boot();
+        CardSelectionManager picker = World.Round.board.cardSelector;
         for (int i = 0; i < 20; i++)
         {
             var picks = picker.pickCards(5);

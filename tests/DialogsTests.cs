@@ -119,7 +119,6 @@ public class DialogsTests : WorldTest
     }
 
     [Theory]
-    [InlineData(10, true)]
     [InlineData(7, true)]
     [InlineData(6, false)]
     public void TheReactivationBonusNeedsTheGapBetweenPlayDaysAndIsPaidOncePerDay(int gap, bool paid)

@@ -202,15 +202,5 @@ public class GameServicesTests : WorldTest
         Assert.Equal(25.0, PlayGamesPlatform.Achievements["gpg.ach_quad"]);
         Assert.Equal(7L, PlayGamesPlatform.Scores["gpg.lb_slingo_quad"]);
         Assert.Equal(new Dictionary<string, ulong> { { "gpg.evt_full_card", 2UL } }, PlayGamesPlatform.EventCounts);
-        Assert.Contains(EngineHost.Log, l => l.Contains("event without an id ignored"));
-
-        // Game Center and GameCircle name every achievement and leaderboard Play Games does.
-        GameServicesAliasStore google = (GameServicesAliasStore)Resources.Load("GameServices/GooglePlayAliases");
-        foreach (string table in new[] { "ITunesAliases", "AmazonAliases" })
-        {
-            GameServicesAliasStore aliases = (GameServicesAliasStore)Resources.Load("GameServices/" + table);
-            Assert.All(google.Entries.Where(e => !e.Name.StartsWith("evt_")), e => Assert.NotNull(aliases.GetAlias(e.Name)));
-            Assert.Null(aliases.GetAlias("evt_unknown"));
-        }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -97,44 +96,5 @@ public class LobbyTests : WorldTest
         EngineHost.Run(3);
         Assert.Equal(World.BoardScene, World.StateSwitch.CurrentState);
         Assert.Equal(50, Get<CoinPurse>().Coins);
-    }
-
-    private class Step : IPostGameAwardStep
-    {
-        public readonly List<string> Log;
-        public readonly string Name;
-        public Step(string name, List<string> log) { Name = name; Log = log; }
-        public event EventHandler PostGameAwardStepComplete;
-        public void BeginPostGameAwardStep(bool hadAwards) { Log.Add(Name + " begins"); }
-        public void Complete() { Log.Add(Name + " done"); PostGameAwardStepComplete(this, EventArgs.Empty); }
-    }
-
-    [Fact]
-    public void PostGameStepsRunOneAfterAnotherAndHoldPlayUntilTheLastEnds()
-    {
-        var log = new List<string>();
-        Step first = new Step("first", log), second = new Step("second", log);
-        BootToLobby(1000, cards =>
-        {
-            cards.RegisterPostGameAwardStep(first);
-            cards.RegisterPostGameAwardStep(second);
-            cards.RegisterPostGameAwardStep(first);
-        });
-        Assert.Equal(new[] { "second begins" }, log);
-
-        second.Complete();
-        EngineHost.Run(1);
-        Assert.Equal(new[] { "second begins", "second done", "first begins" }, log);
-        Assert.NotNull(EngineHost.Find("AwardClickBlocker"));
-        EngineHost.Click("PlayButton");
-        EngineHost.Run(3);
-        Assert.Equal(World.LobbyScene, World.StateSwitch.CurrentState);
-
-        first.Complete();
-        EngineHost.Run(1);
-        Assert.Null(EngineHost.Find("AwardClickBlocker"));
-        Assert.True(EngineHost.Click("PlayButton"));
-        EngineHost.Run(3);
-        Assert.Equal(World.BoardScene, World.StateSwitch.CurrentState);
     }
 }

@@ -71,8 +71,6 @@ namespace ZenteNix.GameServices {
 
         public bool SupportsQuests { get { return Platform.SupportsQuests; } }
 
-        public IPlatformCloudDataStore CloudDataStore { get { return Platform.CloudDataStore; } }
-
         public void Initialize() {
             Platform.Initialize();
         }

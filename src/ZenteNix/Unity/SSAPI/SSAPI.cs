@@ -42,7 +42,8 @@ namespace ZenteNix.Unity.SSAPI {
         }
 
         /// <summary>
-        /// e.g. "http://127.0.0.1:47653/" + "v1" + "GetConfig" gives "http://127.0.0.1:47653/v1/GetConfig".
+        /// The cluster's API url, the version and the method joined by slashes: an url ending
+        /// ".../" with "v1" and "GetConfig" gives ".../v1/GetConfig".
         /// </summary>
         public static string GetMethodUri(string apiVersion, string methodName) {
             return Server.ApiUrl.TrimEnd('/') + "/" + apiVersion + "/" + methodName;
