@@ -1,6 +1,5 @@
-// Stand-in for the Adjust SDK: records and logs what it is sent (Adjust.Sent); a null event is ignored.
+// Stand-in for the Adjust SDK: logs what it is sent; a null event is ignored.
 using System;
-using System.Collections.Generic;
 
 namespace com.adjust.sdk
 {
@@ -94,9 +93,6 @@ namespace com.adjust.sdk
 
 	public static class Adjust
 	{
-		/// <summary>Test-readable record of what was sent ("start ...", "event ...", "offline ...").</summary>
-		public static readonly List<string> Sent = new List<string>();
-
 		public static void start(AdjustConfig adjustConfig)
 		{
 			Record("start " + adjustConfig);
@@ -118,7 +114,6 @@ namespace com.adjust.sdk
 
 		private static void Record(string entry)
 		{
-			Sent.Add(entry);
 			UnityEngine.Debug.Log("Adjust stand-in: " + entry);
 		}
 	}

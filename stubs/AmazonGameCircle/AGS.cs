@@ -1,4 +1,4 @@
-// Stand-in for Amazon GameCircle: the service becomes ready on Init; scores, achievements and Whispersync game data are kept in memory (static, test-readable) and logged.
+// Stand-in for Amazon GameCircle: the service becomes ready on Init; scores and achievements are logged; Whispersync game data is kept in memory.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -30,9 +30,6 @@ public static class AGSClient
 
 public static class AGSLeaderboardsClient
 {
-	/// <summary>Test-readable and -settable: leaderboard id to last submitted score.</summary>
-	public static readonly Dictionary<string, long> Scores = new Dictionary<string, long>();
-
 	public static void ShowLeaderboardsOverlay()
 	{
 		Debug.Log("GameCircle stand-in: show leaderboards");
@@ -40,16 +37,12 @@ public static class AGSLeaderboardsClient
 
 	public static void SubmitScore(string leaderboardId, long score, int userData)
 	{
-		Scores[leaderboardId] = score;
 		Debug.Log("GameCircle stand-in: score " + score + " on " + leaderboardId);
 	}
 }
 
 public static class AGSAchievementsClient
 {
-	/// <summary>Test-readable and -settable: achievement id to percent complete.</summary>
-	public static readonly Dictionary<string, float> Progress = new Dictionary<string, float>();
-
 	public static void ShowAchievementsOverlay()
 	{
 		Debug.Log("GameCircle stand-in: show achievements");
@@ -57,10 +50,6 @@ public static class AGSAchievementsClient
 
 	public static void UpdateAchievementProgress(string achievementId, float progress, int userData)
 	{
-		if (achievementId != null)
-		{
-			Progress[achievementId] = progress;
-		}
 		Debug.Log("GameCircle stand-in: achievement " + achievementId + " at " + progress + "%");
 	}
 }

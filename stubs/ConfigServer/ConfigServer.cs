@@ -11,7 +11,7 @@ using System.Threading;
 
 /// <summary>
 /// Speaks the game's request protocol: a form with Secret (the AES key, RSA-wrapped with the
-/// certificate in ConfigServerKeys), Iv and Data (the AES-CBC encrypted JSON body); answers
+/// certificate in ClusterSettings), Iv and Data (the AES-CBC encrypted JSON body); answers
 /// {"Status":200,"Data":encrypted JSON} with the same key and IV, or {"Status":n,"Message":text,"Data":""}.
 /// The config file is a JSON object of key to value; the grants file maps a device id to a list
 /// of {"ID","Type","Subtype","Quantity"}. Both are read at every request. Redeemed grant ids are

@@ -1,30 +1,10 @@
-// Stand-in for the game's config server: the key pair made for this stand-in (a self-signed certificate and its private key).
+// Stand-in for the game's config server: the private key of the key pair made for this stand-in.
 /// <summary>
-/// Made for the stand-in only. The certificate is also in src/Resources/ClusterSettings.json, where
-/// the game takes the public key from.
+/// Made for the stand-in only. Its self-signed certificate is in src/Resources/ClusterSettings.json,
+/// where the game takes the public key from.
 /// </summary>
 public static class ConfigServerKeys
 {
-    public const string CertificatePem = @"-----BEGIN CERTIFICATE-----
-MIIDJTCCAg2gAwIBAgIUMFaBbNjuUDckkCKQ1LtgzX+El3UwDQYJKoZIhvcNAQEL
-BQAwITEfMB0GA1UEAwwWY29uZmlnLXNlcnZlci1zdGFuZC1pbjAgFw0yNjEyMTMx
-MjI0MjdaGA8yMTI2MTExOTEyMjQyN1owITEfMB0GA1UEAwwWY29uZmlnLXNlcnZl
-ci1zdGFuZC1pbjCCASIwDQYJKoZIhvcNAQEBBQADggEPADCCAQoCggEBAMeYttyq
-4ww+f3hp9ea+0dDHsCY7tB2+cZenczNGJwW6lcgDV53at+OWMsPHEUkCvVeXTqks
-1LwMYQ91s+v+l4MxaHb43qv8dq4oKNEOKQeu+n/OC5b0Qoa9WCsJC+xcbkxqQ8bk
-VqTLObN2HKFLqso4uRYkcbqqcdxjJLeHouhm8y6ijcz9igy1tv8CREtE9pWC4f7D
-fpS9sR+W+TBVlim0WugsCT0suV6ZUIvllk+UMMQ7MBuJDcuU8WtfrrSWmRp+CkZg
-trszrjkCxiAJIsvDkm4UIWfj12/wuhG4yRi++M6tWha2XCQYGMBV0QdqFkTyC05C
-Sbe5EPc255UbQrsCAwEAAaNTMFEwHQYDVR0OBBYEFCOqybWwL17ObojmVZcoWxHJ
-KLEiMB8GA1UdIwQYMBaAFCOqybWwL17ObojmVZcoWxHJKLEiMA8GA1UdEwEB/wQF
-MAMBAf8wDQYJKoZIhvcNAQELBQADggEBALvsF/YrKustGEMKafpYCuWXxLO4ueML
-KH7puz8dRSubwglZdmBGxuEgrOVrE2IqRmlepOTej1vrqvX6WBwFQYZrC40dJwXM
-LjF4LYqcZQTPPv/d83GrcyQnVPbgxWK00cHu4SII1UoV3gq3mWEEGVNAtjqtGxtd
-I62hkBZPLr8qsEOsDbVTLcmYUqf+iBCm8Frm0K+VC8gRQ+vD16EaVKrCxO3WcvbE
-pSCJklRUMO4giJXcrPrao5asFlfPvvNSvyuw3cHvVuYvitLNEHlusB2MqjeYzwMg
-aG6oWf55gQeLK6QQR+iPniWFbfSCgTmXBgJGwBLYS5PkxKrnj15B5jw=
------END CERTIFICATE-----";
-
     public const string PrivateKeyPem = @"-----BEGIN PRIVATE KEY-----
 MIIEvwIBADANBgkqhkiG9w0BAQEFAASCBKkwggSlAgEAAoIBAQDHmLbcquMMPn94
 afXmvtHQx7AmO7QdvnGXp3MzRicFupXIA1ed2rfjljLDxxFJAr1Xl06pLNS8DGEP

@@ -1,5 +1,4 @@
-// Stand-in for the Facebook SDK: Init completes at once and calls back; calls are recorded in FB.Calls and logged.
-using System.Collections.Generic;
+// Stand-in for the Facebook SDK: Init completes at once and calls back; calls are logged.
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -8,9 +7,6 @@ namespace Facebook.Unity
 
 	public static class FB
 	{
-		/// <summary>Test-readable record of the calls made ("Init", "ActivateApp").</summary>
-		public static readonly List<string> Calls = new List<string>();
-
 		public static void Init(InitDelegate onInitComplete)
 		{
 			Record("Init");
@@ -27,7 +23,6 @@ namespace Facebook.Unity
 
 		private static void Record(string call)
 		{
-			Calls.Add(call);
 			Debug.Log("Facebook stand-in: " + call);
 		}
 	}

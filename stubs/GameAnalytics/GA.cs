@@ -1,18 +1,13 @@
-// Stand-in for GameAnalytics (v1 API): settings and API objects always exist; events are recorded in GA.Sent and logged.
-using System.Collections.Generic;
+// Stand-in for GameAnalytics (v1 API): settings and API objects always exist; events are logged.
 using UnityEngine;
 
 public static class GA
 {
-	/// <summary>Test-readable record of the events sent ("design ...", "business ...", "user ...").</summary>
-	public static readonly List<string> Sent = new List<string>();
-
 	public static readonly GA_Settings SettingsGA = new GA_Settings();
 	public static readonly GA_API API = new GA_API();
 
 	internal static void Record(string entry)
 	{
-		Sent.Add(entry);
 		Debug.Log("GameAnalytics stand-in: " + entry + " [area: " + SettingsGA.CustomArea + "]");
 	}
 }
@@ -22,7 +17,6 @@ public class GA_Settings
 	/// <summary>Test-settable; off by default.</summary>
 	public bool DebugMode { get; set; }
 	public string CustomArea { get; private set; }
-	public string CustomUserID { get; private set; }
 	public string Build { get; set; }
 
 	public void SetCustomArea(string customArea)
@@ -32,7 +26,7 @@ public class GA_Settings
 
 	public void SetCustomUserID(string customUserID)
 	{
-		CustomUserID = customUserID;
+		// Nothing reads the user id back; the stand-in only takes the call.
 	}
 }
 

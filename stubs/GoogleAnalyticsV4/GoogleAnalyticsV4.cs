@@ -1,13 +1,9 @@
-// Stand-in for the Google Analytics v4 component: becomes the instance in Awake; hits are recorded in GoogleAnalyticsV4.Sent and logged.
-using System.Collections.Generic;
+// Stand-in for the Google Analytics v4 component: becomes the instance in Awake; hits are logged.
 using UnityEngine;
 
 public class GoogleAnalyticsV4 : MonoBehaviour
 {
 	public static GoogleAnalyticsV4 instance;
-
-	/// <summary>Test-readable record of the hits sent ("session start", "screen ...", "item ...").</summary>
-	public static readonly List<string> Sent = new List<string>();
 
 	public string bundleVersion;
 
@@ -55,7 +51,6 @@ public class GoogleAnalyticsV4 : MonoBehaviour
 
 	private static void Record(string entry)
 	{
-		Sent.Add(entry);
 		Debug.Log("GoogleAnalyticsV4 stand-in: " + entry);
 	}
 }

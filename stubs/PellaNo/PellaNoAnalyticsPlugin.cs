@@ -1,13 +1,10 @@
-// Stand-in for the PellaNo analytics plugin component: records (PellaNoAnalyticsPlugin.Sent) and logs the events it is sent.
+// Stand-in for the PellaNo analytics plugin component: logs the events it is sent.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
 public class PellaNoAnalyticsPlugin : MonoBehaviour
 {
-	/// <summary>Test-readable record of what was sent ("init ...", "event ...", "purchase ...").</summary>
-	public static readonly List<string> Sent = new List<string>();
-
 	public bool debugMode;
 	public string userId;
 
@@ -29,7 +26,6 @@ public class PellaNoAnalyticsPlugin : MonoBehaviour
 
 	private void Record(string entry)
 	{
-		Sent.Add(entry);
 		Debug.Log("PellaNo stand-in: " + entry);
 	}
 }

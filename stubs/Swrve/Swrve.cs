@@ -1,4 +1,4 @@
-// Stand-in for the Swrve SDK: the component's Config exists before Init and its SDK after; events are recorded in SwrveSDK.Sent; a test or the host's `swrve` step delivers message actions with SwrveSDK.TestDeliverAction.
+// Stand-in for the Swrve SDK: the component's Config exists before Init and its SDK after; events are logged; a test or the host's `swrve` step delivers message actions with SwrveSDK.TestDeliverAction.
 using System.Collections.Generic;
 using System.Linq;
 using Swrve.Messaging;
@@ -62,9 +62,6 @@ public class SwrveComponent : MonoBehaviour
 
 public class SwrveSDK
 {
-	/// <summary>Test-readable record of what was sent ("init ...", "event ...", "user ...", "iap ...").</summary>
-	public static readonly List<string> Sent = new List<string>();
-
 	/// <summary>The SDK made by the last SwrveComponent.Init.</summary>
 	public static SwrveSDK Current { get; internal set; }
 
@@ -118,7 +115,6 @@ public class SwrveSDK
 
 	internal static void Record(string entry)
 	{
-		Sent.Add(entry);
 		Debug.Log("Swrve stand-in: " + entry);
 	}
 

@@ -79,12 +79,6 @@ namespace UnityEngine
             set { Application.dataPathOverride = value; }
         }
 
-        public static Vector3 MousePosition
-        {
-            get { return Input.mousePosition; }
-            set { Input.mousePositionRaw = value; }
-        }
-
         public static GameObject[] AllObjects { get { return Engine.Objects.Where(g => !g.destroyed).ToArray(); } }
 
         /// <summary>Destroys every object and clears scenes, coroutines, time, input and log.</summary>
