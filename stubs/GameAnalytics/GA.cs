@@ -14,7 +14,7 @@ public static class GA
 
 public class GA_Settings
 {
-	/// <summary>Test-settable; off by default.</summary>
+	/// <summary>Off by default.</summary>
 	public bool DebugMode { get; set; }
 	public string CustomArea { get; private set; }
 	public string Build { get; set; }

@@ -101,7 +101,7 @@ namespace Soomla.Store
 			SoomlaStore.BuyWithMarket(item, payload);
 		}
 
-		/// <summary>Test-readable balance of a currency or good (0 when never given).</summary>
+		/// <summary>The balance of a currency or good (0 when never given).</summary>
 		public static int GetItemBalance(string itemId)
 		{
 			int balance;
