@@ -242,7 +242,8 @@ public static partial class World
     /// <summary>An Animation holding the clips (the first is its default clip); nothing plays on enable.</summary>
     private static Animation Anim(GameObject obj, params AnimationClip[] clips)
     {
-        Animation anim = obj.AddComponent<Animation>();
+        // An Animation that a RequireComponent already added holds the clips.
+        Animation anim = obj.GetComponent<Animation>() ?? obj.AddComponent<Animation>();
         anim.playAutomatically = false;
         foreach (AnimationClip clip in clips)
         {

@@ -6,8 +6,10 @@ using UnityEngine;
 /// The "CardSelector" scene: the lobby. The screen messages reach only the root, so the card
 /// collection and the sections controller sit there; the cards panel carries the launch transition;
 /// two section tabs switch the cards and free-coins panels. Each deck card's play button is named
-/// "PlayButton" (only the focused card's is active). The Swrve placement is the last post-game step;
-/// the play call-to-action dialog points its click proxy at the intro deck's play button.
+/// "PlayButton" (only the focused card's is active). The Swrve placement registers its post-game
+/// step at Start, after the quests step that registers in OnEnable; once the lobby is re-enabled
+/// after a round, the quests step registers again and runs after it. The play call-to-action
+/// dialog points its click proxy at the intro deck's play button.
 /// </summary>
 public static partial class World
 {

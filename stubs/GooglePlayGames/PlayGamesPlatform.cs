@@ -142,14 +142,19 @@ namespace GooglePlayGames
 
 		/// <summary>
 		/// Keeps the value under the mapped id and logs it (logFormat: {0} id, {1} value); a report
-		/// without an id is rejected. The callback gets whether it was kept.
+		/// without an id, or while nobody is signed in, is refused. The callback gets whether it was kept.
 		/// </summary>
 		private void Report<T>(Dictionary<string, T> reported, string id, T value, string logFormat, Action<bool> callback)
 		{
 			string mapped = MapId(id);
+			bool kept = mapped != null && IsAuthenticated();
 			if (mapped == null)
 			{
 				Debug.LogWarning("Play Games stand-in: report without an id rejected");
+			}
+			else if (!kept)
+			{
+				Debug.Log("Play Games stand-in: " + string.Format(logFormat, mapped, value) + " refused, no user signed in");
 			}
 			else
 			{
@@ -158,7 +163,7 @@ namespace GooglePlayGames
 			}
 			if (callback != null)
 			{
-				callback(mapped != null);
+				callback(kept);
 			}
 		}
 
