@@ -80,14 +80,14 @@ public class NineSliceRenderer : MonoBehaviour {
       new Vector3(-x + borderLeft, +y, 0.0f), // B
       new Vector3(+x - borderRight, +y, 0.0f), // C
       new Vector3(+x, +y, 0.0f), // C#
-      new Vector3(-x, +y - borderBottom, 0.0f), // D
-      new Vector3(-x + borderLeft, +y - borderBottom, 0.0f), // E
-      new Vector3(+x - borderRight, +y - borderBottom, 0.0f), // F
-      new Vector3(+x, +y - borderBottom, 0.0f), // F#
-      new Vector3(-x, -y + borderTop, 0.0f), // G
-      new Vector3(-x + borderLeft, -y + borderTop, 0.0f), // H
-      new Vector3(+x - borderRight, -y + borderTop, 0.0f), // K
-      new Vector3(+x, -y + borderTop, 0.0f), // L
+      new Vector3(-x, +y - borderTop, 0.0f), // D
+      new Vector3(-x + borderLeft, +y - borderTop, 0.0f), // E
+      new Vector3(+x - borderRight, +y - borderTop, 0.0f), // F
+      new Vector3(+x, +y - borderTop, 0.0f), // F#
+      new Vector3(-x, -y + borderBottom, 0.0f), // G
+      new Vector3(-x + borderLeft, -y + borderBottom, 0.0f), // H
+      new Vector3(+x - borderRight, -y + borderBottom, 0.0f), // K
+      new Vector3(+x, -y + borderBottom, 0.0f), // L
       new Vector3(-x, -y, 0.0f), // I
       new Vector3(-x + borderLeft, -y, 0.0f), // N
       new Vector3(+x - borderRight, -y, 0.0f), // M
@@ -154,7 +154,7 @@ public class NineSliceRenderer : MonoBehaviour {
     if (HasChanged) {
       // A size-only update is applied when the sprite settings are unchanged. Otherwise the
       // texture and UVs are reapplied too.
-      if (NineSliceSprite == lastNineSliceSprite || NineSliceSprite.HasChanged == false) {
+      if (NineSliceSprite == lastNineSliceSprite && NineSliceSprite.HasChanged == false) {
         ApplySize();
       } else {
         ApplySprite();

@@ -39,7 +39,7 @@ public class SwipableObjectCollection : MonoBehaviour
 			_initialized = true;
 			_origin = transform.position;
 			// Origin is captured once, on the first call; later calls only restore focus.
-			_swipeList.CurrentOffset = _origin.x;
+			_swipeList.CurrentOffset = 0;
 		}
 		_screenHasFocus = true;
 	}
@@ -97,6 +97,7 @@ public class SwipableObjectCollection : MonoBehaviour
 		// Final placement lands exactly on the target, because the loop can stop before the curve
 		// reaches 1.
 		transform.position = Vector3.Lerp(startPosition, endPosition, 1);
+		_swipeList.CurrentOffset = _origin.x - transform.position.x;
 	}
 
 	protected float GetXForIndex(int index)

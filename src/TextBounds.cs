@@ -49,12 +49,13 @@ public class TextBounds : MonoBehaviour
     /// <summary>
     /// Binary search on font size. The bounds are measured in world space, so Width and Height are
     /// world units. With 10 and 200 the first size tried is 105. It stops once the gap is 1 or
-    /// less, so the size stays at the last midpoint tried.
+    /// less and keeps the lower end, the largest size tried that fits (or the minimum).
     /// </summary>
     private void SearchFontSize(int minSize, int maxSize)
     {
         if (maxSize - minSize <= 1)
         {
+            this.Text.fontSize = minSize;
             return;
         }
 

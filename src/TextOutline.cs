@@ -29,6 +29,8 @@ public class TextOutline : MonoBehaviour
 
     void Start()
     {
+        // Reading the text's material below instances it; AutoDestroyMaterial frees that instance.
+        AutoDestroyMaterial.Attach(gameObject);
         // Eight child copies, one per direction in GetOffset. The count also sets the alpha
         // exponent in UpdateOutlines.
         for (int i = 0; i < 8; i++)
@@ -64,6 +66,20 @@ public class TextOutline : MonoBehaviour
         if (initialized)
         {
             dirty = true;
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (TransformTracker != null)
+        {
+            TransformTracker.Changed -= OnTransformChanged;
+        }
+
+        // The copies' materials were made in Start and are not freed with their objects.
+        foreach (TextMesh outline in outlines)
+        {
+            Destroy(outline.GetComponent<MeshRenderer>().sharedMaterial);
         }
     }
 

@@ -26,6 +26,8 @@ public class TextShadow : MonoBehaviour
         textMeshShadow.transform.position = transform.position;
         textMeshShadow.transform.rotation = transform.rotation;
         meshShadowRenderer = textMeshShadow.GetComponent<MeshRenderer>();
+        // Reading the text's material instances it; AutoDestroyMaterial frees that instance.
+        AutoDestroyMaterial.Attach(gameObject);
         meshShadowRenderer.material = new Material(meshRenderer.material);
         meshShadowRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
         meshShadowRenderer.receiveShadows = false;
@@ -53,6 +55,20 @@ public class TextShadow : MonoBehaviour
         // There is no initialized guard as in TextOutline. On the first enable this runs before
         // Start, and Start sets dirty again.
         dirty = true;
+    }
+
+    void OnDestroy()
+    {
+        if (TransformTracker != null)
+        {
+            TransformTracker.Changed -= OnTransformChanged;
+        }
+
+        // The copied material was made in Start and is not freed with the shadow object.
+        if (meshShadowRenderer != null)
+        {
+            Destroy(meshShadowRenderer.sharedMaterial);
+        }
     }
 
     void LateUpdate()
