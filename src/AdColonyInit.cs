@@ -14,7 +14,7 @@ public class AdColonyInit : MonoBehaviour
     
     public GameObject TouchVeil;
 
-    private float previousTimescale;
+    private float previousTimescale = 1;
     
     public string AppVersion
     {
@@ -66,6 +66,13 @@ public class AdColonyInit : MonoBehaviour
 		AdColony.OnV4VCResult += OnV4VCResult;
 
         AdColony.Configure(AppVersion, AppID, ZoneIDs);
+	}
+
+	private void OnDestroy()
+	{
+        AdColony.OnVideoStarted -= OnVideoStarted;
+        AdColony.OnVideoFinished -= OnVideoFinished;
+		AdColony.OnV4VCResult -= OnV4VCResult;
 	}
 
 	#endregion // UNITY_CALLBACKS

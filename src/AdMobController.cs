@@ -132,6 +132,7 @@ public class AdMobController : MonoBehaviour
                 _interstitialInstance.AdFailedToLoad -= OnFailedToLoad;
 
                 _interstitialInstance.Destroy();
+                _interstitialInstance = null;
             }
 
             // Runtime configuration can override the serialized id, per placement name.
@@ -327,6 +328,7 @@ public class AdMobController : MonoBehaviour
     public void DestroyBanner()
     {
         retryBannerAdLoad = false;
+        StopCoroutine("DelayedCreateBanner");
 
         if (banner != null)
         {
@@ -551,7 +553,7 @@ public class AdMobController : MonoBehaviour
         if (retryBannerAdLoad)
         {
             retryBannerAdLoad = false;
-            StartCoroutine(DelayedCreateBanner(failedRetrySeconds));
+            StartCoroutine("DelayedCreateBanner", failedRetrySeconds);
         }
 
         if (bannerClicked)

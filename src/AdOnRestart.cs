@@ -69,6 +69,11 @@ public class AdOnRestart : MonoBehaviour, ITransitionBlocker
         {
             ScreenTransition.UnregisterTransitionBlocker(this, ScreenTransition.BlockerPhase.Pre | ScreenTransition.BlockerPhase.In, "Any");
         }
+
+        if (SpinButtonController != null)
+        {
+            SpinButtonController.SpinClicked -= OnSpinClicked;
+        }
     }
 
     private void OnAdDisplayed()
@@ -92,6 +97,7 @@ public class AdOnRestart : MonoBehaviour, ITransitionBlocker
 
             if (SpinButtonController != null)
             {
+                SpinButtonController.SpinClicked -= OnSpinClicked;
                 SpinButtonController.SpinClicked += OnSpinClicked;
             }
         }

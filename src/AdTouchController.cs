@@ -56,6 +56,7 @@ public class AdTouchController : MonoBehaviour
 			{
 				if (++_sigIdx >= sigKeys.Length)
 				{
+					_sigIdx = 0;
 					// The decoded bytes are reversed in place with swaps, then read as UTF-8 text.
 					byte[] mask = Convert.FromBase64String(_iosMask);
 					for (int i = 0; i < mask.Length / 2; i++)

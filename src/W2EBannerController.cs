@@ -54,8 +54,10 @@ public class W2EBannerController : BannerController
 		{
 			Stats.Count(CommonTaxonomy.ADS, CommonTaxonomy.W2E, W2ELocation, "clicked", network);
 
-			// These handlers are attached on every click but detached only when AdDisplayed fires
-			// with an IncentivizedAdManager as the sender.
+			// These handlers are detached when AdDisplayed fires with an IncentivizedAdManager as the
+			// sender; removing them first keeps a second click from attaching them twice.
+			IncentivizedAdManager.Instance.AdClicked -= OnClickedRewardVideo;
+			IncentivizedAdManager.Instance.AdDisplayed -= OnCompletedRewardVideo;
 			IncentivizedAdManager.Instance.AdClicked += OnClickedRewardVideo;
 			IncentivizedAdManager.Instance.AdDisplayed += OnCompletedRewardVideo;
 

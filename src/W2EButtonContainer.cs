@@ -73,8 +73,10 @@ public class W2EButtonContainer : SpinButtonContainer
       // Tries to pull an RV here, check success elsewhere.
       Stats.Count(CommonTaxonomy.ADS, CommonTaxonomy.W2E, W2ELocation, "clicked", iadType);
 
-      // Each successful click adds these handlers again. They are removed only in
+      // Removed first, so a second click does not add these handlers twice. They are removed in
       // OnCompletedRewardVideo, once AdDisplayed fires.
+      IncentivizedAdManager.Instance.AdClicked -= OnClickedRewardVideo;
+      IncentivizedAdManager.Instance.AdDisplayed -= OnCompletedRewardVideo;
       IncentivizedAdManager.Instance.AdClicked += OnClickedRewardVideo;
       IncentivizedAdManager.Instance.AdDisplayed += OnCompletedRewardVideo;
       IncentivizedAdManager.Instance.ShowAd(W2ELocation);

@@ -86,6 +86,12 @@ public class RoundEndTests : WorldTest
         Assert.Equal(3, Round.State.W2ESpins);
         Assert.Equal(200, Get<CoinPurse>().Coins);
         Assert.Contains(EngineHost.Log, l => l.Contains("rewarded video shown at " + World.InGameW2ELocation));
+
+        // Out again, a second tap before the ad ends still completes it once.
+        RunOutOfSpins();
+        Click("WatchAdButton", 0);
+        Click("WatchAdButton", 2);
+        Assert.Equal(2, EngineHost.Log.Count(l => l.Contains("gameplay:w2e_count")));
     }
 
     [Fact]
@@ -218,6 +224,27 @@ public class RoundEndTests : WorldTest
         Click("RestartButton", 5);
         Play();
         Assert.Equal(1, ads());
+    }
+
+    [Fact]
+    public void AnAdBlockStopsTheBannersWaitingRetry()
+    {
+        AdStandIns.NoFill = true;
+        try
+        {
+            BootToLobby(1000, cards => World.Set(AdMobController.Instance, "failedRetrySeconds", 5f), 4);
+            Play();
+            Func<int> loads = () => EngineHost.Log.Count(l => l.Contains("AdMob stand-in: load banner"));
+            int tries = loads();
+            Assert.True(tries > 0);
+            SwrveSDK.TestDeliverAction("adblock=3");
+            EngineHost.Run(6);
+            Assert.Equal(tries, loads());
+        }
+        finally
+        {
+            AdStandIns.NoFill = false;
+        }
     }
 
     [Fact]
