@@ -20,8 +20,12 @@ public class AdjustAnalytics : MonoBehaviour
     {
         var ev = CreateEvent(eventId);
 
-        ev.setRevenue(amount, currency);
-        ev.setReceipt(receipt, transactionId);
+        // An unmapped id goes on as a null event, as in SendEvent.
+        if (ev != null)
+        {
+            ev.setRevenue(amount, currency);
+            ev.setReceipt(receipt, transactionId);
+        }
 
         Adjust.trackEvent(ev);
     }

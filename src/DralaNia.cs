@@ -202,7 +202,7 @@ public static class DralaNia {
 
 			if (ghPlugin != null)
 				ghPlugin.LogAndroidGoogleInAppPurchase("inapp", item.ProductId, !string.IsNullOrEmpty(item.MarketPriceAndCurrency) ? item.MarketPriceAndCurrency : "$" + item.Price, 
-				                                       (long)(DateTime.UtcNow - EPOCH).TotalMilliseconds, purchaseArgs.Extras["orderId"], !string.IsNullOrEmpty(item.MarketCurrencyCode) ? item.MarketCurrencyCode : "USD");
+				                                       (long)(DateTime.UtcNow - EPOCH).TotalMilliseconds, purchaseArgs.Extras.ContainsKey("orderId") ? purchaseArgs.Extras["orderId"] : "-", !string.IsNullOrEmpty(item.MarketCurrencyCode) ? item.MarketCurrencyCode : "USD");
 
 			if(purchaseArgs.Extras.ContainsKey("coins"))
 			{

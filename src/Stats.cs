@@ -69,7 +69,7 @@ public static class Stats
 		// previous area is put back.
 		var previousArea = SetCustomArea(variantReport);
 		GA.API.Design.NewEvent(tax);
-		SetCustomArea(previousArea);
+		GA.SettingsGA.SetCustomArea(previousArea);
 	}
 
 	public static void Count(float value, params string[] taxonomy)
@@ -86,7 +86,7 @@ public static class Stats
 
 		var previousArea = SetCustomArea(variantReport);
 		GA.API.Design.NewEvent(tax, value);
-		SetCustomArea(previousArea);
+		GA.SettingsGA.SetCustomArea(previousArea);
 	}
 
 	public static void Economy(PurchasableVirtualItem item, IDictionary<string, string> extras, params string[] taxonomy)
@@ -122,6 +122,6 @@ public static class Stats
         // Cost is sent in whole cents and truncated, e.g. 0.99 becomes 98 or 99 depending on float
         // rounding, since the cast drops any fraction.
         GA.API.Business.NewEvent(tax, CURRENCY_TYPE, (int)(cost * 100));
-        SetCustomArea(previousArea);
+        GA.SettingsGA.SetCustomArea(previousArea);
     }
 }

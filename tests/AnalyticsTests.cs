@@ -60,6 +60,26 @@ public class AnalyticsTests : WorldTest
     }
 
     [Fact]
+    public void AnEventCarriesTheExperimentVariantsAsItsAreaAndThenPutsTheOldAreaBack()
+    {
+        BootToLobby(1000);
+        Get<RuntimeConfiguration>().SetValue("Experiments.deck", "2");
+        Click("SettingsButton");
+        Assert.NotNull(Sent("GameAnalytics stand-in: design ui_actions:settings:open [area: deck:2]"));
+        Assert.Equal("", GA.SettingsGA.CustomArea);
+    }
+
+    [Fact]
+    public void APurchaseWhoseReceiptHasNoOrderIdIsStillSent()
+    {
+        BootToLobby(1000);
+        Soomla.Store.PurchasableVirtualItem item = ClientStoreSingleton.Instance.GetComponent<ClientStore>().Assets.GetItemByItemId("coins_1000");
+        Stats.Economy(item, new Dictionary<string, string> { { "token", "tok-1" }, { "originalJson", "{}" }, { "signature", "sig" }, { "coins", "1000" } }, "buy", "coins_1000");
+        Assert.Contains(" order - ", Sent("PellaNo stand-in: purchase inapp"));
+        Assert.Contains("payment_id=tok-1", Sent("PellaNo stand-in: event purchase "));
+    }
+
+    [Fact]
     public void SwrveDeckPackUnlockUnlocksTheNextPackAndTheQueueGoesOn()
     {
         BootToLobby(1000);

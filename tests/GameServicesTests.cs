@@ -190,6 +190,18 @@ public class GameServicesTests : WorldTest
     }
 
     [Fact]
+    public void TheIOSPlatformReportsASucceededStartOnceGameCenterAndICloudAreIn()
+    {
+        World.Build(data);
+        var platform = new IOSPlatform();
+        System.EventArgs args = null;
+        platform.Initialized += (sender, e) => args = e;
+        platform.Initialize();
+        Assert.True(platform.Ready);
+        Assert.True(Assert.IsType<GameServicesInitializedEventArgs>(args).Succeeded);
+    }
+
+    [Fact]
     public void ReportsGoUnderThePlatformIdsAndEventsWithoutAnAliasAreDropped()
     {
         Boot();

@@ -23,7 +23,12 @@ namespace ZenteNix.GameServices {
         public void Dispose() {
             if (!disposed) {
                 disposed = true;
+                AGSClient.ServiceReadyEvent -= OnServiceReady;
+                AGSClient.ServiceNotReadyEvent -= OnServiceNotReady;
                 AGSWhispersyncClient.OnNewCloudDataEvent -= OnNewCloudData;
+                AGSWhispersyncClient.OnFirstSynchronizeEvent -= OnInitialSynchronizeComplete;
+                AGSWhispersyncClient.OnAlreadySynchronizedEvent -= OnInitialSynchronizeComplete;
+                AGSWhispersyncClient.OnSyncFailedEvent -= OnInitialSynchronizeComplete;
             }
         }
 
@@ -32,6 +37,8 @@ namespace ZenteNix.GameServices {
             // started.
             aliases = Resources.Load("GameServices/AmazonAliases") as GameServicesAliasStore;
             if (aliases == null) {
+                // An empty table, so the report methods below skip every id.
+                aliases = ScriptableObject.CreateInstance<GameServicesAliasStore>();
                 Initialized(this, new GameServicesInitializedEventArgs {
                     Succeeded = false,
                     Error = "Could not find AmazonAliases asset in Resources."
@@ -85,7 +92,10 @@ namespace ZenteNix.GameServices {
 
         public void ReportAchievement(string achievementId, int numCompleted, int numRequired) {
             // The float cast makes 3 of 4 report 75 percent rather than integer 0.
-            AGSAchievementsClient.UpdateAchievementProgress(aliases.GetAlias(achievementId), (float)numCompleted / numRequired * 100, 0);
+            var alias = aliases.GetAlias(achievementId);
+            if (alias != null) {
+                AGSAchievementsClient.UpdateAchievementProgress(alias, (float)numCompleted / numRequired * 100, 0);
+            }
         }
 
         public void ReportEventProgress(string eventId, int progressDelta) {

@@ -74,7 +74,7 @@ namespace ZenteNix.GameServices
 			if (dirty)
 			{
 				// Cleared before the write starts, so changes made while it is in flight set it
-				// again and go out on the next Flush.
+				// again and go out on the next Flush; a failed write sets it again too.
 				dirty = false;
 
 				SaveState();
@@ -193,9 +193,14 @@ namespace ZenteNix.GameServices
 					.WithUpdatedPlayedTime(game.TotalTimePlayed + (DateTime.UtcNow - lastLoadTime))
 					.WithUpdatedDescription("Saved Game on " + DateTime.Now.ToString("m"));
 
-				Client.CommitUpdate(game, builder.Build(), GetLocalDataStoreBytes(), (_1, _2) => {});
-				// Reset as soon as the commit is issued, since its result callback is ignored.
+				Client.CommitUpdate(game, builder.Build(), GetLocalDataStoreBytes(), (commitStatus, _2) => { if (commitStatus != SavedGameRequestStatus.Success) dirty = true; });
+				// Reset as soon as the commit is issued, since its result callback only marks a
+				// failed commit dirty.
 				lastLoadTime = DateTime.UtcNow;
+			}
+			else
+			{
+				dirty = true;
 			}
 		}
 

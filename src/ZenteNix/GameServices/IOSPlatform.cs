@@ -49,13 +49,14 @@ namespace ZenteNix.GameServices {
             useICloud = PlayerSingleton.Get<RuntimeConfiguration>().GetBoolValue("iCloud.Enabled", true);
 
             // Aliases map game-side ids to Game Center ids; the methods below dereference this
-            // field without a null check.
+            // field without a null check, so a missing asset leaves an empty table.
             aliases = UnityEngine.Resources.Load("GameServices/ITunesAliases") as GameServicesAliasStore;
             if (aliases != null) {
                 foreach (var ach in aliases.Entries.Where(x => x.IsAchievement)) {
                     GameCenterManager.registerAchievement(ach.ResourceId);
                 }
             } else {
+                aliases = UnityEngine.ScriptableObject.CreateInstance<GameServicesAliasStore>();
                 // Initialized can fire here and again after authentication, so listeners may see
                 // it twice.
                 Initialized(this, new GameServicesInitializedEventArgs { Succeeded = false, Error = "Could not find ITunesAliases asset in Resources." });
@@ -133,8 +134,11 @@ namespace ZenteNix.GameServices {
         /// <param name="numRequired">Number required.</param>
         public void ReportAchievement(string achievementId, int numCompleted, int numRequired) {
             // Progress is a percentage, e.g. 3 of 4 gives 75. A zero numRequired divides by zero
-            // in float and yields infinity or NaN; the alias is not null-checked here.
-            GameCenterManager.submitAchievement((float)numCompleted / (float)numRequired * 100.0f, aliases.GetAlias(achievementId));
+            // in float and yields infinity or NaN.
+            string id = aliases.GetAlias(achievementId);
+            if (id != null) {
+                GameCenterManager.submitAchievement((float)numCompleted / (float)numRequired * 100.0f, id);
+            }
         }
 
         /// <summary>
@@ -178,12 +182,12 @@ namespace ZenteNix.GameServices {
                 }
             } else {
                 // On failed authentication CloudDataStore stays unset and no store is created.
-                Initialized(this, EventArgs.Empty);
+                Initialized(this, new GameServicesInitializedEventArgs { Succeeded = false, Error = "Game Center authentication failed." });
             }
         }
 
         private void OnDataStoreInitialized(object sender, EventArgs e) {
-            Initialized(this, EventArgs.Empty);
+            Initialized(this, new GameServicesInitializedEventArgs { Succeeded = true });
         }
     }
 }

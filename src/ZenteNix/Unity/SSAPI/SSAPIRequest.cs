@@ -69,12 +69,14 @@ namespace ZenteNix.Unity.SSAPI {
             if(SSAPISettings.Debug) Debug.Log("SSAPI Response: " + result.ToString());
         }
         private IEnumerator WaitForResponse(WWW request) {
+            // Taken before the first yield, so a later Run on this instance cannot swap it.
+            CoroutineContainer container = CoroutineContainer;
             // Time.time follows the time scale, so a paused game (scale 0) never reaches the
             // timeout.
             float startTime = Time.time;
             while(!request.isDone && Time.time < startTime + TimeoutSeconds)
                 yield return 0;
-            UnityEngine.Object.Destroy(CoroutineContainer.gameObject);
+            UnityEngine.Object.Destroy(container.gameObject);
             CoroutineContainer = null;
 
             // handle the server response
