@@ -79,6 +79,10 @@ public class BonusCoinsButtonController : MonoBehaviour
 		{
 			Button.ButtonClicked -= OnButtonClicked;
 		}
+		if (NotificationSingleton.Instance != null)
+		{
+			NotificationSingleton.Get<NotificationManager>().RegisterNotifications -= OnRegisterNotification;
+		}
 	}
 
 	private void OnButtonClicked()

@@ -37,7 +37,7 @@ public class DailyQuestNavButton : MonoBehaviour, IPostGameAwardStep
     {
         DailyQuests dq = DailyQuests.Instance;
         DailyQuests.QuestSet questSet = dq.CurrentQuests;
-        bool shouldShowDialog = questSet.Quests.Any( x => !x.SeenComplete && dq.IsQuestComplete( x ) );
+        bool shouldShowDialog = questSet != null && questSet.Quests.Any( x => !x.SeenComplete && dq.IsQuestComplete( x ) );
 
         if( shouldShowDialog )
         {
@@ -95,7 +95,7 @@ public class DailyQuestNavButton : MonoBehaviour, IPostGameAwardStep
         DailyQuests dq = DailyQuests.Instance;
         DailyQuests.QuestSet questSet = dq.CurrentQuests;
         bool timerShouldBeActive = questSet != null && !dq.IsQuestSetComplete( questSet );
-        bool shouldPulse = questSet.Quests.Any( x => !x.SeenComplete && dq.IsQuestComplete( x ) );
+        bool shouldPulse = questSet != null && questSet.Quests.Any( x => !x.SeenComplete && dq.IsQuestComplete( x ) );
 
         // Stops any earlier Tick first, so only one countdown writes to the timer text.
         _timerState.StopAllCoroutines();
@@ -114,8 +114,8 @@ public class DailyQuestNavButton : MonoBehaviour, IPostGameAwardStep
             _noTimerState.Pulsing = shouldPulse;
         }
         // The badge shows when the set is complete but uncollected, or when the set hasn't been
-        // seen.
-        _button.NotificationActive = (!dq.CurrentQuests.Collected && dq.IsQuestSetComplete( dq.CurrentQuests )) || !dq.CurrentQuests.Seen;
+        // seen; with no set it stays off.
+        _button.NotificationActive = questSet != null && ((!dq.CurrentQuests.Collected && dq.IsQuestSetComplete( dq.CurrentQuests )) || !dq.CurrentQuests.Seen);
     }
 
     private void OnCurrentDailyQuestsUpdated(object sender, EventArgs e)

@@ -36,8 +36,9 @@ public class DailyQuestsRewardController : MonoBehaviour
 		yield return new WaitForSeconds(_introAnim.length);
 		GetComponent<Animation>().PlayClip(_loopAnim);
 		yield return StartCoroutine(SpewCoins(numCoins));
-		// Waits for the loop clip's current cycle to end so the outro starts cleanly.
-		yield return new WaitForSeconds(_loopAnim.length - GetComponent<Animation>()[_loopAnim.name].time);
+		// Waits for the loop clip's current cycle to end so the outro starts cleanly; the state's
+		// time keeps counting over the cycles, so only the part of the current cycle counts.
+		yield return new WaitForSeconds(_loopAnim.length * (1 - GetComponent<Animation>()[_loopAnim.name].normalizedTime % 1));
 		GetComponent<Animation>().PlayClip(_outroAnim);
 		yield return new WaitForSeconds(_outroAnim.length);
 		_closeButton.hasInteractivity = true;

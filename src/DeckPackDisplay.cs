@@ -426,8 +426,11 @@ public class DeckPackDisplay : MonoBehaviour, ISwipableCard
         {
             DeckConfigVO lastDeck = player.DeckPackOrder[deckPackIndex - 1].Decks[player.DeckPackOrder[deckPackIndex - 1].Decks.Length - 1];
             // The upsell is flagged when the previous pack's last deck reaches its first level
-            // tier. Any other update on that deck clears the flag again.
-            pendingUpsell = deckName == lastDeck.deckName && newValue == lastDeck.levelTiers[0];
+            // tier. Any other update on that deck clears the flag again; other decks leave it.
+            if (deckName == lastDeck.deckName)
+            {
+                pendingUpsell = newValue == lastDeck.levelTiers[0];
+            }
         }
     }
 

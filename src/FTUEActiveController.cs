@@ -19,6 +19,14 @@ public class FTUEActiveController : MonoBehaviour
         this.OnCompletedStepsChanged();
 	}
 
+	private void OnDestroy()
+	{
+		if (PlayerSingleton.Instance != null)
+		{
+			FTUE.CompletedStepsChanged -= OnCompletedStepsChanged;
+		}
+	}
+
 	private void OnCompletedStepsChanged()
 	{
         bool isComplete = FTUE.StepIsComplete(Step);

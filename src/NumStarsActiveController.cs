@@ -29,12 +29,19 @@ public class NumStarsActiveController : MonoBehaviour
 
     private void Start()
     {
-        // Handlers are never removed, so progression keeps a reference to this component after it
-        // is destroyed.
         PlayerSingleton.Get<PlayerProgression>().NumCompletedLevelsUpdated += OnNumCompletedLevelsUpdated;
         PlayerSingleton.Get<PlayerProgression>().NumTotalRoundsWonUpdated += OnNumTotalRoundsWonUpdated;
 
         this.UpdateState();
+    }
+
+    private void OnDestroy()
+    {
+        if (PlayerSingleton.Instance != null)
+        {
+            PlayerSingleton.Get<PlayerProgression>().NumCompletedLevelsUpdated -= OnNumCompletedLevelsUpdated;
+            PlayerSingleton.Get<PlayerProgression>().NumTotalRoundsWonUpdated -= OnNumTotalRoundsWonUpdated;
+        }
     }
 
     private void OnNumCompletedLevelsUpdated(string deckName, int newValue, int oldValue)

@@ -211,9 +211,10 @@ public class PlayerStatistics : GameSerializableComponent, ICloudSerializable
 		}
 		if (serialized.ContainsKey("TotalSessions"))
 		{
-			// The stored count is raised by one on every load, so the loaded value already counts
-			// the current session; with no stored value this is the first session.
-			__totalSessions = (int)serialized["TotalSessions"] + 1;
+			// The stored count is raised by one on the first load in a process run, so the loaded
+			// value already counts the current session; with no stored value this is the first
+			// session.
+			__totalSessions = (int)serialized["TotalSessions"] + (deserializedThisSession ? 0 : 1);
 		}
 		else
 		{
@@ -234,6 +235,7 @@ public class PlayerStatistics : GameSerializableComponent, ICloudSerializable
 		}
 		if (serialized.ContainsKey("DaysPlayed"))
 		{
+			__daysPlayed.Clear();
 			foreach (object item in serialized["DaysPlayed"] as List<object>)
 			{
 				if (long.TryParse(item as string, out var result2))

@@ -103,8 +103,14 @@ public class QualityPromptDialog : Dialog
 	void OnSubDialogHidden()
 	{
 		DialogHidden -= OnSubDialogHidden;
-		SatisfiedDialog.DialogHidden -= OnSubDialogHidden;
-		DissatisfiedDialog.DialogHidden -= OnSubDialogHidden;
+		if (SatisfiedDialog != null)
+		{
+			SatisfiedDialog.DialogHidden -= OnSubDialogHidden;
+		}
+		if (DissatisfiedDialog != null)
+		{
+			DissatisfiedDialog.DialogHidden -= OnSubDialogHidden;
+		}
 
 		if (FlowComplete != null)
 		{

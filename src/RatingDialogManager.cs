@@ -51,9 +51,15 @@ public class RatingDialogManager : MonoBehaviour, IPostGameAwardStep
 
 	void OnRatingFlowComplete()
 	{
-		// Both unsubscribes run whichever dialog was used, which needs both references assigned.
-		QualityPromptDialog.FlowComplete -= OnRatingFlowComplete;
-		LeaveAReviewDialog.DialogHidden -= OnRatingFlowComplete;
+		// Both unsubscribes run whichever dialog was used, for each reference that is assigned.
+		if (QualityPromptDialog != null)
+		{
+			QualityPromptDialog.FlowComplete -= OnRatingFlowComplete;
+		}
+		if (LeaveAReviewDialog != null)
+		{
+			LeaveAReviewDialog.DialogHidden -= OnRatingFlowComplete;
+		}
 
 		PostGameAwardStepComplete(this, EventArgs.Empty);
 	}

@@ -37,6 +37,23 @@ public class BoardTests : WorldTest
     }
 
     [Fact]
+    public void DestroyedControllersLetGoOfThePlayersEvents()
+    {
+        Boot();
+        FTUEActiveController wayOut = EngineHost.AllObjects.Select(g => g.GetComponent<FTUEActiveController>()).First(c => c != null);
+        NumStarsActiveController stars = new GameObject("Stars").AddComponent<NumStarsActiveController>();
+        EngineHost.Frame();
+        UnityEngine.Object.Destroy(wayOut.gameObject);
+        UnityEngine.Object.Destroy(stars.gameObject);
+        EngineHost.Frame();
+
+        PlayerProgression progression = World.Player.GetComponent<PlayerProgression>();
+        var handlers = new System.Delegate[] { World.Player.GetComponent<FTUE>().CompletedStepsChanged, progression.NumCompletedLevelsUpdated,
+            progression.NumTotalRoundsWonUpdated }.Where(d => d != null).SelectMany(d => d.GetInvocationList());
+        Assert.DoesNotContain(handlers, h => ReferenceEquals(h.Target, wayOut) || ReferenceEquals(h.Target, stars));
+    }
+
+    [Fact]
     public void TheFirstSpinShowsTheTutorialReelsAndCountsASpin()
     {
         Boot();

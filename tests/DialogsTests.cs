@@ -175,6 +175,36 @@ public class DialogsTests : WorldTest
     }
 
     [Fact]
+    public void TheRatingFlowEndsWhenAFollowUpDialogIsUnassigned()
+    {
+        BootToLobby(1000);
+        RatingDialogManager rating = EngineHost.AllObjects.Select(g => g.GetComponent<RatingDialogManager>()).First(r => r != null);
+        int completed = 0;
+        rating.PostGameAwardStepComplete += (sender, e) => completed++;
+        DateTime today = DateTime.UtcNow.Date;
+        Get<PlayerStatistics>().InstallDate = today.AddDays(-3);
+        Get<PlayerStatistics>().DaysPlayed = Enumerable.Range(0, 4).Select(i => today.AddDays(i - 3)).ToList();
+        Get<PlayerProgression>().TotalRoundsWon = 1;
+
+        // First time: the quality prompt, with no follow-up for "yes", is closed.
+        rating.QualityPromptDialog.SatisfiedDialog = null;
+        rating.BeginPostGameAwardStep(true);
+        EngineHost.Run(1);
+        Click("QualityCloseButton", 1);
+        Assert.Equal(1, completed);
+
+        // Later, with an opinion chosen: the review dialog, with no quality prompt, is closed.
+        Get<GenericDataStore>().SetData("ratings_last_displayed", new RatingSchedule.LastSeenData { Valid = true, DayPlayed = today.AddDays(-3), RoundsWon = 1 }.Serialize());
+        Get<SeenFlags>().MarkSeen(RatingDialogManager.CHOSE_OPINION_KEY);
+        Get<PlayerProgression>().TotalRoundsWon = 4;
+        rating.QualityPromptDialog = null;
+        rating.BeginPostGameAwardStep(true);
+        EngineHost.Run(1);
+        Click("ReviewCloseButton", 1);
+        Assert.Equal(2, completed);
+    }
+
+    [Fact]
     public void TheRatingScheduleRules()
     {
         World.Build(data);

@@ -190,6 +190,20 @@ public class QuestTests : WorldTest
     }
 
     [Fact]
+    public void TheLobbyButtonWaitsOutALoadWithNoQuestSet()
+    {
+        BootToLobby(1000, cards => Enable("DailyQuests.Enabled"));
+        Quests.Deserialize(new Dictionary<string, object>());
+        Assert.Null(Quests.CurrentQuests);
+        Assert.Null(EngineHost.Find("DailyQuestsButtonBadge"));
+
+        // The refresh loop issues a new set within a second, and the button shows its countdown.
+        EngineHost.Run(1.1f);
+        Assert.NotNull(Quests.CurrentQuests);
+        Assert.NotNull(EngineHost.Find("QuestTimerText"));
+    }
+
+    [Fact]
     public void TheRewardIsCollectedOnceEvenAfterARestart()
     {
         SaveQuests(DateTime.Now.Date, false, QuestType.PlayGames, 0, 1, QuestType.Levels, 0, 1, QuestType.FullCards, 0, 1);

@@ -61,6 +61,14 @@ public class StartupTests : WorldTest
     }
 
     [Fact]
+    public void ASecondLoadInTheSameRunKeepsEachPlayedDayOnce()
+    {
+        Boot(data);
+        World.Startup.Persistence.Initialize();
+        Assert.Single(Get<PlayerStatistics>().DaysPlayed);
+    }
+
+    [Fact]
     public void WithoutTheServerStartStillCompletesOnTheStartingCoins()
     {
         Boot(data);

@@ -229,6 +229,17 @@ public class StoreTests : WorldTest
     }
 
     [Fact]
+    public void ADestroyedBonusCoinsButtonNoLongerSchedulesItsNotification()
+    {
+        BootToLobby(1000);
+        Click("BonusCoinsTab", 2);
+        UnityEngine.Object.Destroy(EngineHost.Find("BonusCoins"));
+        EngineHost.Frame();
+        EngineHost.Pause(true);
+        Assert.DoesNotContain(LocalNotifications.Scheduled, n => n.Title == "Bonus coins");
+    }
+
+    [Fact]
     public void TheBonusComesBackAfterItsCooldownAndAnAdDialogLeftByNoStillPays()
     {
         SaveConfig("BonusCoins.Ad.LookbackCount", "1", "BonusCoins.Ad.RequiredCount", "1");
