@@ -20,12 +20,14 @@ public class AnimationFeedback : IFeedback
 
     public MonoBehaviour CoroutineContainer { get; private set; }
 
+    private Coroutine waitRoutine;
+
     public void ShowFeedback()
     {
         if (Animation != null)
         {
             Complete = false;
-            CoroutineContainer.StartCoroutine(WaitForAnimation());
+            waitRoutine = CoroutineContainer.StartCoroutine(WaitForAnimation());
         }
         else
         {
@@ -35,9 +37,9 @@ public class AnimationFeedback : IFeedback
 
     public void HideFeedback(bool immediate = false)
     {
-        // Stopping by name only affects coroutines started by name, and this one is started by
-        // enumerator.
-        CoroutineContainer.StopCoroutine("WaitForAnimation");
+        // Stops the running wait, so it cannot mark a later showing complete.
+        if (waitRoutine != null)
+            CoroutineContainer.StopCoroutine(waitRoutine);
         Complete = true;
     }
 

@@ -348,9 +348,9 @@ public class BoardManager : MonoBehaviour {
         if (!cardState.Used) {
             // find matching reel
             int reelIndex = -1;
-            // A reel still spinning cannot be matched, even if its stored rank already equals the
-            // card.
-            if (!reelSpinStates[column] && State.ReelCards[column].Rank == cardState.Rank) {
+            // A reel still spinning or already used cannot be matched, even if its stored rank
+            // equals the card.
+            if (!reelSpinStates[column] && !State.ReelCards[column].Used && State.ReelCards[column].Rank == cardState.Rank) {
                 reelIndex = column;
             } else {
                 // any super wild is always allowed
@@ -418,8 +418,8 @@ public class BoardManager : MonoBehaviour {
             var card = State.BoardCards[coord.Column][coord.Row];
             if (!card.Used) {
                 // With any unused SuperWild every unused card glows; otherwise only cards equal to
-                // their own column's reel rank.
-                if (hasSuperWild || State.ReelCards[coord.Column].Rank == card.Rank) {
+                // their own column's unused reel rank.
+                if (hasSuperWild || (!State.ReelCards[coord.Column].Used && State.ReelCards[coord.Column].Rank == card.Rank)) {
                     GetCardObjectAt(coord).GetComponent<BoardCardManager>().StartGlow();
                 }
             }

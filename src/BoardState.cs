@@ -102,6 +102,7 @@ public class BoardState
     public BoardState Clone()
     {
         BoardState clone = new BoardState();
+        clone.MatchesThisSpin = this.MatchesThisSpin;
         this.CopyCardStateArray(this.ReelCards, clone.ReelCards);
         this.CopyCardStateArray(this.Column1, clone.Column1);
         this.CopyCardStateArray(this.Column2, clone.Column2);

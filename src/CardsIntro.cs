@@ -226,7 +226,7 @@ public class CardsIntro: MonoBehaviour, ITransitionBlocker {
                 // The +1 is the joining space that each word after the first needs.
                 wordLength += word.Length + (line.Count == 0 ? 0 : 1); // Don't count the first character, it doesn't get a space
                 line.Add(word);
-            } while(wordLength < CharactersPerLineBreak && wordIndex < words.Length);
+            } while(wordIndex < words.Length && wordLength + 1 + words[wordIndex].Length <= CharactersPerLineBreak);
 
             lines.Add(line);
         }

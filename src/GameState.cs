@@ -65,12 +65,9 @@ public class GameState
         }
         catch (System.Exception e)
         {
-            // Only cast and null failures become StateSerializationException. Any other exception
-            // is caught, and the partly filled state is returned.
-            if (e is System.InvalidCastException || e is System.NullReferenceException)
-            {
-                throw new StateSerializationException("Failed to deserialize GameState", e);
-            }
+            // Every failure (a cast, a null, a missing key, a nested deserializer's exception)
+            // becomes StateSerializationException, so no partly filled state is returned.
+            throw new StateSerializationException("Failed to deserialize GameState", e);
         }
         return state;
     }

@@ -51,6 +51,7 @@ public class InGameFeedbackSet : IFeedback {
 	public IFeedback Clone() {
 		InGameFeedbackSet clone = new InGameFeedbackSet();
 		clone.Complete = this.Complete;
+		clone.Requirement = this.Requirement;
 		foreach(IFeedback item in items) {
 			clone.Add(item.Clone());
 		}

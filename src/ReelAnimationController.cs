@@ -97,8 +97,10 @@ public class ReelAnimationController:MonoBehaviour {
 				Grower.SetCardType(cardsToShow[playCount], (CardSuit)_reelNumber);
 				Grower.SetUsedState(false);
 				
-				Teaser.SetCardType(cardsToShow[playCount+1], (CardSuit)_reelNumber);
-				Teaser.SetUsedState(false);
+				if (Teaser != null) {
+					Teaser.SetCardType(cardsToShow[playCount+1], (CardSuit)_reelNumber);
+					Teaser.SetUsedState(false);
+				}
 				
 				playCount++;
 				// On the last loop, rewind to the start of this loop and carry the leftover time
@@ -122,7 +124,9 @@ public class ReelAnimationController:MonoBehaviour {
 	IEnumerator playSpinAnimation(CardRank[] cardsToShow) {
 		ResetCardColor(Teaser);
 		
-		Teaser.SetCardType(primerCard, (CardSuit)_reelNumber);
+		if (Teaser != null) {
+			Teaser.SetCardType(primerCard, (CardSuit)_reelNumber);
+		}
         StartCoroutine(UnavailableDisplay.MakeAvailable());
 
         GetComponent<Animation>().Play("ReelSpinStart");

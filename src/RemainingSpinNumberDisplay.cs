@@ -72,10 +72,9 @@ public class RemainingSpinNumberDisplay : MonoBehaviour {
   public IEnumerator IncrementTo(int newNumber) {
     SetValue(CurrentNumber);
     
-    // Steps one value at a time, stopping one short of newNumber; the final SetValue shows
-    // newNumber itself. Example: 3 to 6 animates 4 and 5, then sets 6. A rise of one plays no
-    // clip.
-    for (int i = CurrentNumber + 1; i < newNumber; i++) {
+    // Steps one value at a time up to newNumber, then the final SetValue settles on it. Example:
+    // 3 to 6 animates 4, 5 and 6.
+    for (int i = CurrentNumber + 1; i <= newNumber; i++) {
       CurrentText.SetTextByParams(i - 1);
       NextText.SetTextByParams(i);
       CurrentNumber = i;

@@ -14,6 +14,7 @@ public class Spewer : MonoBehaviour {
     // Start is called once before the first execution of Update after the MonoBehaviour is created
     void Start () {
         this.spews = new ArrayList ();
+        this.life = new ArrayList ();
         InvokeRepeating ("Spew", 0.0f, SpewInterval);
     }
 	
@@ -21,6 +22,13 @@ public class Spewer : MonoBehaviour {
 	void Update () {
         Vector3 translation;
             
+        // Spews are kept in spawn order, so the oldest go first once Lifetime seconds old.
+        while (this.life.Count > 0 && Time.time - (float)this.life[0] >= Lifetime) {
+            Destroy ((GameObject)this.spews[0]);
+            this.spews.RemoveAt (0);
+            this.life.RemoveAt (0);
+        }
+
         foreach(GameObject spew in this.spews) {
             translation = new Vector3 (0.0f, SpewVelocity, 0.0f) * Time.smoothDeltaTime;
             spew.transform.Translate (translation);
@@ -30,5 +38,6 @@ public class Spewer : MonoBehaviour {
     void Spew()
     {
         this.spews.Add (GameObject.Instantiate (SpewedObj, transform.position, transform.rotation));
+        this.life.Add (Time.time);
     }
 }

@@ -23,9 +23,8 @@ public class SpinIcon : MonoBehaviour
 
 	public void Use(bool immediate = false)
 	{
-		// UsedState is only turned on by the immediate path; the animated path just hides
-		// UnusedState after the clip finishes.
-		UsedState.SetActive(false);
+		// Both paths turn UsedState on; the animated path hides UnusedState after the clip finishes.
+		UsedState.SetActive(true);
 		if (immediate)
 		{
 			UsedState.SetActive(true);

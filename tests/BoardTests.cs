@@ -105,6 +105,31 @@ public class BoardTests : WorldTest
     }
 
     [Fact]
+    public void AReelWithoutATeaserSpinsAndOnceUsedRefusesASecondCardOfItsRank()
+    {
+        Boot();
+        Board.Reels.Reels[0].Teaser = null;
+        // A second Ace in column 1, under Card_1_1's.
+        Cell(2, 1).Rank = CardRank.Ace;
+        Spin(CardRank.Ace, CardRank.Seven, CardRank.King, CardRank.Ace, CardRank.Three);
+        Click("Card_1_1");
+        Assert.True(Board.State.ReelCards[0].Used);
+        // A copy of the board keeps the spin's match count.
+        Assert.Equal(1, Board.State.Clone().MatchesThisSpin);
+        int coins = Round.State.Coins;
+        Click("Card_2_1");
+        Assert.False(Cell(2, 1).Used);
+        Assert.Equal(coins, Round.State.Coins);
+    }
+
+    [Fact]
+    public void ACopiedFeedbackSetKeepsItsCompletionRule()
+    {
+        var set = new InGameFeedbackSet { Requirement = InGameFeedbackSet.CompletionRequirement.WaitForOne };
+        Assert.Equal(InGameFeedbackSet.CompletionRequirement.WaitForOne, ((InGameFeedbackSet)set.Clone()).Requirement);
+    }
+
+    [Fact]
     public void CompletingThePatternPaysItAndWinsTheFirstRound()
     {
         Boot();
