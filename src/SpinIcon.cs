@@ -27,7 +27,6 @@ public class SpinIcon : MonoBehaviour
 		UsedState.SetActive(true);
 		if (immediate)
 		{
-			UsedState.SetActive(true);
 			UnusedState.SetActive(false);
 		}
 		else
